@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Android.App;
+using Android.Views;
+using Android.Widget;
+
+using TalriTix.Core;
+
+namespace TalriTix.Droid
+{
+    public class GetProjectInvitedByAlphaAdapter : BaseAdapter
+    {
+        Activity context;
+        List<ProjectForList> companyList = new List<ProjectForList>();
+
+        public GetProjectInvitedByAlphaAdapter(Activity context, List<ProjectForList> companyList) : base()
+        {
+            this.context = context;
+            this.companyList = companyList;
+        }
+
+        public override int Count
+        {
+            get { return companyList.Count(); }
+        }
+
+        public override Java.Lang.Object GetItem(int position)
+        {
+            return companyList[position].title;
+        }
+
+        public override long GetItemId(int position)
+        {
+            return Convert.ToInt32(companyList[position].projectKey);
+        }
+
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            View view = convertView;
+            if (view == null)
+            {
+                view = context.LayoutInflater.Inflate(Resource.Layout.layout_list_key_value, null);
+            }
+
+            TextView txtTitle = view.FindViewById<TextView>(Resource.Id.listTitle);
+            txtTitle.Text = companyList[position].title;
+            StylesManager.Instance.Set01_Subheadline(txtTitle);
+            txtTitle.Click += (sender, e) =>
+            {
+                // Send data to other activity
+                string locationKey = companyList[position].projectKey;
+                string locationName = companyList[position].title;
+                LocationDetailActivity.SetAndStartActivity(context, locationKey, locationName, false, null);
+            };
+            return view;
+        }//End GetView
+    }
+}
