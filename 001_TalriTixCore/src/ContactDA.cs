@@ -13,6 +13,9 @@ namespace TalriTix.Core
 {
 	public static class ContactDA
 	{		
+		public const string keyCompanyContactsPersonId = "keyCompanyContactsPersonId";
+		public const string keyComeFromMainMenu = "keyComeFromMainMenu";
+
 		public static Response<List<Contact>, Contact> GetContacts()
 		{
 			var response = new Response<List<Contact>, Contact>();

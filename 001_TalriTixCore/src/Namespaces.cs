@@ -1,8 +1,4 @@
-// Namespaces the files import that hold no type of their own.
+// A namespace the files import that holds no type of its own.
 namespace TalriTix.Core.Services
-{
-}
-
-namespace TalriTix.Core.ViewModels.Common
 {
 }
