@@ -21,7 +21,7 @@ namespace TalriTix.Core
                     url.Parameters.Add("GetSet", myGetSetComplement.ToString());
                 }
                 response.HandleHttpResponseMessage(WebResponseProvider.Get(url.GetURL()), "certifications");
-                if (response.ResponseObject.Count == 0)
+                if (response.Status == StatusCode.Successful && response.ResponseObject.Count == 0)
                 {
                     throw new EmptyResponseException();
                 }

@@ -35,6 +35,7 @@ namespace TalriTix.Core
 
 				var message = WebResponseProvider.Get(url.GetURL());
 				response.HandleHttpResponseMessage(message, "codes");
+                if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count != 0)
 				{
 					response.Dictionary = GetCompanyCodesIndexedTable(response.ResponseObject, string.Empty);

@@ -16,6 +16,7 @@ namespace TalriTix.Core
             {
                 var httpResponse = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "communicationTemplate?PassportKey={0}", WebUtility.UrlEncode(User.Instance.passportKey)), null);
                 response.HandleHttpResponseMessage(httpResponse, "communicationTemplates");
+                if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count == 0)
                 {
                     throw new EmptyResponseException();

@@ -28,6 +28,7 @@ namespace TalriTix.Core
                 HttpResponseMessage httpResponseMessage = WebResponseProvider.Get(urlBuilder.GetURL());
                 response.HandleHttpResponseMessage(httpResponseMessage, "companyGroups");
                 // Order by name of company group
+                if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count != 0)
                 {
                     List<CompanyGroup> returnedResult = response.ResponseObject.OrderBy(companyGroup => companyGroup.name).ToList();
@@ -108,6 +109,7 @@ namespace TalriTix.Core
                 HttpResponseMessage httpResponseMessage = WebResponseProvider.Get(urlBuilder.GetURL());
                 response.HandleHttpResponseMessage(httpResponseMessage, "locations");
                 // Order by name of location
+                if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count != 0)
                 {
                     List<LocationForList> returnedResult = response.ResponseObject.OrderBy(location => location.GetCompanyLocationName()).ToList();

@@ -25,6 +25,7 @@ namespace TalriTix.Core
 
 				response.HandleHttpResponseMessage(responseMessage, "contacts");
 
+				if (response.Status != StatusCode.Successful) return response;
 				if (response.ResponseObject.Count > 0)
 				{
 					response.Dictionary = GetContactsIndexedTable(response.ResponseObject, string.Empty);
@@ -65,6 +66,7 @@ namespace TalriTix.Core
 
 				response.HandleHttpResponseMessage(responseMessage, "contacts");
 				
+				if (response.Status != StatusCode.Successful) return response;
 				if (response.ResponseObject.Count > 0)
 				{
 					response.Dictionary = GetContactsIndexedTable(response.ResponseObject, string.Empty);

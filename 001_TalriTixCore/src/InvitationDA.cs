@@ -28,6 +28,7 @@ namespace TalriTix.Core
 
                 response.HandleHttpResponseMessage(responseMessage, "invitationStatuses");
 
+                if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count != 0)
                 {
                     response.ResponseObject = response.ResponseObject.OrderBy(inv => inv.name).ToList();
@@ -470,6 +471,7 @@ namespace TalriTix.Core
 
                 response.HandleHttpResponseMessage(responseMessage, "projectInvitationActivities");
 
+                if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count == 0)
                     throw new EmptyResponseException();
             }

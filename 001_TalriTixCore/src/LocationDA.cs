@@ -80,6 +80,7 @@ namespace TalriTix.Core
 				
                 myResponse.HandleHttpResponseMessage (httpMsg,"locations");
 
+                if (myResponse.Status != StatusCode.Successful) return myResponse;
                 if (myResponse.ResponseObject.Count != 0)
                 {
                     myResponse.Dictionary = GetCompanyLocationsIndexedTable(myResponse.ResponseObject, string.Empty);
@@ -130,6 +131,7 @@ namespace TalriTix.Core
                 myResponse.HandleHttpResponseMessage(httpMsg, "locations");
                 myResponse.ResponseObject = myResponse.ResponseObject ?? new List<LocationForList>(); // Keeping the older code basage.
 
+                if (myResponse.Status != StatusCode.Successful) return myResponse;
                 if (myResponse.ResponseObject.Count != 0)
                 {
                     myResponse.Dictionary = GetCompanyLocationsIndexedTable(myResponse.ResponseObject, string.Empty);
@@ -222,6 +224,7 @@ namespace TalriTix.Core
 				
                 myResponse.HandleHttpResponseMessage (httpMsg,"contacts");
 
+                if (myResponse.Status != StatusCode.Successful) return myResponse;
                 if (myResponse.ResponseObject.Count == 0)
                 {
                     throw new EmptyResponseException ();
@@ -273,6 +276,7 @@ namespace TalriTix.Core
 
                 myResponse.HandleHttpResponseMessage(httpMsg, "locations");
                 	
+                if (myResponse.Status != StatusCode.Successful) return myResponse;
                 if (myResponse.ResponseObject.Count != 0)
                 {
                     myResponse.Dictionary = GetCompanyLocationsIndexedTable(myResponse.ResponseObject, string.Empty);

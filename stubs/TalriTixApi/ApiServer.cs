@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -35,11 +36,65 @@ namespace TalriTixApi
                     await Reply.Error(401, "The passport key is missing or unknown; please log in again.").ExecuteAsync(context);
                     return;
                 }
-                await next();
+                // One call at a time: the store is plain JSON and the routes change it in place.
+                await store.Gate.WaitAsync();
+                try
+                {
+                    await next();
+                }
+                finally
+                {
+                    store.Gate.Release();
+                }
             });
+            app.UseRouting(); // after the middleware, so that routes match the collapsed path
             var api = app.MapGroup("/api");
+            CatalogueRoutes.Map(api, store);
             UserRoutes.Map(api, store);
+            CodeRoutes.Map(api, store);
+            ContactRoutes.Map(api, store);
+            CompanyRoutes.Map(api, store);
+            LocationRoutes.Map(api, store);
+            ProjectRoutes.Map(app, api, store);
+            InvitationRoutes.Map(api, store);
             return app;
+        }
+
+        // A route for callers whose user holds the given rule (see User.Rule in Core); others get 403.
+        public static RouteHandlerBuilder Rule(this RouteHandlerBuilder route, int rule)
+        {
+            return route.AddEndpointFilter(async (context, next) => User(context.HttpContext)["rules"].Values<int>().Contains(rule)
+                ? await next(context)
+                : Reply.Error(403, "Your user is not allowed to do this."));
+        }
+
+        // The current time as the store keeps dates.
+        public static string Now()
+        {
+            return DateTime.Now.ToString("s");
+        }
+
+        // Copies the fields that arrive (nulls included) onto the stored object, except the fixed ones.
+        public static JObject Patch(JObject stored, JObject body, params string[] fixedFields)
+        {
+            foreach (string field in fixedFields)
+            {
+                body.Remove(field);
+            }
+            stored.Merge(body, new JsonMergeSettings { MergeNullValueHandling = MergeNullValueHandling.Merge, MergeArrayHandling = MergeArrayHandling.Replace });
+            return stored;
+        }
+
+        // An array of the body, or an empty one when it is missing or null.
+        public static JArray Array(JToken token)
+        {
+            return token as JArray ?? new JArray();
+        }
+
+        // Whether text holds part, ignoring case; no part matches every text.
+        public static bool Has(string text, string part)
+        {
+            return string.IsNullOrEmpty(part) || (text ?? string.Empty).Contains(part, StringComparison.OrdinalIgnoreCase);
         }
 
         static string PassportKey(HttpRequest request)
@@ -60,10 +115,20 @@ namespace TalriTixApi
             return (JObject)context.Items["user"];
         }
 
-        public static async Task<JToken> Body(HttpRequest request)
+        // The request's JSON with every property name starting lower-case: some models arrive PascalCase.
+        public static async Task<JObject> Body(HttpRequest request)
         {
             string text = await new StreamReader(request.Body).ReadToEndAsync();
-            return string.IsNullOrWhiteSpace(text) ? new JObject() : JToken.Parse(text);
+            return string.IsNullOrWhiteSpace(text) ? new JObject() : (JObject)Camel(JToken.Parse(text));
+        }
+
+        static JToken Camel(JToken token)
+        {
+            if (token is JObject o)
+            {
+                return new JObject(o.Properties().Select(p => new JProperty(p.Name.Length == 0 ? p.Name : char.ToLowerInvariant(p.Name[0]) + p.Name.Substring(1), Camel(p.Value))));
+            }
+            return token is JArray a ? new JArray(a.Select(Camel)) : token;
         }
     }
 
@@ -75,6 +140,8 @@ namespace TalriTixApi
 
         // The passport keys given at login, each with its user.
         public Dictionary<string, JObject> Sessions { get; } = new Dictionary<string, JObject>();
+
+        public SemaphoreSlim Gate { get; } = new SemaphoreSlim(1);
 
         public Store(string seedPath)
         {
@@ -88,7 +155,13 @@ namespace TalriTixApi
 
         public JObject Find(string name, string keyName, string key)
         {
-            return List(name).OfType<JObject>().FirstOrDefault(o => (string)o[keyName] == key);
+            return All(name, keyName, key).FirstOrDefault();
+        }
+
+        // The objects of a collection whose keyName holds key (a string, or an int written as one).
+        public IEnumerable<JObject> All(string name, string keyName, string key)
+        {
+            return List(name).OfType<JObject>().Where(o => (string)o[keyName] == key);
         }
 
         public string NewKey()
@@ -110,6 +183,11 @@ namespace TalriTixApi
         public static IResult Error(int status, string message)
         {
             return Results.Content(JsonConvert.SerializeObject(new { message }), "application/json", null, status);
+        }
+
+        public static IResult NotFound(string what)
+        {
+            return Error(404, "There is no such " + what + ".");
         }
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the TalriTix REST backend: the user, login and rules.
+// Stand-in for the TalriTix REST backend: the user, login and rules, the users, notifications and the global search.
 using System;
+using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
@@ -27,11 +28,46 @@ namespace TalriTixApi
                 return Reply.Json(answer);
             });
             api.MapGet("/user/rule", (HttpContext context) => Reply.Json(new { rules = ApiServer.User(context)["rules"] }));
+            api.MapGet("/user", () => Reply.Json(new { users = store.List("users").Select(u => new { userKey = u["userKey"], username = u["username"], fullName = u["fullName"] }) }));
+            api.MapGet("/user/notification", (HttpContext context) => Reply.Json(new
+            {
+                notifications = store.All("notifications", "userKey", (string)ApiServer.User(context)["userKey"]).OrderByDescending(n => (string)n["startOn"]).Select(Notification),
+            }));
+            api.MapGet("/user/notification/{key}", (HttpContext context, string key) =>
+            {
+                JObject notification = store.All("notifications", "userKey", (string)ApiServer.User(context)["userKey"]).FirstOrDefault(n => (string)n["notificationKey"] == key);
+                if (notification == null)
+                {
+                    return Reply.NotFound("notification");
+                }
+                if (bool.TryParse(ApiServer.Query(context.Request, "markAsRead"), out bool read))
+                {
+                    notification["isRead"] = read;
+                }
+                return Reply.Json(Notification(notification));
+            });
+            api.MapGet("/user/globalSearch", (HttpRequest request) =>
+            {
+                string text = ApiServer.Query(request, "searchText") ?? string.Empty;
+                return Reply.Json(new
+                {
+                    projects = store.List("projects").Where(p => ApiServer.Has((string)p["title"], text)).Select(p => new { projectKey = p["projectKey"], title = p["title"] }),
+                    locations = store.List("locations").Select(l => LocationRoutes.ForList(store, l)).Where(l => ApiServer.Has(l.companyName + " " + l.locationName, text)),
+                    contacts = store.List("contacts").Where(c => ContactRoutes.NameHas(c, text)).Select(ContactRoutes.View),
+                });
+            });
             api.MapGet("/user/{userKey}", (string userKey) =>
             {
                 JObject user = store.Find("users", "userKey", userKey);
                 return user == null ? Reply.Error(404, "There is no such user.") : Reply.Json(Public(user));
             });
+        }
+
+        static JObject Notification(JToken notification)
+        {
+            var answer = (JObject)notification.DeepClone();
+            answer.Remove("userKey");
+            return answer;
         }
 
         // A user as the client sees it: without the password and the rules.

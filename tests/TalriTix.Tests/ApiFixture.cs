@@ -1,5 +1,6 @@
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
+using TalriTix.Core;
 using TalriTix.Core.ViewModels.Global;
 using Xunit;
 
@@ -22,6 +23,16 @@ namespace TalriTix.Tests
         public void Dispose()
         {
             app.StopAsync().Wait();
+        }
+    }
+
+    // A test class with its own fresh store; each test starts logged in (with the user's rules).
+    public abstract class ApiTest : IClassFixture<ApiFixture>
+    {
+        protected ApiTest(string username = "dana@talritix.com")
+        {
+            UserDA.GetLoginMobile(username, "bid2026", "device-1", "Test Phone", "host", "14", "1.0");
+            UserDA.GetUserRules();
         }
     }
 }

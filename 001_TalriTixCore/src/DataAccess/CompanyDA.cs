@@ -30,6 +30,7 @@ namespace TalriTix.Core.DataAccess
 
                 response.HandleHttpResponseMessage(httpResponse, "companies");
 
+                if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count != 0)
                 {
                     response.Dictionary = GetCompanyIndexedTable(response.ResponseObject, string.Empty);
@@ -86,6 +87,7 @@ namespace TalriTix.Core.DataAccess
 
                 response.HandleHttpResponseMessage(httpResponse, "companies");
 
+                if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count != 0)
                 {
                     response.Dictionary = GetCompanyIndexedTable(response.ResponseObject, string.Empty);
