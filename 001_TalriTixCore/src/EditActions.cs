@@ -36,3 +36,11 @@ namespace TalriTix.Core.ViewModels.CompanyLocation
         public const Response.GetSetOptions defaultGetSetOption = Response.GetSetOptions.Complement;
     }
 }
+
+namespace TalriTix.Core
+{
+    // Imported with "using static" by InvitationDetailEditAddContactActivity, which reads none of its members.
+    public static class ApiConstants
+    {
+    }
+}

@@ -86,7 +86,7 @@ namespace TalriTix.Droid
                     new Thread(() =>
                     {
                         //Get the list of all codes, without a project id
-                        codesByAlphaResponse = CodeDA.GetCodes(null, null, global::TalriTix.Core.Response.GetSetOptions.GetGeneralDictionaryList);
+                        codesByAlphaResponse = CodeDA.GetCodes(null, null, global::TalriTix.Core.Response.GetSetOptions.Nothing);
 
                         myContext.RunOnUiThread(() =>
                         {
@@ -181,7 +181,7 @@ namespace TalriTix.Droid
                     //First we get the list of codes associated with a project
                     new Thread(() =>
                     {
-                        ((BidProjectDetailActivity)myContext).codesByProjectIdResponse = CodeDA.GetCodes(projectKey, null, global::TalriTix.Core.Response.GetSetOptions.GetGeneralDictionaryList);
+                        ((BidProjectDetailActivity)myContext).codesByProjectIdResponse = CodeDA.GetCodes(projectKey, null, global::TalriTix.Core.Response.GetSetOptions.Nothing);
 
                         myContext.RunOnUiThread(() =>
                         {

@@ -178,7 +178,7 @@ namespace TalriTix.Droid
 				progressDialog.SetCanceledOnTouchOutside(false);
 				var t = new Thread(() =>
 				{
-					codesByLocationIdResponse = CodeDA.GetCodes(null, locationDetailActivity_self.myCompanyAndLocationDetail.LocationInformation.locationKey, Response.GetSetOptions.ServerFirst);
+					codesByLocationIdResponse = CodeDA.GetCodes(null, locationDetailActivity_self.myCompanyAndLocationDetail.LocationInformation.locationKey, Response.GetSetOptions.Nothing);
 					locationDetailActivity_self.myCompanyAndLocationDetail.Codes = codesByLocationIdResponse.ResponseObject;
 					locationDetailActivity_self.RunOnUiThread(() =>
 					{
@@ -258,7 +258,7 @@ namespace TalriTix.Droid
 
 				new Thread(() =>
 				{
-					codesToAddResponse = CodeDA.GetCodes(null, locationId, Response.GetSetOptions.NoCache);
+					codesToAddResponse = CodeDA.GetCodes(null, locationId, Response.GetSetOptions.Complement);
 
 					locationDetailActivity_self.RunOnUiThread(() =>
 					{

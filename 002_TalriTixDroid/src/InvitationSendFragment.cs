@@ -207,8 +207,8 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog((Context)invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
-				addCodesForBidResponse = CodeDA.GetCodes(projectKey, locationKey, Response.GetSetOptions.PROJECT_LOCATION_CODES_TOADD);
-				minusCodesForBidResponse = CodeDA.GetCodes(projectKey, locationKey, Response.GetSetOptions.PROJECT_LOCATION_CODES_MINUS);
+				addCodesForBidResponse = CodeDA.GetCodes(projectKey, locationKey, Response.GetSetOptions.Intersection);
+				minusCodesForBidResponse = CodeDA.GetCodes(projectKey, locationKey, Response.GetSetOptions.MinusPL);
 				((Activity)invitationCreation_self).RunOnUiThread(delegate
 				{
 					codeSelectedKeys = new List<Code>();
