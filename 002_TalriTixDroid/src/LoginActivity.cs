@@ -175,10 +175,10 @@ namespace TalriTix.Droid
 
         public void HandleLoginResponse(Response<User> loginResponse)
         {
-            if (loginResponse.Status == StatusCode.Ok)
+            if (loginResponse.Status == StatusCode.Successful)
             {
                 Response<List<int>> userRuleResponse = UserDA.GetUserRules();
-                if (userRuleResponse.Status == StatusCode.Ok)
+                if (userRuleResponse.Status == StatusCode.Successful)
                 {
                     if (!Xamarin.Insights.IsInitialized)
                     {

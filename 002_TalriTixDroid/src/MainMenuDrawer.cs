@@ -43,14 +43,14 @@ namespace TalriTix.Droid
 
         public override void OnDrawerClosed(View drawerView)
         {
-            MainMenu.Instance.MenuOpen = false;
+            MainMenu.Instance.menuOpen = false;
         }
 
         public override void OnDrawerOpened(View drawerView)
         {
             InputMethodManager inputMethodManager = (InputMethodManager)owner.GetSystemService(Android.Content.Context.InputMethodService);
             inputMethodManager.HideSoftInputFromWindow(owner.FindViewById(2131165648).WindowToken, HideSoftInputFlags.None);
-            MainMenu.Instance.MenuOpen = true;
+            MainMenu.Instance.menuOpen = true;
         }
 
         public override void OnDrawerSlide(View drawerView, float slideOffset)

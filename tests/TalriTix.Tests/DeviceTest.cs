@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using TalriTix.Device;
+using Xunit;
+
+namespace TalriTix.Tests
+{
+    // A phone with its own data folder, running the app from its start against the API stand-in, driven as a user drives it.
+    public abstract class DeviceTest : IClassFixture<ApiFixture>, IDisposable
+    {
+        readonly string dataDir = Path.Combine(Path.GetTempPath(), "talritix-" + Guid.NewGuid().ToString("N"));
+        protected string Screen;
+
+        protected DeviceTest()
+        {
+            Start();
+        }
+
+        ConsoleDevice device;
+
+        // Starts the app again, as the launcher does, keeping what the phone stored.
+        protected string Start()
+        {
+            device = new ConsoleDevice();
+            return Screen = device.Start(dataDir);
+        }
+
+        protected string Do(params string[] commands)
+        {
+            foreach (string command in commands)
+            {
+                Screen = device.Do(command);
+                Assert.DoesNotContain("crash:", Screen);
+                Assert.DoesNotContain("error:", Screen);
+            }
+            return Screen;
+        }
+
+        protected string LogIn()
+        {
+            return Do("type txtUserEmail dana@talritix.com", "type txtUserPassword bid2026", "tap btnLogin");
+        }
+
+        // Opens the drawer and picks the entry with that label.
+        protected string Menu(string label)
+        {
+            Do("tap linearLayoutMasterLeftButtons.0");
+            return Do("item lstMenu " + Row("lstMenu", label));
+        }
+
+        // The position of the row of a list that shows the text.
+        protected int Row(string list, string text)
+        {
+            int listAt = Screen.IndexOf("  " + list + " (");
+            int textAt = Screen.IndexOf(text, listAt);
+            int rowAt = Screen.LastIndexOf("\n    [", textAt);
+            Assert.True(listAt >= 0 && textAt >= 0 && rowAt > listAt, list + " shows no row with " + text + ":\n" + Screen);
+            return int.Parse(Screen.Substring(rowAt + 6, Screen.IndexOf(']', rowAt) - rowAt - 6));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dataDir, true);
+        }
+    }
+}
