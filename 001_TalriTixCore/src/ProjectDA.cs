@@ -9,6 +9,14 @@ namespace TalriTix.Core
 {
     public static class ProjectDA
     {
+        /// <summary>
+        /// The project statuses, each with how many projects stand in it.
+        /// </summary>
+        public static Response<List<ProjectsStatus>> GetProjectsStatus()
+        {
+            return DACall.Send(() => WebResponseProvider.Get(DACall.Url("project/status?PassportKey={0}", User.Instance.passportKey)), "projectsStatus", new Response<List<ProjectsStatus>>());
+        }
+
         public static Response<List<ProjectForList>> GetProjectByStatus(string statusKey)
         {
             return DACall.Send(() => WebResponseProvider.Get(DACall.Url("project?PassportKey={0}&StatusKey={1}", User.Instance.passportKey, statusKey)), "projects", new Response<List<ProjectForList>>());

@@ -49,6 +49,7 @@ namespace TalriTix.Droid
         public List<string> filePathStringList;
         public bool haveStoragePermission;
         public bool haveCameraPermission;
+        public bool cameFromOutSide;
 
         public BidProjectDetailActivity.PlanRoomCases myPlanRoomCurrentCase;
 

@@ -159,17 +159,17 @@ namespace TalriTix.Droid
 					{
 						switch (getProjectByIdResponseProjectDetail.Status)
 						{
-							case StatusCode.Success:
+							case StatusCode.Successful:
 								myContext.projectDetail = getProjectByIdResponseProjectDetail.ResponseObject;
 								LoadRootProjectDetailViews();
 								break;
 
-							case StatusCode.ErrorSerialization:
+							case StatusCode.SerializationError:
 								Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
 								myContext.OnBackPressed();
 								break;
 
-							case StatusCode.ErrorNetwork:
+							case StatusCode.NetworkError:
 								Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
 								myContext.OnBackPressed();
 								break;
@@ -179,7 +179,7 @@ namespace TalriTix.Droid
 								LoginActivity.GoToLogin(myContext);
 								break;
 
-							case StatusCode.ForbiddenError:
+							case StatusCode.AuthorizationError:
 								Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 								myContext.OnBackPressed();
 								break;
@@ -192,9 +192,6 @@ namespace TalriTix.Droid
 							case StatusCode.ServerError:
 								Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
 								myContext.OnBackPressed();
-								break;
-
-							case StatusCode.RemoteSessionNeeded:
 								break;
 
 							default:
@@ -251,7 +248,7 @@ namespace TalriTix.Droid
 			txtOwner.Text = tempProjectDetail.projectTeam.Owner;
 			txtArchitect.Text = tempProjectDetail.projectTeam.Architect;
 			txtOfficeName.Text = tempProjectDetail.projectTeam.InternalOffice.name;
-			string tempPojectDescription = tempProjectDetail.ProjectInformation.ProjectDescription;
+			string tempPojectDescription = tempProjectDetail.projectInformation.ProjectDescription;
             if (tempPojectDescription == string.Empty ) { //Patch in the case the project description is empty, that will allow the user to scroll the page when there are not enoug content.
 				tempPojectDescription =  "<p><br></p>"; 
 			}

@@ -185,11 +185,11 @@ namespace TalriTix.Droid
 
 					this.planRoomResponse = ProjectDA.GetProjectRoot(User.Instance.passportKey, Convert.ToInt32(projectDetailId));
 
-					if (this.planRoomResponse.Status == StatusCode.OK)
+					if (this.planRoomResponse.Status == StatusCode.Successful)
 					{
 						this.LoadViewsPlanroomRoot(this.planRoomResponse.ResponseObject);
 					}
-					else if (this.planRoomResponse.Status == StatusCode.Unauthorized)
+					else if (this.planRoomResponse.Status == StatusCode.PassportKeyError)
 					{
 						LoginActivity.GoToLogin(this.Activity);
 					}
@@ -236,7 +236,7 @@ namespace TalriTix.Droid
 					this.planRoom_SetsAndFoldersAndFilesAdapter.ItemClick -= myContext_PlanRoomExplorerActivity.HandlePlanRoomItemStandardClick_OpenFolder_SelectFiles;
 					this.planRoom_SetsAndFoldersAndFilesAdapter.ItemClick += myContext_PlanRoomExplorerActivity.HandlePlanRoomItemStandardClick_OpenFolder_SelectFiles;
 				}
-				else if (myContext_PlanRoomExplorerActivity.myCurrentPlanRoomExplorerCases == PlanRoomExplorerActivity.PlanRoomExplorerCases.AddExistingFile_InFolder)
+				else if (myContext_PlanRoomExplorerActivity.myCurrentPlanRoomExplorerCases == PlanRoomExplorerActivity.PlanRoomExplorerCases.MoveSubSetOrFile)
 				{
 					this.folders.Clear();
 					this.files.Clear();
@@ -372,7 +372,7 @@ namespace TalriTix.Droid
             BidProjectPlanRoom_SetsAndFoldersAndFilesFragment myFragment = new BidProjectPlanRoom_SetsAndFoldersAndFilesFragment(myContext);
             myFragment.Arguments = args;
 
-			myContext.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.fragmentPicker, myFragment).AddToBackStack(null).Commit();
+			myContext.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.frameLayoutContentMainScene, myFragment).AddToBackStack(null).Commit();
 		}
 	}
 }

@@ -167,7 +167,7 @@ namespace TalriTix.Droid
                         {
                             switch (planRoomResponse.Status)
                             {
-                                case StatusCode.OK:
+                                case StatusCode.Successful:
                                     //populate the tree at first level
                                     folders = planRoomResponse.ResponseObject.PlanRoomFolders;
 
@@ -208,7 +208,7 @@ namespace TalriTix.Droid
 
 
                                     break;
-                                case StatusCode.EmptyResult:
+                                case StatusCode.EmptyResponseException:
                                     //RecyclerView
                                     myRecyclerView.Visibility = ViewStates.Gone;
                                     swipeToRefresh_EmptyView.Visibility = ViewStates.Visible;
@@ -219,21 +219,15 @@ namespace TalriTix.Droid
                                     emptyViewScroll.Visibility = ViewStates.Visible;
 
                                     break;
-                                case StatusCode.ClientSerializationError:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(Activity, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
-                                    break;
-                                case StatusCode.Error:
-                                    Toast.MakeText(Activity, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
                                     break;
                                 case StatusCode.PassportKeyError:
                                     Toast.MakeText(Activity, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                     LoginActivity.GoToLogin(Activity);
                                     break;
-                                case StatusCode.Forbidden:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(Activity, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
-                                    break;
-                                case StatusCode.ExpirationDate_OR_Credits_Exceeded:
-                                    Toast.MakeText(Activity, GeneralString.LabelClientError, ToastLength.Short).Show();
                                     break;
                                 default:
                                     if (planRoomResponse.ErrorResponseObject != null)
@@ -402,7 +396,7 @@ namespace TalriTix.Droid
 
             BidProjectPlanRoom_SubfolderAndFileFragment bidProjectPlanRoom_SubfolderAndFileFragment = new BidProjectPlanRoom_SubfolderAndFileFragment(myContext);
             bidProjectPlanRoom_SubfolderAndFileFragment.Arguments = bundle;
-            myContext.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.content_frame, bidProjectPlanRoom_SubfolderAndFileFragment).AddToBackStack(null).Commit();
+            myContext.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.frameLayoutContentMainScene, bidProjectPlanRoom_SubfolderAndFileFragment).AddToBackStack(null).Commit();
         }
         #endregion
     }

@@ -151,7 +151,7 @@ namespace TalriTix.Droid
 
                         switch (planRoomResponse.Status)
                         {
-                            case StatusCode.OK:
+                            case StatusCode.Successful:
                                 if (sets.Count != 0 || files.Count != 0)
                                 {
                                     swipeToRefresh_EmptyView.Visibility = ViewStates.Gone;
@@ -177,7 +177,7 @@ namespace TalriTix.Droid
                                     emptyViewScroll.Visibility = ViewStates.Visible;
                                 }
                                 break;
-                            case StatusCode.NoContent:
+                            case StatusCode.EmptyResponseException:
                                 myRecyclerView.Visibility = ViewStates.Gone;
                                 emptyView.Visibility = ViewStates.Visible;
                                 emptyViewScroll.Visibility = ViewStates.Visible;
@@ -186,7 +186,7 @@ namespace TalriTix.Droid
                                 swipeToRefresh_Fragment.Visibility = ViewStates.Gone;
                                 break;
 
-                            case StatusCode.WrongSerialization:
+                            case StatusCode.SerializationError:
                                 Toast.MakeText(this.Activity, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                 break;
 
@@ -194,12 +194,7 @@ namespace TalriTix.Droid
                                 Toast.MakeText(this.Activity, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
 
-                            case StatusCode.OperationExpired:
-                                Toast.MakeText(this.myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
-                                LoginActivity.GoToLogin(this.Activity);
-                                break;
-
-                            case StatusCode.Forbidden:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(this.Activity, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 break;
 
@@ -251,7 +246,7 @@ namespace TalriTix.Droid
                     planRoom_SubSetsAndFilesAdapter.ItemClick -= myActivity.HandlePlanRoomItemStandardClick_OpenFolder_SelectFiles;
                     planRoom_SubSetsAndFilesAdapter.ItemClick += myActivity.HandlePlanRoomItemStandardClick_OpenFolder_SelectFiles;
                 }
-                else if (myActivity.myCurrentPlanRoomExplorerCases == PlanRoomExplorerActivity.PlanRoomExplorerCases.GoTo_Set)
+                else if (myActivity.myCurrentPlanRoomExplorerCases == PlanRoomExplorerActivity.PlanRoomExplorerCases.MoveSubSetOrFile)
                 {
                     planRoom_SubSetsAndFilesAdapter.ItemClick -= myActivity.HandlePlanRoomItemStandardClick_OpenSet;
                     planRoom_SubSetsAndFilesAdapter.ItemClick += myActivity.HandlePlanRoomItemStandardClick_OpenSet;
@@ -316,7 +311,7 @@ namespace TalriTix.Droid
             var myActivityFragment = new BidProjectPlanRoom_SubsetAndFileFragment(myContext);
             myActivityFragment.Arguments = parameters;
 
-            myContext.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.containerPlaceHolder, myActivityFragment).AddToBackStack(null).Commit();
+            myContext.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.frameLayoutContentMainScene, myActivityFragment).AddToBackStack(null).Commit();
         }
 
 

@@ -113,7 +113,7 @@ namespace TalriTix.Droid
                         //Generate list
                         myContext.RunOnUiThread(() =>
                         {
-                            if (projectsByStatusResponse.Status == StatusCode.OK)
+                            if (projectsByStatusResponse.Status == StatusCode.Successful)
                             {
                                 projectList = projectsByStatusResponse.ResponseObject;
 
@@ -129,13 +129,10 @@ namespace TalriTix.Droid
                             {
                                 switch (projectsByStatusResponse.Status)
                                 {
-                                    case StatusCode.FORBIDDEN:
+                                    case StatusCode.AuthorizationError:
                                         Android.Widget.Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                         break;
-                                    case StatusCode.ERROR:
-                                        Android.Widget.Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
-                                        break;
-                                    case StatusCode.INVALID_SECURITY_TOKEN:
+                                    case StatusCode.PassportKeyError:
                                         Android.Widget.Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                         LoginActivity.GoToLogin(myContext);
                                         break;
@@ -272,7 +269,7 @@ namespace TalriTix.Droid
         {
             switch (projectsByTextResponse.Status)
             {
-                case StatusCode.OK:
+                case StatusCode.Successful:
                 {
                     emptyView.Visibility = ViewStates.Gone;
                     projectList = projectsByTextResponse.ResponseObject;
@@ -285,7 +282,7 @@ namespace TalriTix.Droid
                     bidProjectAdapter.ItemClick -= OnItemClick;
                     bidProjectAdapter.ItemClick += OnItemClick;
                 } break;
-                case StatusCode.NO_RECORDS:
+                case StatusCode.EmptyResponseException:
                     //Clean lists and show empty filter list
                     if (projectList == null)
                     {
@@ -303,15 +300,12 @@ namespace TalriTix.Droid
                     //Store in project list temporal static, for filter on search text
                     projectList = projectsByTextResponse.ResponseObject;
                     break;
-                case StatusCode.INVALID_SECURITY_TOKEN:
+                case StatusCode.PassportKeyError:
                     Android.Widget.Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
-                case StatusCode.FORBIDDEN:
+                case StatusCode.AuthorizationError:
                     Android.Widget.Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
-                    break;
-                case StatusCode.ERROR:
-                    Android.Widget.Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                     break;
                 default:
                 {

@@ -23,7 +23,7 @@ using TalriTix.Core.ViewModels.CompanyLocation;
 
 namespace TalriTix.Droid
 {
-    public class CertificationEditFragment : Fragment
+    public class CertificationEditFragment : Android.Support.V4.App.Fragment
     {
         #region Variables
         private static CertificationEditFragment self;
@@ -217,7 +217,7 @@ namespace TalriTix.Droid
             Dictionary<string, List<Certification>> map;
             switch (certificationToAddResponse.Status)
             {
-                case StatusCode.Success:
+                case StatusCode.Successful:
                     map = certificationToAddResponse.Dictionary;
                     myCertificationList = certificationToAddResponse.ResponseObject;
                     if (myCertificationList.Count > 0)
@@ -234,23 +234,23 @@ namespace TalriTix.Droid
                         textViewEmptyMessage.Text = CompanyDetailString.LabelEmptyCertifications;
                     }
                     break;
-                case StatusCode.NoInfo:
+                case StatusCode.EmptyResponseException:
                     Toast.MakeText(myContext, CompanyDetailString.AlertNoCertification, ToastLength.Long).Show();
                     break;
-                case StatusCode.ErrorDataSerilization:
+                case StatusCode.SerializationError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                     break;
-                case StatusCode.ErrorNetwork:
+                case StatusCode.NetworkError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
-                case StatusCode.ErrorClient:
+                case StatusCode.ClientError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
-                case StatusCode.Unauthorized:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
-                case StatusCode.Forbidden:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                     break;
                 default:
@@ -382,29 +382,26 @@ namespace TalriTix.Droid
                     {
                         switch (patchCertificationResponse.Status)
                         {
-                            case StatusCode.Success:
+                            case StatusCode.Successful:
                                 LocationCertificationsListFragment.RefreshCertifications = true;
                                 Toast.MakeText(myContext, GeneralString.ResponseMessageSuccess, ToastLength.Long).Show();
                                 myContext.Finish();
                                 break;
-                            case StatusCode.ErrorDataSerilization:
+                            case StatusCode.SerializationError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.ErrorNetwork:
+                            case StatusCode.NetworkError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.ErrorClient:
+                            case StatusCode.ClientError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.Unauthorized:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(myContext);
                                 break;
-                            case StatusCode.Forbidden:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
-                                break;
-                            case StatusCode.Failed:
-                                Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                 break;
                             default:
                                 if (patchCertificationResponse.ErrorResponseObject != null)
@@ -442,29 +439,26 @@ namespace TalriTix.Droid
                     {
                         switch (postContactResponse.Status)
                         {
-                            case StatusCode.Success:
+                            case StatusCode.Successful:
                                 LocationCertificationsListFragment.RefreshCertifications = true;
                                 Toast.MakeText(myContext, GeneralString.ResponseMessageSuccess, ToastLength.Long).Show();
                                 myContext.Finish();
                                 break;
-                            case StatusCode.ErrorDataSerilization:
+                            case StatusCode.SerializationError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.ErrorNetwork:
+                            case StatusCode.NetworkError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.ErrorClient:
+                            case StatusCode.ClientError:
                                 Toast.MakeText(myContext, postContactResponse.Status.ToString(), ToastLength.Long).Show();
                                 break;
-                            case StatusCode.Unauthorized:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(myContext);
                                 break;
-                            case StatusCode.Forbidden:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
-                                break;
-                            case StatusCode.Failed:
-                                Toast.MakeText(myContext, GeneralString.LabelClientError + ":  " + postContactResponse.ErrorResponseObject.message, ToastLength.Long).Show();
                                 break;
                             default:
                                 if (postContactResponse.ErrorResponseObject != null)

@@ -60,7 +60,7 @@ namespace TalriTix.Droid
 
 
                 floatingButton.Click += delegate {
-                    CompanyLocationEditActivity.SetAndStartActivity(myContext, CompanyEditActions.CompanyLocationAdd, new CompanyLocationDetails(), false);
+                    CompanyLocationEditActivity.SetAndStartActivity(myContext, CompanyEditActions.ADD, new CompanyLocationDetails(), false);
                 };
 
             }
@@ -92,7 +92,7 @@ namespace TalriTix.Droid
                         {
                             switch (codesByAlphaResponse.Status)
                             {
-                                case StatusCode.Success:
+                                case StatusCode.Successful:
                                     //If the response was succesful, we hide the empty state textview so if we do swipe to refresh and there is an error, we still see the normal texts instead of the empty message
                                     emptyView.Visibility = ViewStates.Gone;
 
@@ -107,20 +107,20 @@ namespace TalriTix.Droid
 
                                     break;
 
-                                case StatusCode.ResponseIsEmpty:
+                                case StatusCode.EmptyResponseException:
                                     //If the response returned empty, we show the empty state textview
                                     emptyView.Visibility = ViewStates.Visible;
 
                                     break;
-                                case StatusCode.ResponseSerializationError:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
 
-                                case StatusCode.ResponseNetworkError:
+                                case StatusCode.NetworkError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
                                     break;
 
-                                case StatusCode.ForbiddenError:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                     break;
                                 case StatusCode.ClientError:
@@ -161,7 +161,7 @@ namespace TalriTix.Droid
                     if (((BidProjectDetailActivity)myContext).codesByProjectIdResponse != null)
                     {
                         //Check if the response was empty
-                        if (((BidProjectDetailActivity)myContext).codesByProjectIdResponse.Status == StatusCode.ResponseIsEmpty)
+                        if (((BidProjectDetailActivity)myContext).codesByProjectIdResponse.Status == StatusCode.EmptyResponseException)
                         {
                             codeList = new List<Code>();
                             emptyView.Visibility = ViewStates.Visible;
@@ -187,21 +187,21 @@ namespace TalriTix.Droid
                         {
                             switch (((BidProjectDetailActivity)myContext).codesByProjectIdResponse.Status)
                             {
-                                case StatusCode.Success:
+                                case StatusCode.Successful:
 
                                     LoadViewsOfCodesByProject();
                                     break;
 
-                                case StatusCode.ResponseIsEmpty:
+                                case StatusCode.EmptyResponseException:
                                     codeList = new List<Code>();
                                     emptyView.Visibility = ViewStates.Visible;
 
                                     break;
-                                case StatusCode.ResponseSerializationError:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
 
-                                case StatusCode.ResponseNetworkError:
+                                case StatusCode.NetworkError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
                                     break;
 
@@ -209,7 +209,7 @@ namespace TalriTix.Droid
                                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                     LoginActivity.GoToLogin(myContext);
                                     break;
-                                case StatusCode.ForbiddenError:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                     break;
                                 case StatusCode.ClientError:

@@ -185,7 +185,7 @@ namespace TalriTix.Droid
                     {
                         communicationTemplateDetailResponse = new Response<CommunicationTemplateDetail>();
                         communicationTemplateDetailResponse.ResponseObject = lastCommunicationTemplateDetail;
-                        communicationTemplateDetailResponse.Status = lastCommunicationTemplateDetail.communicationTemplateKey == "-1" ? StatusCode.NoContent : StatusCode.Success; //if it's -1 we say that there is no content.
+                        communicationTemplateDetailResponse.Status = lastCommunicationTemplateDetail.communicationTemplateKey == "-1" ? StatusCode.EmptyResponseException : StatusCode.Successful; //if it's -1 we say that there is no content.
                     }
 
                     //We hand the op back to the UI thread (Main)
@@ -211,7 +211,7 @@ namespace TalriTix.Droid
 
             switch (communicationTemplateDetailResponse.Status)
             {
-                case StatusCode.Success:
+                case StatusCode.Successful:
                     communicationTemplateDetailSelected = communicationTemplateDetailResponse.ResponseObject;
                     string body = communicationTemplateDetailSelected.body;
 
@@ -226,12 +226,8 @@ namespace TalriTix.Droid
                         textViewAttachmentsValue.Text = " " + communicationTemplateDetailSelected.templateFiles.Count + GeneralString.LabelFiles;
                     break;
 
-                case StatusCode.NoContent:
+                case StatusCode.EmptyResponseException:
                     communicationTemplateDetailSelected = communicationTemplateDetailResponse.ResponseObject;
-                    break;
-
-                case StatusCode.ResponseIsEmpty:
-                    Toast.MakeText(invitationCreation_self, GeneralString.ResponseMessageResponseIsEmpty, ToastLength.Short).Show();
                     break;
 
                 case StatusCode.PassportKeyError:
@@ -239,7 +235,7 @@ namespace TalriTix.Droid
                     LoginActivity.GoToLogin(invitationCreation_self);
                     break;
 
-                case StatusCode.ForbiddenError:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                     break;
                 case StatusCode.ClientError:

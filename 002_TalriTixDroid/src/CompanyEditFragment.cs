@@ -315,7 +315,7 @@ namespace TalriTix.Droid
 
                         switch (patchCompanyResponse.Status)
                         {
-                            case StatusCode.OK:
+                            case StatusCode.Successful:
                                 //go to location details
                                 Bundle mybundle = new Bundle();
                                 string companyInfoJson = JsonConvert.SerializeObject(patchCompanyResponse.ResponseObject);
@@ -327,20 +327,17 @@ namespace TalriTix.Droid
 
                                 myContext.SetResult(Result.Ok, returnIntent);
                                 break;
-                            case StatusCode.SERIALIZATION_ERROR:
+                            case StatusCode.SerializationError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.UNKNOWN_COMMUNICATION:
+                            case StatusCode.NetworkError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.CONNECTION_ERROR:
-                                Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-                                break;
-                            case StatusCode.PASSPORT_KEY_ERROR:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(myContext);
                                 break;
-                            case StatusCode.PASSPORT_KEY_PERMISSION:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 break;
                             default:
@@ -394,7 +391,7 @@ namespace TalriTix.Droid
 
             Bundle mybundle = new Bundle();
             companyLocationInfoJson = JsonConvert.SerializeObject(companyLocationDetails);
-            mybundle.PutString("keyLocationInfoEditAction", companyLocationEditAction);
+            mybundle.PutString("keyLocationInfoEditAction", CompanyEditActions.ADD_WITH_COMPANY.ToString());
             mybundle.PutString("keyCompanyLocationInfoObject", companyLocationInfoJson);
 
 
@@ -575,7 +572,7 @@ namespace TalriTix.Droid
         {
             switch (qualificationsResponse.Status)
             {
-                case StatusCode.OK:
+                case StatusCode.Successful:
                     qualificationsResponseList = qualificationsResponse.ResponseObject;
                     var firstQualification = new Qualification();
                     firstQualification.qualificationKey = "0";
@@ -614,24 +611,21 @@ namespace TalriTix.Droid
                         }
                     }
                     break;
-                case StatusCode.NOT_FOUND:
+                case StatusCode.NotFound:
                     spinnerQualificationsHandler.SetSpinnerVisibility(ViewStates.Gone);
                     textViewSubHeaderQualifications.Text = GeneralString.LabelThereAreNoValuesToShow;
                     break;
-                case StatusCode.SERIALIZATION_ERROR:
+                case StatusCode.SerializationError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                     break;
-                case StatusCode.UNKNOWN_COMMUNICATION:
+                case StatusCode.NetworkError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
-                case StatusCode.CONNECTION_ERROR:
-                    Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-                    break;
-                case StatusCode.PASSPORT_KEY_ERROR:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
-                case StatusCode.PASSPORT_KEY_PERMISSION:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                     break;
                 default:
@@ -651,7 +645,7 @@ namespace TalriTix.Droid
         {
             switch (organizationsResponse.Status)
             {
-                case StatusCode.OK:
+                case StatusCode.Successful:
                     organizationsResponseList = organizationsResponse.ResponseObject;
                     organizationsResponseList.RemoveAt(0);
                     organizationsResponseList.Insert(0, CompanyDetailString.LabelSelectOrganization);
@@ -681,24 +675,21 @@ namespace TalriTix.Droid
                     }
 
                     break;
-                case StatusCode.NOT_FOUND:
+                case StatusCode.NotFound:
                     spinnerOrganizationHandler.SetSpinnerVisibility(ViewStates.Gone);
                     textViewSubHeaderOrganization.Text = GeneralString.LabelThereAreNoValuesToShow;
                     break;
-                case StatusCode.SERIALIZATION_ERROR:
+                case StatusCode.SerializationError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                     break;
-                case StatusCode.UNKNOWN_COMMUNICATION:
+                case StatusCode.NetworkError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
-                case StatusCode.CONNECTION_ERROR:
-                    Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-                    break;
-                case StatusCode.PASSPORT_KEY_ERROR:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
-                case StatusCode.PASSPORT_KEY_PERMISSION:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                     break;
                 default:
@@ -728,7 +719,7 @@ namespace TalriTix.Droid
                 Response<List<CompanyForList>> companyResponse = CompanyDA.GetCompaniesByText(editTextCompanyName.Text);
                 myContext.RunOnUiThread(() =>
                 {
-                    if (companyResponse.Status == StatusCode.OK)
+                    if (companyResponse.Status == StatusCode.Successful)
                     {
                         companiesList = companyResponse.ResponseObject;
 
@@ -779,7 +770,7 @@ namespace TalriTix.Droid
             companyLocationDetails.companyInformation = myCompanyInfo;
             companyLocationInfoJson = JsonConvert.SerializeObject(companyLocationDetails);
             Bundle mybundle = new Bundle();
-            mybundle.PutString("keyLocationInfoEditAction", CompanyEditActions.ADD_TO_EXISTING_COMPANY.ToString());
+            mybundle.PutString("keyLocationInfoEditAction", CompanyEditActions.ADD_LOCATION_TO_COMPANY.ToString());
             mybundle.PutString("keyCompanyLocationInfoObject", companyLocationInfoJson);
 
             LocationEditFragment myFragment = new LocationEditFragment();

@@ -182,7 +182,7 @@ namespace TalriTix.Droid
 					locationDetailActivity_self.myCompanyAndLocationDetail.Codes = codesByLocationIdResponse.ResponseObject;
 					locationDetailActivity_self.RunOnUiThread(() =>
 					{
-						if (codesByLocationIdResponse.Status == StatusCode.OK)
+						if (codesByLocationIdResponse.Status == StatusCode.Successful)
 						{
 							emptyView.Visibility = ViewStates.Gone;
 
@@ -202,23 +202,17 @@ namespace TalriTix.Droid
 						{
 							switch (codesByLocationIdResponse.Status)
 							{
-								case StatusCode.NO_CONTENT:
+								case StatusCode.EmptyResponseException:
 									emptyView.Visibility = ViewStates.Visible;
 									break;
-								case StatusCode.BAD_REQUEST:
-									Toast.MakeText(locationDetailActivity_self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
-									break;
-								case StatusCode.EXCEPTION:
-									Toast.MakeText(locationDetailActivity_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-									break;
-								case StatusCode.INVALID_PASSPORTKEY:
+								case StatusCode.PassportKeyError:
 									Toast.MakeText(locationDetailActivity_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 									LoginActivity.GoToLogin(locationDetailActivity_self);
 									break;
-								case StatusCode.FORBIDDEN:
+								case StatusCode.AuthorizationError:
 									Toast.MakeText(locationDetailActivity_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 									break;
-								case StatusCode.CLIENT_ERROR:
+								case StatusCode.ClientError:
 									Toast.MakeText(locationDetailActivity_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 									break;
 								default:
@@ -274,25 +268,19 @@ namespace TalriTix.Droid
 		private void HanddleCodeResponse()
 		{	
 			switch (codesToAddResponse.Status) {
-			case StatusCode.OK:
+			case StatusCode.Successful:
 				allCodesToAddList = codesToAddResponse.ResponseObject;
 				codesToAddAdapter = new GetCodesListAdapter(locationDetailActivity_self, allCodesToAddList);
 				
 				break;
-			case StatusCode.NO_CONTENT:
+			case StatusCode.EmptyResponseException:
 				dialog_emptyView.Visibility = ViewStates.Visible;
 				dialog_textViewEmptyMessage.Text = CompanyDetailString.LabelThereAreNoCodesToShow;
 				break;
-			case StatusCode.BAD_REQUEST:
+			case StatusCode.ClientError:
 				Toast.MakeText(locationDetailActivity_self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
 				break;
-			case StatusCode.EXCEPTION:
-				Toast.MakeText(locationDetailActivity_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-				break;
-			case StatusCode.INVALID_URL:
-				Toast.MakeText(locationDetailActivity_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-				break;
-			case StatusCode.INVALID_PASSPORTKEY:
+			case StatusCode.PassportKeyError:
 				Toast.MakeText(locationDetailActivity_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 				LoginActivity.GoToLogin(locationDetailActivity_self);
 				break;
@@ -453,7 +441,7 @@ namespace TalriTix.Droid
 						{
 							switch (postCodeResponse.Status)
 							{
-							case StatusCode.OK:
+							case StatusCode.Successful:
 								locationDetailActivity_self.myCompanyAndLocationDetail.Codes = postCodeResponse.ResponseObject;
 								dialog_searchField.SetQueryHint(GeneralString.LabelSearchToolbarTitle);
 								codeListSelectedKeys.Clear();
@@ -462,16 +450,7 @@ namespace TalriTix.Droid
 								swipeToRefreshLayout.Refreshing = false;
 								Populate();
 								break;
-							case StatusCode.BAD_REQUEST:
-								Toast.MakeText(locationDetailActivity_self, GeneralString.LabelFeedbackSerializationError+":"+postCodeResponse.Message, ToastLength.Long).Show();
-								break;
-							case StatusCode.EXCEPTION:
-								Toast.MakeText(locationDetailActivity_self, GeneralString.LabelFeedbackNetworkError+":"+postCodeResponse.Message, ToastLength.Long).Show();
-								break;
-							case StatusCode.INVALID_URL:
-								Toast.MakeText(locationDetailActivity_self, GeneralString.LabelFeedbackNetworkError+":"+postCodeResponse.Message, ToastLength.Long).Show();
-								break;
-							case StatusCode.CLIENT_ERROR:
+							case StatusCode.ClientError:
 								Toast.MakeText(locationDetailActivity_self, GeneralString.LabelClientError + ":" + postCodeResponse.Message, ToastLength.Long).Show();
 								break;
 							default:
@@ -660,7 +639,7 @@ namespace TalriTix.Droid
 
 					locationDetailActivity_self.RunOnUiThread(() =>
 					{
-						if (deleteCompanyCodeResponse.Status == StatusCode.OK)
+						if (deleteCompanyCodeResponse.Status == StatusCode.Successful)
 						{
 							Toast.MakeText(locationDetailActivity_self, ContactListString.LabelActionSuccessful, ToastLength.Long).Show();
 						}

@@ -64,7 +64,7 @@ namespace TalriTix.Droid
             floatingButton.SetImageBitmap(addIcon);
             floatingButton.Click += delegate(object sender, EventArgs e)
             {
-                CompanyLocationEditActivity.SetAndStartActivity(myContext, CompanyEditActions.Create, new CompanyLocationDetails(), false);
+                CompanyLocationEditActivity.SetAndStartActivity(myContext, CompanyEditActions.ADD, new CompanyLocationDetails(), false);
             };
             
 			companyLocationList = new List<LocationForList>();
@@ -208,7 +208,7 @@ namespace TalriTix.Droid
                 {
                     switch (companyLocationsByAlphaResponse.Status)
                     {
-                        case StatusCode.OK:
+                        case StatusCode.Successful:
                             companyLocationList = companyLocationsByAlphaResponse.ResponseObject;
                             companyLocationsAdapter = new CompanyLocationsAdapter(myContext, companyLocationsByAlphaResponse.Dictionary);
                             recyclerView.SetAdapter(companyLocationsAdapter);
@@ -216,18 +216,18 @@ namespace TalriTix.Droid
                             companyLocationsAdapter.ItemLongClick += HandleLocationRowLongClick;
                             break;
 
-                        case StatusCode.NO_CONTENT:
+                        case StatusCode.EmptyResponseException:
                             companyLocationList = new List<LocationForList>();
                             emptyView.Visibility = ViewStates.Visible;
                             break;
-                        case StatusCode.UNAUTHORIZED:
+                        case StatusCode.PassportKeyError:
                             Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                             LoginActivity.GoToLogin(myContext);
                             break;
-                        case StatusCode.FORBIDDEN:
+                        case StatusCode.AuthorizationError:
                             Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                             break;
-                        case StatusCode.CLIENT_ERROR:
+                        case StatusCode.ClientError:
                             Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                             break;
                         default:
@@ -279,7 +279,7 @@ namespace TalriTix.Droid
                     
                     myContext.RunOnUiThread(() =>
                     {
-                        if (companyLocationsByCodeResponse.Status == StatusCode.OK)
+                        if (companyLocationsByCodeResponse.Status == StatusCode.Successful)
                         {
                             emptyView.Visibility = ViewStates.Gone;
 
@@ -302,19 +302,19 @@ namespace TalriTix.Droid
                         {
                             switch (companyLocationsByCodeResponse.Status)
                             {
-                                case StatusCode.NO_CONTENT:
+                                case StatusCode.EmptyResponseException:
                                     companyLocationList = new List<LocationForList>();
                                     companyLocationFilterList = companyLocationList;
                                     emptyView.Visibility = ViewStates.Visible;
                                     break;
-                                case StatusCode.UNAUTHORIZED:
+                                case StatusCode.PassportKeyError:
                                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                     LoginActivity.GoToLogin(myContext);
                                     break;
-                                case StatusCode.FORBIDDEN:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.CLIENT_ERROR:
+                                case StatusCode.ClientError:
                                     Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                     break;
                                 default:
@@ -359,7 +359,7 @@ namespace TalriTix.Droid
 
 					myContext.RunOnUiThread(() =>
 					                        {
-						if (companyLocationsByGroupResponse.Status == StatusCode.OK)
+						if (companyLocationsByGroupResponse.Status == StatusCode.Successful)
 						{
 							emptyView.Visibility = ViewStates.Gone;
 							Dictionary <string, List<LocationForList>> companyLocationsDictionary = LocationDA.GetCompanyLocationsIndexedTable(companyLocationsByGroupResponse.ResponseObject, String.Empty);
@@ -381,19 +381,19 @@ namespace TalriTix.Droid
 						{
 							switch (companyLocationsByGroupResponse.Status)
 							{
-								case StatusCode.NO_CONTENT:
+								case StatusCode.EmptyResponseException:
 									companyLocationList = new List<LocationForList>();
 									companyLocationFilterList = companyLocationList;
 									emptyView.Visibility = ViewStates.Visible;
 									break;
-								case StatusCode.UNAUTHORIZED:
+								case StatusCode.PassportKeyError:
 									Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 									LoginActivity.GoToLogin(myContext);
 									break;
-								case StatusCode.FORBIDDEN:
+								case StatusCode.AuthorizationError:
 									Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 									break;
-								case StatusCode.CLIENT_ERROR:
+								case StatusCode.ClientError:
 									Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
 									break;
 								default:
@@ -437,7 +437,7 @@ namespace TalriTix.Droid
             
             if (companyLocationByProjectAndByCode != null)
             {
-                if (companyLocationByProjectAndByCode.Status == StatusCode.NO_CONTENT)
+                if (companyLocationByProjectAndByCode.Status == StatusCode.EmptyResponseException)
                 {
                     companyLocationList = new List<LocationForList>();
                     emptyView.Visibility = ViewStates.Visible;
@@ -462,28 +462,28 @@ namespace TalriTix.Droid
 
                         switch (companyLocationByProjectAndByCode.Status)
                         {
-                            case StatusCode.OK:
+                            case StatusCode.Successful:
                                 LoadViewsOfCompanyLocationByProjectAndByCompany();
                                 break;
 
-                            case StatusCode.NO_CONTENT:
+                            case StatusCode.EmptyResponseException:
                                 companyLocationList = new List<LocationForList>();
                                 emptyView.Visibility = ViewStates.Visible;
                                 break;
-                            case StatusCode.SERIALIZATION_ERROR:
+                            case StatusCode.SerializationError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.NETWORK_ERROR:
+                            case StatusCode.NetworkError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.UNAUTHORIZED:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(myContext);
                                 break;
-                            case StatusCode.FORBIDDEN:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.CLIENT_ERROR:
+                            case StatusCode.ClientError:
                                 Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                 break;
                             default:
@@ -570,7 +570,7 @@ namespace TalriTix.Droid
 					                        {
 						switch (companyLocationsByTextResponse.Status)
 						{
-							case StatusCode.OK:
+							case StatusCode.Successful:
 								emptyView.Visibility = ViewStates.Gone;
 								companyLocationList = companyLocationsByTextResponse.ResponseObject;
 								companyLocationsAdapter = new CompanyLocationsAdapter(myContext, companyLocationsByTextResponse.Dictionary);
@@ -591,19 +591,19 @@ namespace TalriTix.Droid
 								
                                 break;
 
-							case StatusCode.NO_CONTENT:
+							case StatusCode.EmptyResponseException:
 								companyLocationList = new List<LocationForList>();
 								emptyView.Visibility = ViewStates.Visible;
 								textViewEmptyMessage.Text = GeneralString.LabelFeedbackEmptySearch;
 								break;
-							case StatusCode.UNAUTHORIZED:
+							case StatusCode.PassportKeyError:
 								Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 								LoginActivity.GoToLogin(myContext);
 								break;
-							case StatusCode.FORBIDDEN:
+							case StatusCode.AuthorizationError:
 								Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 								break;
-							case StatusCode.CLIENT_ERROR:
+							case StatusCode.ClientError:
 								Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
 								break;
 							default:
@@ -749,7 +749,7 @@ namespace TalriTix.Droid
             myCompanyLocationDetails.locationInformation.SetLocationKey(locationSelected.locationKey);
             myCompanyLocationDetails.locationInformation.SetLocationName(locationSelected.locationName);
 
-            CompanyLocationEditActivity.SetAndStartActivity(myContext, CompanyEditActions.Edit, myCompanyLocationDetails, false);
+            CompanyLocationEditActivity.SetAndStartActivity(myContext, CompanyEditActions.EDIT_WITH_COMPANY, myCompanyLocationDetails, false);
         }
 
 
@@ -771,26 +771,26 @@ namespace TalriTix.Droid
                         {
                             switch (responseDeleteLocation.Status)
 							{
-								case StatusCode.OK:
+								case StatusCode.Successful:
                                     Toast.MakeText(myContext, ContactListString.LabelActionSuccessful, ToastLength.Long).Show();
                                     companyLocationList.Remove(locationSelected);
                                     progressDialog.Hide();
                                     Populate();
                                     break;
-                                case StatusCode.SERIALIZATION_ERROR:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.NETWORK_ERROR:
+                                case StatusCode.NetworkError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.UNAUTHORIZED:
+                                case StatusCode.PassportKeyError:
                                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                     LoginActivity.GoToLogin(myContext);
                                     break;
-                                case StatusCode.FORBIDDEN:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.CLIENT_ERROR:
+                                case StatusCode.ClientError:
                                     Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                     break;
                                 default:

@@ -281,7 +281,7 @@ namespace TalriTix.Droid
                     {
                         switch (contactByKeyResponse.Status & contactLocationResponse.Status)
                         {
-                            case StatusCode.Ok:
+                            case StatusCode.Successful:
                                 contactDetail = contactByKeyResponse.ResponseObject;
                                 
                                 Intent updateContactBroadCast = new Intent(updatedContact);
@@ -477,27 +477,22 @@ namespace TalriTix.Droid
                                     buttonSaveContact.Visibility = ViewStates.Gone;
                                 }
                                 break;
-                            case StatusCode.OtherError:
-                                Toast.MakeText(self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
-                                break;
                             case StatusCode.ClientError:
                                 Toast.MakeText(self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
                             case StatusCode.NetworkError:
                                 Toast.MakeText(self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.InvalidCredentials:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(self);
                                 break;
-                            case StatusCode.Forbidden:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 break;
                             case StatusCode.ServerError:
                                 Toast.MakeText(self, GeneralString.LabelClientError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.OperationCancelled:
-                                break; 
                             default:
                                 Toast.MakeText(self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 self.OnBackPressed();
@@ -667,7 +662,7 @@ namespace TalriTix.Droid
         }
         private void HandleEditContact(object sender, EventArgs e)
         {
-            ContactInfoEditActivity.SetAndStartActivity(self, contactDetail, companyLocation.locationKey, companyLocation.locationName, ContactEditActions.ContactEditMode, false);
+            ContactInfoEditActivity.SetAndStartActivity(self, contactDetail, companyLocation.locationKey, companyLocation.locationName, ContactEditActions.csEdit, false);
         }
 
         private void HandleDeleteContact(object sender, EventArgs e)
@@ -684,7 +679,7 @@ namespace TalriTix.Droid
                         deleteContactResponse = ContactDA.DeleteContact(contactKey);
                         self.RunOnUiThread(() =>
                         {
-                            if (deleteContactResponse.Status == StatusCode.Ok)
+                            if (deleteContactResponse.Status == StatusCode.Successful)
                             {
                                 Toast.MakeText(self, ContactListString.LabelActionSuccessful, ToastLength.Long).Show();
                                 Intent returnIntent = new Intent();

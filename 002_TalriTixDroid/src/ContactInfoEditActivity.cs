@@ -52,7 +52,7 @@ namespace TalriTix.Droid
             //Set Toolbar Title
             TitleIcon = "}";
             LeftButtons.Add(new NavigationBarButton(NavigationBarButtonType.BACK, this));
-            if (contactEditActions == ContactEditActions.ADD.ToString() || contactEditActions == ContactEditActions.ADDLOCATION.ToString())
+            if (contactEditActions == ContactEditActions.csAdd.ToString() || contactEditActions == ContactEditActions.csNewInLocationChild.ToString())
             {
                 ZALLENEXTitle = ContactInfoString.LabelNewContact;
             }
@@ -116,7 +116,7 @@ namespace TalriTix.Droid
             //Go to ContactInfoEditActivity
             Intent intent = new Intent(myActivity, typeof(ContactInfoEditActivity));
             intent.PutExtras(bundle);
-            myActivity.StartActivityForResult(intent, Convert.ToInt32(CompanyEditActions.ADD));
+            myActivity.StartActivityForResult(intent, Convert.ToInt32(comeFromContactInfo ? CompanyEditActions.ContactUpdated : CompanyEditActions.ADD));
 
             if (comeFromMainMenu)
             {

@@ -143,7 +143,7 @@ namespace TalriTix.Droid
                 contactEditAction == ContactEditActions.csWithProjectPrequalEdit.ToString())
             {
                 locationPhone = Activity.Intent.GetStringExtra("keyCompanyLocationPhone");
-                locationFax = Activity.Intent.GetStringExtra("keyCompanyLocationPhone");
+                locationFax = Activity.Intent.GetStringExtra("keyCompanyLocationFax");
 
                 editTextContactPhoneValue.Text = (String.IsNullOrEmpty(locationPhone)) ? string.Empty : locationPhone;
                 editTextContactFaxValue.Text = (String.IsNullOrEmpty(locationFax)) ? string.Empty : locationFax;
@@ -278,7 +278,7 @@ namespace TalriTix.Droid
                         contactInfoEditContext.RunOnUiThread(() => {
                             switch (patchContactResponse.Status)
                             {
-                                case StatusCode.csSucceed:
+                                case StatusCode.Successful:
                                     Intent returnIntent = new Intent();
                                     contactInfoEditContext.SetResult(Result.Ok, returnIntent);
                                     if (contactInfoEditContext.comeFromContactInfo == false)
@@ -286,23 +286,17 @@ namespace TalriTix.Droid
                                         ContactInfoActivity.SetAndStartActivity(contactInfoEditContext, patchContactResponse.ResponseObject.contactKey, false);
                                     }
                                     break;                                
-                                case StatusCode.csParsingJsonError:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.csResponseError:
-                                    Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                                    break;
-                                case StatusCode.csUnknownError:
-                                    Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                                    break;
-                                case StatusCode.csUnauthorized:
+                                case StatusCode.PassportKeyError:
                                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                     LoginActivity.GoToLogin(contactInfoEditContext);
                                     break;
-                                case StatusCode.csForbidden:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.csClientError:
+                                case StatusCode.ClientError:
                                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelClientError, ToastLength.Short).Show();
                                     break;
                                 default:
@@ -382,7 +376,7 @@ namespace TalriTix.Droid
                             
                             switch (postContactResponse.Status)
                             {
-                                case StatusCode.csSucceed:
+                                case StatusCode.Successful:
                                     newContactInfo = Core.ViewModels.Global.ZALLENEXToolBox.CloneByJson<Contact>(myContactInfo);
 
                                     Intent returnIntent = new Intent();
@@ -393,23 +387,17 @@ namespace TalriTix.Droid
                                     }
                                     contactInfoEditContext.Finish();
                                     break;                                
-                                case StatusCode.csParsingJsonError:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.csResponseError:
-                                    Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                                    break;
-                                case StatusCode.csUnknownError:
-                                    Toast.MakeText(contactInfoEditContext, postContactResponse.Status.ToString(), ToastLength.Short).Show();
-                                    break;                                
-                                case StatusCode.csUnauthorized:
+                                case StatusCode.PassportKeyError:
                                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                     LoginActivity.GoToLogin(contactInfoEditContext);
                                     break;
-                                case StatusCode.csForbidden:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.csClientError:
+                                case StatusCode.ClientError:
                                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelClientError, ToastLength.Short).Show();
                                     break;
                                 default:
@@ -627,7 +615,7 @@ namespace TalriTix.Droid
         {
             switch (contactRolesResponse.Status)
             {
-                case StatusCode.csSucceed:
+                case StatusCode.Successful:
                     companyRoleList = contactRolesResponse.ResponseObject;
                     //Agregar al final de la lista un rol de defecto
                     Role firstRole = new Role();
@@ -644,20 +632,14 @@ namespace TalriTix.Droid
                     SetRoleSpinner();
 
                     break;
-                case StatusCode.csNotFound:
+                case StatusCode.NotFound:
                     spinnerCompanyRoleHandler.SetSpinnerVisibility(ViewStates.Gone);
                     textViewCompanyRoleTitle.Text = Core.ContactInfoString.LabelThereAreNoCompanyRoles;
                     break;
-                case StatusCode.csParsingJsonError:
+                case StatusCode.SerializationError:
                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                     break;
-                case StatusCode.csResponseError:
-                    Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                    break;
-                case StatusCode.csUnknownError:
-                    Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                    break;
-                case StatusCode.csUnauthorized:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                     LoginActivity.GoToLogin(contactInfoEditContext);
                     break;
@@ -696,7 +678,7 @@ namespace TalriTix.Droid
         {
             switch (timeZoneResponse.Status)
             {
-                case StatusCode.csSucceed:
+                case StatusCode.Successful:
                     timeZoneList = timeZoneResponse.ResponseObject;
 
                     timeZoneNamesList = new List<string>();
@@ -708,27 +690,21 @@ namespace TalriTix.Droid
                     SetTimeZoneSpinner();
 
                     break;
-                case StatusCode.csNotFound:
+                case StatusCode.NotFound:
                     spinnerTimeZoneHandler.SetSpinnerVisibility(ViewStates.Gone);
                     textViewTimeZoneTitle.Text = Core.ContactInfoString.LabelThereAreNoTimeZones;
                     break;
-                case StatusCode.csParsingJsonError:
+                case StatusCode.SerializationError:
                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                     break;
-                case StatusCode.csResponseError:
-                    Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                    break;
-                case StatusCode.csUnknownError:
-                    Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                    break;
-                case StatusCode.csUnauthorized:
+                case StatusCode.PassportKeyError:
                             Toast.MakeText(contactInfoEditContext, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                             LoginActivity.GoToLogin(contactInfoEditContext);
                             break;
-                case StatusCode.csForbidden:
+                case StatusCode.AuthorizationError:
                             Toast.MakeText(contactInfoEditContext, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                             break;
-                case StatusCode.csClientError:
+                case StatusCode.ClientError:
                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelClientError, ToastLength.Short).Show();
                     break;
                 default:

@@ -58,7 +58,7 @@ namespace TalriTix.Droid
 
                     switch (companyLocationsByAlphaResponse.Status)
                     {
-                        case StatusCode.Success:
+                        case StatusCode.Successful:
                             dictionaryCompanyLocations = companyLocationsByAlphaResponse.Dictionary;
                             companyLocationsList = companyLocationsByAlphaResponse.ResponseObject;
 
@@ -68,17 +68,17 @@ namespace TalriTix.Droid
                             fastScroller.SetRecyclerView(recyclerView);
                             break;
 
-                        case StatusCode.NoResults:
+                        case StatusCode.EmptyResponseException:
                             companyLocationsList = new List<LocationForList>();
                             emptyView.Visibility = ViewStates.Visible;
                             break;
 
-                        case StatusCode.AuthenticationFailed:
+                        case StatusCode.PassportKeyError:
                             Toast.MakeText(contactInfoEditContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                             LoginActivity.GoToLogin(contactInfoEditContext);
                             break;
 
-                        case StatusCode.PermissionDenied:
+                        case StatusCode.AuthorizationError:
                             Toast.MakeText(contactInfoEditContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                             break;
 
@@ -105,12 +105,12 @@ namespace TalriTix.Droid
 
             })).Start();
 
-            searchView.QueryTextChange += delegate (object sender, SearchView.QueryTextChangeEventArgs e) {
+            searchView.QueryTextChange += delegate (object sender, Android.Widget.SearchView.QueryTextChangeEventArgs e) {
                 string filter = e.NewText.ToLower();
                 DoFilter(filter);
             };
 
-            searchView.QueryTextSubmit += delegate (object sender, SearchView.QueryTextSubmitEventArgs e)
+            searchView.QueryTextSubmit += delegate (object sender, Android.Widget.SearchView.QueryTextSubmitEventArgs e)
             {
                 searchView.ClearFocus();
                 UtilitiesHelper.CustomizeSearch_ForWhiteBackground(linearLayoutSearch, contactInfoEditContext, searchView, false);

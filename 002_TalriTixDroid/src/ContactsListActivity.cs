@@ -198,7 +198,7 @@ namespace TalriTix.Droid
         {
             //Go to edit
             Contact tempContact = new Contact();
-            ContactInfoEditActivity.SetAndStartActivity(self, tempContact, "", "", ContactEditActions.ADD, false);
+            ContactInfoEditActivity.SetAndStartActivity(self, tempContact, "", "", ContactEditActions.csAdd, false);
         }
 
         //Search toolbar Listener

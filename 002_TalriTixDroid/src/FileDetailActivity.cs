@@ -274,7 +274,7 @@ namespace TalriTix.Droid
                     {
                         switch (planRommResponse.Status)
                         {
-                            case StatusCode.OK:
+                            case StatusCode.Successful:
                                 if (myActivity.GetType() == typeof(FileDetailActivity))
                                 {
                                     (myActivity as FileDetailActivity).planRoomFileInfoFragment.Populate();
@@ -293,7 +293,7 @@ namespace TalriTix.Droid
                                 }
                                 break;
 
-                            case StatusCode.SerializeResponseError:
+                            case StatusCode.SerializationError:
                                 Toast.MakeText(myActivity, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                 break;
 
@@ -301,20 +301,12 @@ namespace TalriTix.Droid
                                 Toast.MakeText(myActivity, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
                                 break;
 
-                            case StatusCode.EndpointError:
-                                Toast.MakeText(myActivity, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                                break;
-
-                            case StatusCode.UnknownError:
-                                Toast.MakeText(myActivity, StatusCode.UnknownError.ToString() + GeneralString.LabelError, ToastLength.Short).Show();
-                                break;
-
-                            case StatusCode.PassportkeyError:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(myActivity, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                 LoginActivity.GoToLogin(myActivity);
                                 break;
 
-                            case StatusCode.Forbidden:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(myActivity, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                 break;
 
@@ -352,12 +344,12 @@ namespace TalriTix.Droid
                     {
                         switch (planRommDeleteResponse.Status)
                         {
-                            case StatusCode.OK:
+                            case StatusCode.Successful:
                                 Toast.MakeText(this, BidProjectDetailString.LabelFileDeleted, ToastLength.Short).Show();
                                 this.OnBackPressed();
                                 break;
 
-                            case StatusCode.SerializeResponseError:
+                            case StatusCode.SerializationError:
                                 Toast.MakeText(this, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                 break;
 
@@ -365,20 +357,12 @@ namespace TalriTix.Droid
                                 Toast.MakeText(this, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
                                 break;
 
-                            case StatusCode.EndpointError:
-                                Toast.MakeText(this, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                                break;
-
-                            case StatusCode.UnknownError:
-                                Toast.MakeText(this, StatusCode.UnknownError.ToString() + GeneralString.LabelError, ToastLength.Short).Show();
-                                break;
-
-                            case StatusCode.PassportkeyError:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(this, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                 LoginActivity.GoToLogin(this);
                                 break;
 
-                            case StatusCode.Forbidden:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(this, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                 break;
 
@@ -418,12 +402,12 @@ namespace TalriTix.Droid
                     {
                         switch (planRommDeleteResponse.Status)
                         {
-                            case StatusCode.OK:
+                            case StatusCode.Successful:
                                 Toast.MakeText(this, BidProjectDetailString.LabelFileRemovedFromSet, ToastLength.Short).Show();
                                 this.OnBackPressed();
                                 break;
 
-                            case StatusCode.SerializeResponseError:
+                            case StatusCode.SerializationError:
                                 Toast.MakeText(this, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                 break;
 
@@ -431,20 +415,12 @@ namespace TalriTix.Droid
                                 Toast.MakeText(this, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
                                 break;
 
-                            case StatusCode.EndpointError:
-                                Toast.MakeText(this, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                                break;
-
-                            case StatusCode.UnknownError:
-                                Toast.MakeText(this, StatusCode.UnknownError.ToString() + GeneralString.LabelError, ToastLength.Short).Show();
-                                break;
-
-                            case StatusCode.PassportkeyError:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(this, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                 LoginActivity.GoToLogin(this);
                                 break;
 
-                            case StatusCode.Forbidden:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(this, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                 break;
 

@@ -106,18 +106,18 @@ namespace TalriTix.Droid
 						{
 							switch (patchInvitationCommentResponse.Status)
 							{
-								case StatusCode.OK:
+								case StatusCode.Successful:
 									OnBackPressed();
 									Toast.MakeText(self, InvitationString.LabelCommentCreated, ToastLength.Long).Show();
 									break;
-								case StatusCode.PASSPORTKEY_FAILED:
+								case StatusCode.PassportKeyError:
 									Toast.MakeText(self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 									LoginActivity.GoToLogin(self);
 									break;
-								case StatusCode.FORBIDDEN:
+								case StatusCode.AuthorizationError:
 									Toast.MakeText(self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 									break;
-								case StatusCode.CLIENT_ERROR:
+								case StatusCode.ClientError:
 									Toast.MakeText(self, GeneralString.LabelClientError, ToastLength.Long).Show();
 									break;
 								default:

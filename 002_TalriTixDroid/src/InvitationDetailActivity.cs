@@ -85,7 +85,7 @@ namespace TalriTix.Droid
 
             receiver = new BroadCastReceiverUpdateContact(this);
 
-            var intentFilter = new IntentFilter("UploadFile");
+            var intentFilter = new IntentFilter("updatedContact");
 
             invitationDetailActivity_self.RegisterReceiver(receiver, intentFilter);
 
@@ -180,38 +180,33 @@ namespace TalriTix.Droid
                    {
                        switch (invitationResponse.Status)
                        {
-                           case StatusCode.SUCCESS:
+                           case StatusCode.Successful:
                                {
                                    this.invitationSelected = invitationResponse.ResponseObject;
                                    LoadViews();
                                }
                                break;
-                           case StatusCode.SERIALIZATION:
+                           case StatusCode.SerializationError:
                                {
                                    Toast.MakeText(invitationDetailActivity_self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                }
                                break;
-                           case StatusCode.TIMEOUT:
+                           case StatusCode.NetworkError:
                                {
                                    Toast.MakeText(invitationDetailActivity_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                }
                                break;
-                           case StatusCode.CONNECTION:
-                               {
-                                   Toast.MakeText(invitationDetailActivity_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-                               }
-                               break;
-                           case StatusCode.AUTHENTICATION_ERROR:
+                           case StatusCode.PassportKeyError:
                                {
                                    Toast.MakeText(invitationDetailActivity_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                    LoginActivity.GoToLogin(invitationDetailActivity_self);
 
                                }
                                break;
-                           case StatusCode.FORBIDDEN:
+                           case StatusCode.AuthorizationError:
                                Toast.MakeText(invitationDetailActivity_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                break;
-                           case StatusCode.CLIENT_ERROR:
+                           case StatusCode.ClientError:
                                Toast.MakeText(invitationDetailActivity_self, GeneralString.LabelClientError, ToastLength.Long).Show();
                                break;
                            default:

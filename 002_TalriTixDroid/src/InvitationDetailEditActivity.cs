@@ -306,7 +306,7 @@ namespace TalriTix.Droid
 						{
 							Toast.MakeText(myActivity, InvitationString.LabelFailedToDeleteAllContactsSelected, ToastLength.Long).Show();
 						}
-						if (responseInvitationObjet.Status == StatusCode.OK)
+						if (responseInvitationObjet.Status == StatusCode.Successful)
 						{
 							Toast.MakeText(myActivity, GeneralString.ResponseMessageSuccess, ToastLength.Long).Show();
 							invitationSelected = responseInvitationObjet.ResponseObject;

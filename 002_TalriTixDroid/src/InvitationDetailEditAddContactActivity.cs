@@ -137,7 +137,7 @@ namespace TalriTix.Droid
                     //Hide progress and draw the names
                     myActivity.RunOnUiThread(() =>
                     {
-                        if (responseExcludeContactList.Status != StatusCode.Ok && responseRemovedContactList.Status != StatusCode.Ok)
+                        if (responseExcludeContactList.Status != StatusCode.Successful && responseRemovedContactList.Status != StatusCode.Successful)
                         {
                             Toast.MakeText(myActivity, GeneralString.LabelError, ToastLength.Long).Show();
                         }
@@ -354,7 +354,7 @@ namespace TalriTix.Droid
                             Toast.MakeText(myActivity, InvitationString.LabelFailedToAddAllContactsSelected, ToastLength.Long).Show();
                         }
 
-                        if (responseInvitationObjet.Status == StatusCode.Ok)
+                        if (responseInvitationObjet.Status == StatusCode.Successful)
                         {
                             Toast.MakeText(myActivity, GeneralString.ResponseMessageSuccess, ToastLength.Long).Show();
                             

@@ -130,7 +130,7 @@ namespace TalriTix.Droid
         {
             switch (projectInvitationResponse.Status)
             {
-                case StatusCode.Ok:
+                case StatusCode.Successful:
                     companylocationWithInvitations = ProjectDA.GetLocationWithInvitationsByCode(projectInvitationResponse.ResponseObject, codeId);
                     invitationList = projectInvitationResponse.ResponseObject;
                     invitationFilterList = invitationList;
@@ -143,7 +143,7 @@ namespace TalriTix.Droid
                     locationWithInvitationAdapter.SpinnerClick -= OnSpinnerClicked;
                     locationWithInvitationAdapter.SpinnerClick += OnSpinnerClicked;
                     break;
-                case StatusCode.NoContent:
+                case StatusCode.EmptyResponseException:
                     textViewEmptyMessage.Text = GeneralString.LabelEmptyList;
                     emptyView.Visibility = ViewStates.Visible;
 
@@ -154,11 +154,11 @@ namespace TalriTix.Droid
                 case StatusCode.ServerError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
-                case StatusCode.PassportNotFound:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
-                case StatusCode.Forbidden:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                     break;
                 case StatusCode.ClientError:
@@ -181,11 +181,11 @@ namespace TalriTix.Droid
         {
             switch (invitationStatusResponse.Status)
             {
-                case StatusCode.Ok:
+                case StatusCode.Successful:
                     invitationAllStatusList = invitationStatusResponse.ResponseObject;
 
                     break;
-                case StatusCode.NoContent:
+                case StatusCode.EmptyResponseException:
                     Toast.MakeText(myContext, BidProjectDetailString.LabelThereAreNoStatusToShow, ToastLength.Long).Show();
                     break;
                 case StatusCode.SerializationError:
@@ -194,10 +194,7 @@ namespace TalriTix.Droid
                 case StatusCode.ServerError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
-                case StatusCode.OtherNotHandled:
-                    Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-                    break;
-                case StatusCode.PassportNotFound:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;

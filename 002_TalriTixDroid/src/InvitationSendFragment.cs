@@ -201,10 +201,10 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 
 	public void GetAndSetCodes()
 	{
-		connetionON = UtilitiesHelper.CheckForNetwork((Context)invitationCreation_self);
+		connetionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
 		if (connetionON)
 		{
-			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog((Context)invitationCreation_self, GeneralString.LabelPleaseWait);
+			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
 				addCodesForBidResponse = CodeDA.GetCodes(projectKey, locationKey, Response.GetSetOptions.Intersection);
@@ -216,7 +216,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 					showProjectCodes = false;
 					HandleCodeList_ToAdd();
 					HandleCodeList_Minus();
-					if (addCodesForBidResponse.Status == StatusCode.OK || minusCodesForBidResponse.Status == StatusCode.OK)
+					if (addCodesForBidResponse.Status == StatusCode.Successful || minusCodesForBidResponse.Status == StatusCode.Successful)
 					{
 						((View)listViewCodesContainer).Visibility = ViewStates.Visible;
 						emptyView.Visibility = ViewStates.Gone;
@@ -224,7 +224,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 						listViewCodesContainer.SetAdapter(codeInvitationSendAdapter);
 						codeInvitationSendAdapter.ItemClick += HandleCodeClick;
 					}
-					else if (addCodesForBidResponse.Status == StatusCode.ERROR_NO_CONTENT && minusCodesForBidResponse.Status == StatusCode.ERROR_NO_CONTENT)
+					else if (addCodesForBidResponse.Status == StatusCode.EmptyResponseException && minusCodesForBidResponse.Status == StatusCode.EmptyResponseException)
 					{
 						invitationCreation_self.searchItem.SetVisible(show: false);
 						((View)listViewCodesContainer).Visibility = ViewStates.Gone;
@@ -242,21 +242,21 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 	{
 		switch (addCodesForBidResponse.Status)
 		{
-		case StatusCode.OK:
+		case StatusCode.Successful:
 			emptyView.Visibility = ViewStates.Gone;
 			addCodesForBid = addCodesForBidResponse.ResponseObject;
 			break;
-		case StatusCode.ERROR_PASSPORTKEY:
+		case StatusCode.PassportKeyError:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 			LoginActivity.GoToLogin(invitationCreation_self);
 			break;
-		case StatusCode.ERROR_FORBIDDEN_ACCESS:
+		case StatusCode.AuthorizationError:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 			break;
-		case StatusCode.ERROR_CLIENT:
+		case StatusCode.ClientError:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 			break;
-		case StatusCode.ERROR_NO_CONTENT:
+		case StatusCode.EmptyResponseException:
 			break;
 		default:
 			if (addCodesForBidResponse.ErrorResponseObject != null)
@@ -275,21 +275,21 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 	{
 		switch (minusCodesForBidResponse.Status)
 		{
-		case StatusCode.OK:
+		case StatusCode.Successful:
 			emptyView.Visibility = ViewStates.Gone;
 			minusCodesForBid = minusCodesForBidResponse.ResponseObject;
 			break;
-		case StatusCode.ERROR_PASSPORTKEY:
+		case StatusCode.PassportKeyError:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 			LoginActivity.GoToLogin(invitationCreation_self);
 			break;
-		case StatusCode.ERROR_FORBIDDEN_ACCESS:
+		case StatusCode.AuthorizationError:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 			break;
-		case StatusCode.ERROR_CLIENT:
+		case StatusCode.ClientError:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 			break;
-		case StatusCode.ERROR_NO_CONTENT:
+		case StatusCode.EmptyResponseException:
 			break;
 		default:
 			if (minusCodesForBidResponse.ErrorResponseObject != null)
@@ -310,10 +310,10 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		{
 			return;
 		}
-		connetionON = UtilitiesHelper.CheckForNetwork((Context)invitationCreation_self);
+		connetionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
 		if (connetionON)
 		{
-			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog((Context)invitationCreation_self, GeneralString.LabelPleaseWait);
+			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
 				communicationDetailsResponse = CommunicationDA.GetLastProjectCommunicationDetails(projectKey, "json");
@@ -321,7 +321,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 				{
 					switch (communicationDetailsResponse.Status)
 					{
-					case StatusCode.OK:
+					case StatusCode.Successful:
 					{
 						communicationDetails = communicationDetailsResponse.ResponseObject;
 						lastCommunicationTemplateDetail = new CommunicationTemplateDetail();
@@ -342,24 +342,21 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 						SetAndGetCommunicationTemplateSpinner();
 						break;
 					}
-					case StatusCode.ERROR_COMMUNICATIONDETAIL_NOT_FOUND:
+					case StatusCode.ClientError:
 						communicationDetails = new CommunicationDetails();
 						lastCommunicationTemplateDetail = new CommunicationTemplateDetail();
 						lastCommunicationTemplateDetail.name = BidProjectDetailString.LabelSelectCommunicationTemplate;
 						lastCommunicationTemplateDetail.communicationTemplateKey = "-1";
 						SetAndGetCommunicationTemplateSpinner();
 						break;
-					case StatusCode.ERROR_PASSPORTKEY:
+					case StatusCode.PassportKeyError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 						LoginActivity.GoToLogin(invitationCreation_self);
 						break;
-					case StatusCode.ERROR_FORBIDDEN_ACCESS:
+					case StatusCode.AuthorizationError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 						break;
-					case StatusCode.ERROR_CLIENT:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
-						break;
-					case StatusCode.ERROR_NO_CONTENT:
+					case StatusCode.EmptyResponseException:
 						break;
 					default:
 						if (communicationDetailsResponse.ErrorResponseObject != null)
@@ -619,7 +616,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		((BaseBundle)bundle).PutString("keyLastCommunicationTemplateDetail", jsonlastCommunicationTemplateDetail);
 		communicationTemplateFragment = new CommunicationTemplateFragment();
 		communicationTemplateFragment.Arguments = bundle;
-		invitationCreation_self.mySupportFragmentManager.BeginTransaction().Replace(Resource.Id.container_invitationCreationFragment, communicationTemplateFragment).AddToBackStack(null)
+		invitationCreation_self.mySupportFragmentManager.BeginTransaction().Replace(Resource.Id.fragmentPicker, communicationTemplateFragment).AddToBackStack(null)
 			.Commit();
 	}
 
@@ -637,10 +634,10 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			spinnerInvitationCommunicationTemplateHandler.SetSpinnerValueAndUpdatePosition(selectedPosition);
 			return;
 		}
-		connetionON = UtilitiesHelper.CheckForNetwork((Context)invitationCreation_self);
+		connetionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
 		if (connetionON)
 		{
-			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog((Context)invitationCreation_self, GeneralString.LabelPleaseWait);
+			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
 				communicationTemplateResponse = CommunicationTemplateDA.GetCommunicationTemplates();
@@ -657,7 +654,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 	{
 		switch (communicationTemplateResponse.Status)
 		{
-		case StatusCode.OK:
+		case StatusCode.Successful:
 		{
 			communicationTemplateList = communicationTemplateResponse.ResponseObject;
 			CommunicationTemplate communicationTemplateLastCommunication = new CommunicationTemplate();
@@ -681,17 +678,17 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			}
 			break;
 		}
-		case StatusCode.ERROR_NO_CONTENT:
+		case StatusCode.EmptyResponseException:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.ResponseMessageResponseIsEmpty, ToastLength.Long).Show();
 			break;
-		case StatusCode.ERROR_PASSPORTKEY:
+		case StatusCode.PassportKeyError:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 			LoginActivity.GoToLogin(invitationCreation_self);
 			break;
-		case StatusCode.ERROR_FORBIDDEN_ACCESS:
+		case StatusCode.AuthorizationError:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 			break;
-		case StatusCode.ERROR_CLIENT:
+		case StatusCode.ClientError:
 			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 			break;
 		default:
@@ -715,10 +712,10 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		{
 			return;
 		}
-		connetionON = UtilitiesHelper.CheckForNetwork((Context)invitationCreation_self);
+		connetionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
 		if (connetionON)
 		{
-			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog((Context)invitationCreation_self, GeneralString.LabelPleaseWait);
+			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
 				if (spinnerInvitationCommunicationTemplateHandler.GetSpinnerPosition() != 0)
@@ -729,29 +726,29 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 				{
 					communicationTemplateDetailResponse = new Response<CommunicationTemplateDetail>();
 					communicationTemplateDetailResponse.ResponseObject = lastCommunicationTemplateDetail;
-					communicationTemplateDetailResponse.Status = StatusCode.OK;
+					communicationTemplateDetailResponse.Status = StatusCode.Successful;
 				}
 				((Activity)invitationCreation_self).RunOnUiThread(delegate
 				{
 					switch (communicationTemplateDetailResponse.Status)
 					{
-					case StatusCode.OK:
+					case StatusCode.Successful:
 						invitationCreation_self.communicationTemplateDetailSelected = communicationTemplateDetailResponse.ResponseObject;
 						communicationDetails.body = communicationTemplateDetailResponse.ResponseObject.body;
 						communicationDetails.subject = communicationTemplateDetailResponse.ResponseObject.subject;
 						communicationDetails.fileKeys = communicationTemplateDetailResponse.ResponseObject.fileKeys;
 						break;
-					case StatusCode.ERROR_NO_CONTENT:
+					case StatusCode.EmptyResponseException:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.ResponseMessageResponseIsEmpty, ToastLength.Long).Show();
 						break;
-					case StatusCode.ERROR_PASSPORTKEY:
+					case StatusCode.PassportKeyError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 						LoginActivity.GoToLogin(invitationCreation_self);
 						break;
-					case StatusCode.ERROR_FORBIDDEN_ACCESS:
+					case StatusCode.AuthorizationError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 						break;
-					case StatusCode.ERROR_CLIENT:
+					case StatusCode.ClientError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 						break;
 					default:
@@ -778,9 +775,9 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			Toast.MakeText((Context)invitationCreation_self, BidProjectDetailString.LabelMustSelectTemplate, ToastLength.Long).Show();
 			return;
 		}
-		if (codesSelectedKeysToAdd.Count > 0 && UtilitiesHelper.CheckForNetwork((Context)invitationCreation_self))
+		if (codesSelectedKeysToAdd.Count > 0 && UtilitiesHelper.CheckForNetwork(invitationCreation_self))
 		{
-			ProgressDialog progressDialogAddCodes = CustomDialog.ShowProgressDialog((Context)invitationCreation_self, GeneralString.LabelPleaseWait);
+			ProgressDialog progressDialogAddCodes = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
 				postCodeResponse = LocationDA.PostCompanyLocationCodeBatch_New(locationKey, codesSelectedKeysToAdd);
@@ -788,25 +785,22 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 				{
 					switch (postCodeResponse.Status)
 					{
-					case StatusCode.OK:
+					case StatusCode.Successful:
 						break;
-					case StatusCode.ERROR_PASSPORTKEY:
+					case StatusCode.PassportKeyError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 						LoginActivity.GoToLogin(invitationCreation_self);
 						break;
-					case StatusCode.ERROR_FORBIDDEN_ACCESS:
+					case StatusCode.AuthorizationError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 						break;
-					case StatusCode.ERROR_SERIALIZATION:
+					case StatusCode.SerializationError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
 						break;
-					case StatusCode.ERROR_TIMEOUT:
+					case StatusCode.NetworkError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
 						break;
-					case StatusCode.ERROR_NETWORK:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-						break;
-					case StatusCode.ERROR_CLIENT:
+					case StatusCode.ClientError:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 						break;
 					default:
@@ -824,7 +818,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 				});
 			}).Start();
 		}
-		ProgressDialog progressDialogSendCommunication = CustomDialog.ShowProgressDialog((Context)invitationCreation_self, GeneralString.LabelPleaseWait);
+		ProgressDialog progressDialogSendCommunication = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 		new Thread((ThreadStart)delegate
 		{
 			myCommunicationRecipient.LocationKey = locationKey;
@@ -837,26 +831,20 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			{
 				switch (postProjectCommunication.Status)
 				{
-				case StatusCode.OK:
+				case StatusCode.Successful:
 					Toast.MakeText((Context)invitationCreation_self, BidProjectDetailString.LabelCommunicationHasBeenSent, ToastLength.Long).Show();
 					((Activity)invitationCreation_self).Finish();
 					break;
-				case StatusCode.ERROR_SERIALIZATION:
+				case StatusCode.SerializationError:
 					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
 					break;
-				case StatusCode.ERROR_TIMEOUT:
+				case StatusCode.NetworkError:
 					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
 					break;
-				case StatusCode.ERROR_NETWORK:
-					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-					break;
-				case StatusCode.ERROR_CLIENT:
+				case StatusCode.ClientError:
 					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 					break;
-				case StatusCode.ERROR_DATA_ERROR:
-					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelBadRequest, ToastLength.Long).Show();
-					break;
-				case StatusCode.ERROR_PASSPORTKEY:
+				case StatusCode.PassportKeyError:
 					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 					LoginActivity.GoToLogin(invitationCreation_self);
 					break;

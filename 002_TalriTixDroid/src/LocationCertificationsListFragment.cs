@@ -339,7 +339,7 @@ namespace TalriTix.Droid
 
 					for (int index = 0; index < selectedLocationCertificationsCount; index++) {
                         removeCertificationsResponse = CertificationDA.DeleteLocationCertification(selectedLocationCertifications[index].LocationCertificationKey, ((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.locationKey);
-                        if (removeCertificationsResponse.Status != StatusCode.Success)
+                        if (removeCertificationsResponse.Status != StatusCode.Successful)
                         {
 							break;
                         } else
@@ -351,7 +351,7 @@ namespace TalriTix.Droid
 
 					myContext.RunOnUiThread(() => {
 
-						if (removeCertificationsResponse.Status == StatusCode.Success)
+						if (removeCertificationsResponse.Status == StatusCode.Successful)
 						{
 							progressDialog.Hide();
 							Toast.MakeText(myContext, ContactListString.LabelActionSuccessful, ToastLength.Long).Show();

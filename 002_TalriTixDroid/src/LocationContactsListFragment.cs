@@ -143,7 +143,7 @@ namespace TalriTix.Droid
             string mycompanyLocationName = myCompanyLocationDetails.CompanyInformation.name + " (" + ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).myCompanyAndLocationDetail.LocationInformation.name + ")";
 
             TalriTix.Core.Contact newContact = new TalriTix.Core.Contact();
-            ContactInfoEditActivity.SetAndStartActivity(myMasterActivity, newContact, myCompanyLocationDetails.LocationInformation, mycompanyLocationName, TalriTix.Core.ContactEditActions.CreateWhitCompanyAndLocation, false);
+            ContactInfoEditActivity.SetAndStartActivity(myMasterActivity, newContact, myCompanyLocationDetails.LocationInformation, mycompanyLocationName, TalriTix.Core.ContactEditActions.csNewInLocationChild, false);
         }
         
         void onClickFab(object sender, System.EventArgs e)
@@ -151,7 +151,7 @@ namespace TalriTix.Droid
             this.DeselectAllContacts();
             TalriTix.Core.Contact editContact = new TalriTix.Core.Contact();
 
-            ContactInfoEditActivity.SetAndStartActivity(myMasterActivity, editContact, string.Empty, string.Empty, TalriTix.Core.ContactEditActions.Create, false);
+            ContactInfoEditActivity.SetAndStartActivity(myMasterActivity, editContact, string.Empty, string.Empty, TalriTix.Core.ContactEditActions.csAdd, false);
         }
 
         public void DoFilter(string filter)
@@ -202,7 +202,7 @@ namespace TalriTix.Droid
 
                     myMasterActivity.RunOnUiThread(() =>
                     {
-                        if (contactsByTextResponse.Status == TalriTix.Core.StatusCode.OK)
+                        if (contactsByTextResponse.Status == TalriTix.Core.StatusCode.Successful)
                         {
                             emptyView.Visibility = ViewStates.Gone;
 
@@ -223,28 +223,17 @@ namespace TalriTix.Droid
                         {
                             switch (contactsByTextResponse.Status)
                             {
-                                case TalriTix.Core.StatusCode.V_ERROR:
-                                    locationContactsList = contactsByTextResponse.ResponseObject;
-                                    emptyView.Visibility = ViewStates.Visible;
-                                    break;
-                                case TalriTix.Core.StatusCode.E_JSON:
+                                case TalriTix.Core.StatusCode.SerializationError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
-                                case TalriTix.Core.StatusCode.E_HTTP:
-                                    Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                                    break;
-                                case TalriTix.Core.StatusCode.UNAUTHORIZED:
-                                    Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                                    LoginActivity.GoToLogin(myMasterActivity);
-                                    break;
-                                case TalriTix.Core.StatusCode.V_INVALIDSECURITYKEY:
+                                case TalriTix.Core.StatusCode.PassportKeyError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                     LoginActivity.GoToLogin(myMasterActivity);
                                     break;
-                                case TalriTix.Core.StatusCode.FORBIDDEN:
+                                case TalriTix.Core.StatusCode.AuthorizationError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                     break;
-                                case TalriTix.Core.StatusCode.BADREQUEST:
+                                case TalriTix.Core.StatusCode.ClientError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelClientError, ToastLength.Short).Show();
                                     break;
                                 default:
@@ -284,7 +273,7 @@ namespace TalriTix.Droid
 
                     myMasterActivity.RunOnUiThread(() =>
                     {
-                        if (contactsByLocationIdResponse.Status == TalriTix.Core.StatusCode.OK)
+                        if (contactsByLocationIdResponse.Status == TalriTix.Core.StatusCode.Successful)
                         {
 
                             emptyView.Visibility = ViewStates.Gone;
@@ -317,24 +306,17 @@ namespace TalriTix.Droid
                         {
                             switch (contactsByLocationIdResponse.Status)
                             {
-                                case TalriTix.Core.StatusCode.V_ERROR:
-                                    locationContactsList = contactsByLocationIdResponse.ResponseObject;
-                                    emptyView.Visibility = ViewStates.Visible;
-                                    break;
-                                case TalriTix.Core.StatusCode.E_JSON:
+                                case TalriTix.Core.StatusCode.SerializationError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
-                                case TalriTix.Core.StatusCode.E_HTTP:
-                                    Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
-                                    break;
-                                case TalriTix.Core.StatusCode.V_INVALIDSECURITYKEY:
+                                case TalriTix.Core.StatusCode.PassportKeyError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                     LoginActivity.GoToLogin(myMasterActivity);
                                     break;
-                                case TalriTix.Core.StatusCode.FORBIDDEN:
+                                case TalriTix.Core.StatusCode.AuthorizationError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                     break;
-                                case TalriTix.Core.StatusCode.BADREQUEST:
+                                case TalriTix.Core.StatusCode.ClientError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelClientError, ToastLength.Short).Show();
                                     break;
                                 default:
@@ -568,13 +550,13 @@ namespace TalriTix.Droid
 
             string mycompanyLocationName = string.Empty;
             string locationKey = string.Empty;
-            ContactEditActions currentAction = ContactEditActions.Edit;
+            ContactEditActions currentAction = ContactEditActions.csEdit;
 
             if (this.locationContactsAction == "keyCompanyContactsActionFromList")
             {
                 mycompanyLocationName = ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).myCompanyAndLocationDetail.CompanyInformation.name + " (" + ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).myCompanyAndLocationDetail.LocationInformation.name + ")";
                 locationKey = ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).myCompanyAndLocationDetail.LocationInformation.locationKey;
-                currentAction = TalriTix.Core.ContactEditActions.EditWhitCompanyAndLocation;
+                currentAction = TalriTix.Core.ContactEditActions.csEdit;
             }
 
             ContactInfoEditActivity.SetAndStartActivity(myMasterActivity, contactsAdapter.GetSelectedItems()[0], locationKey, mycompanyLocationName, currentAction, false);
@@ -615,7 +597,7 @@ namespace TalriTix.Droid
                     for (int i = 0; i < contactsToDelete.Count; i++)
                     {
                         this.deleteContactResponse = TalriTix.Core.ContactDA.DeleteContact(contactsToDelete[i].contactKey);
-                        if (this.deleteContactResponse.Status != TalriTix.Core.StatusCode.OK)
+                        if (this.deleteContactResponse.Status != TalriTix.Core.StatusCode.Successful)
                         {
                             break;
                         }
@@ -625,7 +607,7 @@ namespace TalriTix.Droid
                     }
                     myMasterActivity.RunOnUiThread(() =>
                     {
-                        if (this.deleteContactResponse.Status == TalriTix.Core.StatusCode.OK)
+                        if (this.deleteContactResponse.Status == TalriTix.Core.StatusCode.Successful)
                         {
                             Toast.MakeText(myMasterActivity, TalriTix.Core.ContactListString.LabelActionSuccessful, ToastLength.Short).Show();
                             this.locationContactsList = auxLocationContactsList;

@@ -276,7 +276,7 @@ namespace TalriTix.Droid
 
             textViewtCountyTitle = rootView.FindViewById<TextView>(Resource.Id.textView_HRLocation_AddressTitleHeader_6);
             textViewtCountyTitle.Text = GeneralString.LabelCounty;
-            editTextCountyValue = rootView.FindViewById<EditText>(Resource.Id.textView_HRLocation_TitleHeaderValue_6);
+            editTextCountyValue = rootView.FindViewById<EditText>(Resource.Id.textView_HRLocation_AddressTitleHeaderValue_6);
             StylesManager.Instance.Set02_Body1(textViewtCountyTitle);
             StylesManager.Instance.Set01_Subheadline(editTextCountyValue);
             #endregion
@@ -366,7 +366,7 @@ namespace TalriTix.Droid
                         {
                             switch (patchLocationResponse.Status)
                             {
-                                case StatusCode.OK:
+                                case StatusCode.Successful:
                                     Bundle b = new Bundle();
                                     string locationInfoObjJson = JsonConvert.SerializeObject(patchLocationResponse.ResponseObject);
                                     b.PutString("keyCompanyLocationInfoObject", locationInfoObjJson);
@@ -374,20 +374,20 @@ namespace TalriTix.Droid
                                     intent.PutExtras(b);
                                     myContext.SetResult(Android.App.Result.Ok, intent);
                                     break;
-                                case StatusCode.SERIALIZATION_ERROR:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.NETWORK_ERROR:
+                                case StatusCode.NetworkError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.SERVER_ERROR:
+                                case StatusCode.ServerError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackServerError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.PASSPORTKEY_ERROR:
+                                case StatusCode.PassportKeyError:
                                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                     LoginActivity.GoToLogin(myContext);
                                     break;
-                                case StatusCode.FORBIDDEN:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                     break;
                                 default:
@@ -492,7 +492,7 @@ namespace TalriTix.Droid
                         {
                             switch (postLocationResponse.Status)
                             {
-                                case StatusCode.OK:
+                                case StatusCode.Successful:
                                     newCompanyLocationDetails = postLocationResponse.ResponseObject;
 
                                     string titleLocation = newCompanyLocationDetails.companyInformation.name + " (" + newCompanyLocationDetails.locationInformation.name + ")";
@@ -505,22 +505,22 @@ namespace TalriTix.Droid
                                     
                                     myContext.Finish();
                                     break;
-                                case StatusCode.SERIALIZATION_ERROR:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.NETWORK_ERROR:
+                                case StatusCode.NetworkError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.SERVER_ERROR:
+                                case StatusCode.ServerError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackServerError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.FORBIDDEN:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.CLIENT_ERROR:
+                                case StatusCode.ClientError:
                                     Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                     break;
-                                case StatusCode.PASSPORTKEY_ERROR:
+                                case StatusCode.PassportKeyError:
                                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                     LoginActivity.GoToLogin(myContext);
                                     break;
@@ -817,11 +817,11 @@ namespace TalriTix.Droid
         {
             switch (managedResponse.Status)
             {
-                case StatusCode.OK:
+                case StatusCode.Successful:
                     managedResponseList = managedResponse.ResponseObject;
 
                     UserLocationManager emptyLocationManager = new UserLocationManager();
-                    emptyLocationManager.userKey = "0";
+                    emptyLocationManager.UserKey = "0";
                     emptyLocationManager.middleName = string.Empty;
                     emptyLocationManager.lastName = string.Empty;
                     emptyLocationManager.username = string.Empty;
@@ -856,27 +856,27 @@ namespace TalriTix.Droid
                     }
                     break;
 
-                case StatusCode.NOT_FOUND:
+                case StatusCode.NotFound:
                     spinnerManagedByHandler.SetSpinnerVisibility(ViewStates.Gone);
                     textViewManagedByTitle.Text = CompanyDetailString.LabelThereAreNoManagersToShow;
                     break;
-                case StatusCode.SERIALIZATION_ERROR:
+                case StatusCode.SerializationError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                     break;
-                case StatusCode.NETWORK_ERROR:
+                case StatusCode.NetworkError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
-                case StatusCode.SERVER_ERROR:
+                case StatusCode.ServerError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackServerError, ToastLength.Long).Show();
                     break;
-                case StatusCode.PASSPORTKEY_ERROR:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
-                case StatusCode.FORBIDDEN:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                     break;
-                case StatusCode.CLIENT_ERROR:
+                case StatusCode.ClientError:
                     Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                     break;
                 default:
@@ -889,7 +889,7 @@ namespace TalriTix.Droid
         {
             switch (internalOfficeResponse.Status)
             {
-                case StatusCode.OK:
+                case StatusCode.Successful:
                     internalOfficeResponseList = internalOfficeResponse.ResponseObject;
 
                     InternalOffice emptyInternalOffice = new InternalOffice();
@@ -926,24 +926,24 @@ namespace TalriTix.Droid
                     }
                     break;
 
-                case StatusCode.NOT_FOUND:
+                case StatusCode.NotFound:
                     spinnerInternalOfficeHandler.SetSpinnerVisibility(ViewStates.Gone);
                     textViewInternalOfficeTitle.Text = CompanyDetailString.LabelThereAreNoInternalOfficeToShow;
                     break;
-                case StatusCode.SERIALIZATION_ERROR:
+                case StatusCode.SerializationError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                     break;
-                case StatusCode.NETWORK_ERROR:
+                case StatusCode.NetworkError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
-                case StatusCode.SERVER_ERROR:
+                case StatusCode.ServerError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackServerError, ToastLength.Long).Show();
                     break;
-                case StatusCode.PASSPORTKEY_ERROR:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
-                case StatusCode.FORBIDDEN:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                     break;
                 default:
@@ -956,7 +956,7 @@ namespace TalriTix.Droid
         {
             switch (countryResponse.Status)
             {
-                case StatusCode.OK:
+                case StatusCode.Successful:
                     countryResponseList = countryResponse.ResponseObject;
 
                     Country emptyCountryUSA = new Country();
@@ -1026,32 +1026,32 @@ namespace TalriTix.Droid
                     listViewDUN.Divider = null;
                     break;
 
-                case StatusCode.NOT_FOUND:
+                case StatusCode.NotFound:
                     spinnerCountryHandler.SetSpinnerVisibility(ViewStates.Gone);
                     textViewCountryTitle.Text = CompanyDetailString.LabelThereAreNoCountryToShow;
                     break;
 
-                case StatusCode.SERIALIZATION_ERROR:
+                case StatusCode.SerializationError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                     break;
 
-                case StatusCode.NETWORK_ERROR:
+                case StatusCode.NetworkError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
 
-                case StatusCode.SERVER_ERROR:
+                case StatusCode.ServerError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackServerError, ToastLength.Long).Show();
                     break;
 
-                case StatusCode.FORBIDDEN:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                     break;
 
-                case StatusCode.CLIENT_ERROR:
+                case StatusCode.ClientError:
                     Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                     break;
 
-                case StatusCode.PASSPORTKEY_ERROR:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
@@ -1073,7 +1073,7 @@ namespace TalriTix.Droid
         {
             switch (stateResponse.Status)
             {
-                case StatusCode.OK:
+                case StatusCode.Successful:
                     spinnerStateHandler.SetSpinnerVisibility(ViewStates.Visible);
                     textViewStateTitle.Text = GeneralString.LabelState;
 
@@ -1116,29 +1116,29 @@ namespace TalriTix.Droid
                     }
                     break;
 
-                case StatusCode.NOT_FOUND:
+                case StatusCode.NotFound:
                     spinnerStateHandler.SetSpinnerVisibility(ViewStates.Gone);
                     textViewStateTitle.Text = CompanyDetailString.LabelThereAreNoStateToShow;
                     break;
 
-                case StatusCode.SERIALIZATION_ERROR:
+                case StatusCode.SerializationError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                     break;
 
-                case StatusCode.NETWORK_ERROR:
+                case StatusCode.NetworkError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
 
-                case StatusCode.SERVER_ERROR:
+                case StatusCode.ServerError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackServerError, ToastLength.Long).Show();
                     break;
 
-                case StatusCode.PASSPORTKEY_ERROR:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
 
-                case StatusCode.FORBIDDEN:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                     break;
 
@@ -1152,7 +1152,7 @@ namespace TalriTix.Droid
         {
             switch (sharedOfficeResponse.Status)
             {
-                case StatusCode.OK:
+                case StatusCode.Successful:
                     sharedOfficeResponseList = sharedOfficeResponse.ResponseObject;
 
                     sharedOfficeAdapter = new GetSharedOfficeListAdapter(myContext, sharedOfficeResponseList);
@@ -1177,26 +1177,26 @@ namespace TalriTix.Droid
                     textViewSharedOfficesValueSelected.Click += ShowAlertDialogCustom;
                     break;
 
-                case StatusCode.NOT_FOUND:
+                case StatusCode.NotFound:
                     textViewSharedOfficesValueSelected.Text = CompanyDetailString.LabelThereAreNoSharedOfficeToShow;
                     break;
-                case StatusCode.SERIALIZATION_ERROR:
+                case StatusCode.SerializationError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                     break;
-                case StatusCode.NETWORK_ERROR:
+                case StatusCode.NetworkError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                     break;
-                case StatusCode.SERVER_ERROR:
+                case StatusCode.ServerError:
                     Toast.MakeText(myContext, GeneralString.LabelFeedbackServerError, ToastLength.Long).Show();
                     break;
-                case StatusCode.PASSPORTKEY_ERROR:
+                case StatusCode.PassportKeyError:
                     Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                     LoginActivity.GoToLogin(myContext);
                     break;
-                case StatusCode.FORBIDDEN:
+                case StatusCode.AuthorizationError:
                     Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                     break;
-                case StatusCode.CLIENT_ERROR:
+                case StatusCode.ClientError:
                     Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                     break;
                 default:
@@ -1401,7 +1401,7 @@ namespace TalriTix.Droid
                     {
                         switch (companyLocationDetailResponse.Status)
                         {
-                            case StatusCode.OK:
+                            case StatusCode.Successful:
                                 companyLocationDetails = companyLocationDetailResponse.ResponseObject;
                                 myLocationInfo = companyLocationDetails.locationInformation;
                                 newLocationInfo = ZALLENEXToolBox.CloneByJson<LocationInfo>(myLocationInfo);
@@ -1409,16 +1409,16 @@ namespace TalriTix.Droid
                                 PopulateLocationViews();
                                 PopulateSpinners();
                                 break;
-                            case StatusCode.SERIALIZATION_ERROR:
+                            case StatusCode.SerializationError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.NETWORK_ERROR:
+                            case StatusCode.NetworkError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.SERVER_ERROR:
+                            case StatusCode.ServerError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.PASSPORTKEY_ERROR:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(myContext);
                                 break;

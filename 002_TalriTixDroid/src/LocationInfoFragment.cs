@@ -427,7 +427,7 @@ namespace TalriTix.Droid
 
         private void HandleButtonEditCompanyInfoClick(object s, EventArgs e)
         {
-            CompanyLocationEditActivity.SetAndStartActivity(locationDetailContext, CompanyEditActions.EditCompany, locationDetailContext.myCompanyAndLocationDetail);
+            CompanyLocationEditActivity.SetAndStartActivity(locationDetailContext, CompanyEditActions.EDIT, locationDetailContext.myCompanyAndLocationDetail);
         }
 
         private void HandleButtonDeleteCompanyInfoClick(object sender, EventArgs e)
@@ -451,25 +451,25 @@ namespace TalriTix.Droid
                         {
                             switch (responseDeleteCompany.Status)
                             {
-                                case StatusCode.Success:
+                                case StatusCode.Successful:
                                     Toast.MakeText(locationDetailContext, ContactListString.LabelActionSuccessful, ToastLength.Short).Show();
                                     UpdateLocationsListActivity();
                                     locationDetailContext.OnBackPressed();
                                     break;
-                                case StatusCode.Serialization:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.Network:
+                                case StatusCode.NetworkError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.INVALIDPASSPORTKEY:
+                                case StatusCode.PassportKeyError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                     LoginActivity.GoToLogin(locationDetailContext);
                                     break;
-                                case StatusCode.FORBIDDEN:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.BADREQUEST:
+                                case StatusCode.ClientError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelClientError, ToastLength.Short).Show();
                                     break;
                                 default:
@@ -493,11 +493,11 @@ namespace TalriTix.Droid
 
         private void HandleButtonAddLocationClick(object s, EventArgs e)
         {
-            CompanyLocationEditActivity.SetAndStartActivity(locationDetailContext, CompanyEditActions.AddLocation, locationDetailContext.myCompanyAndLocationDetail);
+            CompanyLocationEditActivity.SetAndStartActivity(locationDetailContext, CompanyEditActions.ADD_LOCATION_TO_COMPANY, locationDetailContext.myCompanyAndLocationDetail);
         }
         private void HandleButtonEditLocationClick(object s, EventArgs e)
         {
-            CompanyLocationEditActivity.SetAndStartActivity(locationDetailContext, CompanyEditActions.EditLocation, locationDetailContext.myCompanyAndLocationDetail);
+            CompanyLocationEditActivity.SetAndStartActivity(locationDetailContext, CompanyEditActions.EDIT_LOCATION, locationDetailContext.myCompanyAndLocationDetail);
         }
 
         private void HandleButtonDeleteLocationClick(object sender, EventArgs e)
@@ -520,25 +520,25 @@ namespace TalriTix.Droid
                         {
                             switch (responseDeleteLocation.Status)
                             {
-                                case StatusCode.Success:
+                                case StatusCode.Successful:
                                     Toast.MakeText(locationDetailContext, ContactListString.LabelActionSuccessful, ToastLength.Short).Show();
                                     UpdateLocationsListActivity();
                                     locationDetailContext.OnBackPressed();
                                     break;
-                                case StatusCode.Serialization:
+                                case StatusCode.SerializationError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.Network:
+                                case StatusCode.NetworkError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.INVALIDPASSPORTKEY:
+                                case StatusCode.PassportKeyError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelPassportkeyError, ToastLength.Short).Show();
                                     LoginActivity.GoToLogin(locationDetailContext);
                                     break;
-                                case StatusCode.FORBIDDEN:
+                                case StatusCode.AuthorizationError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelForbiddenError, ToastLength.Short).Show();
                                     break;
-                                case StatusCode.BADREQUEST:
+                                case StatusCode.ClientError:
                                     Toast.MakeText(locationDetailContext, GeneralString.LabelClientError, ToastLength.Short).Show();
                                     break;
                                 default:

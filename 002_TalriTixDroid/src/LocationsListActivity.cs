@@ -71,7 +71,7 @@ namespace TalriTix.Droid
             base.OnActivityResult(requestCode, resultCode, data);
             if (resultCode == Result.Ok)
             {
-                companyLocationsListFragment.Populate();
+                companyLocationsListFragment.swipeToRefreshLayout.Refreshing = true;
             }
         }
 
@@ -194,7 +194,7 @@ namespace TalriTix.Droid
 
             searchItem = menu.FindItem(Resource.Id.action_filter);
             searchItem.SetVisible(true);
-            SearchItemListener searchItemListener = new SearchItemListener(companiesAction, myMasterActivity);
+            SearchItemListener searchItemListener = new SearchItemListener(companiesAction, this);
             MenuItemCompat.SetOnActionExpandListener(searchItem, searchItemListener);
             searchItem.SetTitle(TalriTix.Core.CompaniesListString.LabelSearchHint);
             searchItem.SetVisible(true);
@@ -225,7 +225,7 @@ namespace TalriTix.Droid
                 }
                 else
                 {
-                    SearchItemListener searchItemListener = new SearchItemListener(companiesAction, myMasterActivity);
+                    SearchItemListener searchItemListener = new SearchItemListener(companiesAction, this);
                     MenuItemCompat.SetOnActionExpandListener(searchItem, searchItemListener);
                     searchViewInTop.QueryHint = TalriTix.Core.CompaniesListString.LabelSearchHint;
                     searchViewInTop.QueryTextChange -= this.HandleLocationQueryTextChange;

@@ -26,3 +26,11 @@ namespace TalriTix.Droid.Helpers
 namespace TalriTix.Droid.Activities.Interaction.Bids.Invitaion
 {
 }
+
+namespace TalriTix.Core.ViewModels.Common.Beans
+{
+}
+
+namespace TalriTix.Droid.Resources.Values
+{
+}

@@ -237,21 +237,21 @@ namespace TalriTix.Droid
                     invitationNotesContext.RunOnUiThread(() => {
                         switch (deleteInvitationNoteResponse.Status)
                         {
-                            case StatusCode.SUCCESS:
+                            case StatusCode.Successful:
                                 //To refresh the list with the updated note
                                 invitationNotesContext.notesListFragment.projectInvitationNotesResponse = null;
                                 //We need to go back one fragment
                                 invitationNotesContext.OnBackPressed();
                                 Toast.MakeText(invitationNotesContext, InvitationString.LabelNoteDeleted, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.NOT_AUTHORIZED:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(invitationNotesContext);
                                 break;
-                            case StatusCode.FORBIDDEN:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.CLIENT_ERROR:
+                            case StatusCode.ClientError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                 break;
                             default:
@@ -295,21 +295,21 @@ namespace TalriTix.Droid
                     invitationNotesContext.RunOnUiThread(() => {
                         switch (postInvitationNoteResponse.Status)
                         {
-                            case StatusCode.SUCCESS:
+                            case StatusCode.Successful:
                                 //To refresh the list with the updated note
                                 invitationNotesContext.notesListFragment.projectInvitationNotesResponse = null;
                                 //We need to go back one fragment
                                 invitationNotesContext.OnBackPressed();
                                 Toast.MakeText(invitationNotesContext, InvitationString.LabelNoteCreatedSuccesfuly, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.NOT_AUTHORIZED:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(invitationNotesContext);
                                 break;
-                            case StatusCode.FORBIDDEN:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.CLIENT_ERROR:
+                            case StatusCode.ClientError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                 break;
                             default:
@@ -362,21 +362,21 @@ namespace TalriTix.Droid
                     invitationNotesContext.RunOnUiThread(() => {
                         switch (patchInvitationNoteResponse.Status)
                         {
-                            case StatusCode.SUCCESS:
+                            case StatusCode.Successful:
                                 //To refresh the list with the updated note
                                 invitationNotesContext.notesListFragment.projectInvitationNotesResponse = null;
                                 //We need to go back one fragment
                                 invitationNotesContext.OnBackPressed();
                                 Toast.MakeText(invitationNotesContext, InvitationString.LabelNoteUpdatedSuccesfuly, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.NOT_AUTHORIZED:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(invitationNotesContext);
                                 break;
-                            case StatusCode.FORBIDDEN:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.CLIENT_ERROR:
+                            case StatusCode.ClientError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                 break;
                             default:
@@ -417,7 +417,7 @@ namespace TalriTix.Droid
                     Activity.RunOnUiThread(() => {
                         switch (invitationNotesContext.projectUserManagerResponse.Status)
                         {
-                            case StatusCode.SUCCESS:
+                            case StatusCode.Successful:
                                 //Spinner
                                 userProjectManagers = invitationNotesContext.projectUserManagerResponse.ResponseObject.ToList();
 
@@ -452,15 +452,15 @@ namespace TalriTix.Droid
                                     newInvitationNote.User = userSelected;
                                 }
                                 break;
-                            case StatusCode.NOT_AUTHORIZED:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(invitationNotesContext);
                                 break;
-                            case StatusCode.FORBIDDEN:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 Activity.Finish();
                                 break;
-                            case StatusCode.CLIENT_ERROR:
+                            case StatusCode.ClientError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                 Activity.Finish();
                                 break;
@@ -609,7 +609,7 @@ namespace TalriTix.Droid
 
         bool IsEdition()
         {
-            if (noteInfoFragmentAction.Equals(ACTION_READ_NOTE) || noteInfoFragmentAction.Equals(ACTION_CREATE_NOTE))
+            if (noteInfoFragmentAction.Equals(ACTION_READ_NOTE) || noteInfoFragmentAction.Equals(ACTION_UPDATE_NOTE))
             {
                 return true;
             }
@@ -672,7 +672,7 @@ namespace TalriTix.Droid
                     invitationNotesContext.RunOnUiThread(() => {
                         switch (setAsCompletedResponse.Status)
                         {
-                            case StatusCode.SUCCESS:
+                            case StatusCode.Successful:
                                 //Hide button and add title to set as completed in layout
                                 linearLayoutCompletedDetail.Visibility = ViewStates.Visible;
                                 buttonSetAsCompleted.Visibility = ViewStates.Gone;
@@ -682,14 +682,14 @@ namespace TalriTix.Droid
                                 textViewCompletedValue.Text = note.CompletedDate is null ? string.Empty : note.CompletedDate.Value.ToString("MM-dd-yyyy");
 
                                 break;
-                            case StatusCode.NOT_AUTHORIZED:
+                            case StatusCode.PassportKeyError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
                                 LoginActivity.GoToLogin(invitationNotesContext);
                                 break;
-                            case StatusCode.FORBIDDEN:
+                            case StatusCode.AuthorizationError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 break;
-                            case StatusCode.CLIENT_ERROR:
+                            case StatusCode.ClientError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelClientError, ToastLength.Long).Show();
                                 break;
                             default:

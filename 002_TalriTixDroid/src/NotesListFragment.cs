@@ -82,7 +82,7 @@ namespace TalriTix.Droid
 					{
 						switch (projectInvitationNotesResponse.Status)
 						{
-							case StatusCode.OK:
+							case StatusCode.Successful:
 								projectInvitationNotes = projectInvitationNotesResponse.ResponseObject;
 								invitationNotesAdapter = new InvitationNotesAdapter(myInvitationNotesContext, projectInvitationNotes);
 								recyclerView.SetAdapter(invitationNotesAdapter);
@@ -91,18 +91,18 @@ namespace TalriTix.Droid
 								invitationNotesAdapter.ItemClick += HandleNoteRowClick;
 								invitationNotesAdapter.ItemLongClick += HandleNoteRowLongClick;
 								break;
-							case StatusCode.NO_CONTENT:
+							case StatusCode.EmptyResponseException:
 								projectInvitationNotes = new List<ProjectNote>();
 								emptyView.Visibility = ViewStates.Visible;
 								break;
-							case StatusCode.PASSPORTKEY_FAILED:
+							case StatusCode.PassportKeyError:
 								Toast.MakeText(myInvitationNotesContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 								LoginActivity.GoToLogin(myInvitationNotesContext);
 								break;
-							case StatusCode.FORBIDDEN:
+							case StatusCode.AuthorizationError:
 								Toast.MakeText(myInvitationNotesContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 								break;
-							case StatusCode.CLIENT_ERROR:
+							case StatusCode.ClientError:
 								Toast.MakeText(myInvitationNotesContext, GeneralString.LabelClientError, ToastLength.Long).Show();
 								break;
 							default:
@@ -183,7 +183,7 @@ namespace TalriTix.Droid
 					foreach (ProjectNote projectNote in invitationNotesSelected)
 					{
 						deleteInvitationNoteResponse = InvitationDA.DeleteProjectInvitationNote(myInvitationNotesContext.invitationSelected.invitationKey, projectNote);
-						if (deleteInvitationNoteResponse.Status == StatusCode.OK)
+						if (deleteInvitationNoteResponse.Status == StatusCode.Successful)
 						{
 							projectInvitationNotes.Remove(projectNote);
 						}

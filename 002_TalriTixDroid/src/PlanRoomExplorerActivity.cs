@@ -181,7 +181,7 @@ namespace TalriTix.Droid
                     Finish();
                     progressDialog.Hide();
 
-                    if (moveResponseItemWithErrors.ResponseObject.PlanRoomFiles.Count + moveResponseItemWithErrors.ResponseObject.PlanRoomFiles.Count + moveResponseItemWithErrors.ResponseObject.PlanRoomFiles.Count > 0)
+                    if (moveResponseItemWithErrors.ResponseObject.PlanRoomSets.Count + moveResponseItemWithErrors.ResponseObject.PlanRoomFolders.Count + moveResponseItemWithErrors.ResponseObject.PlanRoomFiles.Count > 0)
                         if (bidProjectDetailActivity != null)
                             CustomDialog.ShowListViewPlanRoomDialog(bidProjectDetailActivity, BidProjectDetailString.LabelTheseItemsCouldntBeMoved, moveResponseItemWithErrors.ResponseObject, GeneralString.LabelOk);
                 });
@@ -275,7 +275,7 @@ namespace TalriTix.Droid
                         Finish();
                         progressDialog.Hide();
 
-                        if (moveResponseItemWithErrors.ResponseObject.PlanRoomFiles.Count + moveResponseItemWithErrors.ResponseObject.PlanRoomFiles.Count + moveResponseItemWithErrors.ResponseObject.PlanRoomFiles.Count > 0)
+                        if (moveResponseItemWithErrors.ResponseObject.PlanRoomSets.Count + moveResponseItemWithErrors.ResponseObject.PlanRoomFolders.Count + moveResponseItemWithErrors.ResponseObject.PlanRoomFiles.Count > 0)
                             if (bidProjectDetailActivity != null)
                                 CustomDialog.ShowListViewPlanRoomDialog(bidProjectDetailActivity, BidProjectDetailString.LabelTheseItemsCouldntBeMoved, moveResponseItemWithErrors.ResponseObject, GeneralString.LabelOk);
                     });

@@ -213,7 +213,7 @@ namespace TalriTix.Droid
 					{
 						switch (getFileByIdResponse.Status)
 						{
-							case StatusCode.OK:
+							case StatusCode.Successful:
 								projectFile = getFileByIdResponse.ResponseObject;
 
 								textViewFileTitle.Text = projectFile.Name;
@@ -247,13 +247,13 @@ namespace TalriTix.Droid
 								Toast.MakeText(fileDetailActivityContext,
 											GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
 								break;
-							case StatusCode.InvalidToken:
+							case StatusCode.PassportKeyError:
 								Toast.MakeText(fileDetailActivityContext,
 											GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 
 								LoginActivity.GoToLogin(fileDetailActivityContext);
 								break;
-							case StatusCode.ForbiddenError:
+							case StatusCode.AuthorizationError:
 								Toast.MakeText(fileDetailActivityContext,
 											GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 								break;
@@ -267,7 +267,7 @@ namespace TalriTix.Droid
 								break;
 						}
 
-						if (getFileByIdResponse.Status != StatusCode.OK)
+						if (getFileByIdResponse.Status != StatusCode.Successful)
 						{
 							fileDetailActivityContext.OnBackPressed();
 						}

@@ -526,9 +526,17 @@ namespace Android.OS
 
     public interface IParcelable : IJavaObject { }
 
+    // Android's bundles take a null key too.
+    internal class BundleMap : Dictionary<string, object>
+    {
+        public new object this[string key] { get => base[key ?? "\0"]; set => base[key ?? "\0"] = value; }
+
+        public new bool TryGetValue(string key, out object value) => base.TryGetValue(key ?? "\0", out value);
+    }
+
     public class BaseBundle : Java.Lang.Object
     {
-        internal readonly Dictionary<string, object> Map = new Dictionary<string, object>();
+        internal readonly BundleMap Map = new BundleMap();
 
         public void PutString(string key, string value) => Map[key] = value;
 

@@ -425,6 +425,7 @@ namespace Android.App
         {
             a.Started = true;
             a.OnStart();
+            (a as FragmentActivity)?.SupportFragmentManager.ExecutePendingTransactions();
             a.Resumed = true;
             a.OnResume();
             if (first)

@@ -25,6 +25,10 @@ namespace TalriTixApi
                         .OrderBy(p => (string)p["title"]).Select(p => new { projectKey = p["projectKey"], title = p["title"], dueDate = p["dueDate"] }),
                 });
             });
+            api.MapGet("/project/status", () => Reply.Json(new
+            {
+                projectsStatus = store.List("projectStatuses").Select(s => new { statusKey = s["statusKey"], name = s["name"], projectCount = store.All("projects", "statusKey", (string)s["statusKey"]).Count() }),
+            }));
             api.MapGet("/project/{key}", (string key) => With(store, key, p =>
             {
                 JObject manager = store.Find("users", "userKey", (string)p["managerKey"]);

@@ -71,7 +71,7 @@ namespace TalriTix.Droid.Adapters.BidProject.Invitation
 			return position;
 		}
 
-		public void SetItemChecked(int position, bool b)
+		public void SetItemChecked(int position, bool isChecked)
 		{
 		}
 
