@@ -107,7 +107,16 @@ namespace Android.App
         public void RequestPermissions(string[] permissions, int requestCode)
         {
             AndroidHost.Granted.UnionWith(permissions);
-            AndroidHost.Enqueue(() => OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray()));
+            // The system's permission dialog covers the activity: it pauses, gets the answer, then resumes.
+            AndroidHost.Enqueue(() =>
+            {
+                Resumed = false;
+                OnPause();
+                OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray());
+                Resumed = true;
+                OnResume();
+                (this as FragmentActivity)?.SupportFragmentManager.Resume();
+            });
         }
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }

@@ -405,7 +405,7 @@ namespace Android.Widget
         public ListPopupWindow(Context context)
         {
             dialog = new AlertDialog(context);
-            dialog.SetView(list.At(context, 0));
+            dialog.SetView(list.At(context, AndroidHost.FrameworkId("list")));
         }
 
         public View AnchorView { get; set; }

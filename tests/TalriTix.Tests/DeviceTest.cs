@@ -52,9 +52,9 @@ namespace TalriTix.Tests
         protected int Row(string list, string text)
         {
             int listAt = Screen.IndexOf("  " + list + " (");
-            int textAt = Screen.IndexOf(text, listAt);
-            int rowAt = Screen.LastIndexOf("\n    [", textAt);
-            Assert.True(listAt >= 0 && textAt >= 0 && rowAt > listAt, list + " shows no row with " + text + ":\n" + Screen);
+            int textAt = listAt < 0 ? -1 : Screen.IndexOf(text, listAt);
+            int rowAt = textAt < 0 ? -1 : Screen.LastIndexOf("\n    [", textAt);
+            Assert.True(rowAt > listAt, list + " shows no row with " + text + ":\n" + Screen);
             return int.Parse(Screen.Substring(rowAt + 6, Screen.IndexOf(']', rowAt) - rowAt - 6));
         }
 
