@@ -48,6 +48,12 @@ namespace TalriTix.Tests
             return Do("item lstMenu " + Row("lstMenu", label));
         }
 
+        // Taps the row of a list that shows the text, on the screen as it is now.
+        protected string Pick(string list, string text)
+        {
+            return Do("item " + list + " " + Row(list, text));
+        }
+
         // The position of the row of a list that shows the text.
         protected int Row(string list, string text)
         {

@@ -10,12 +10,6 @@ namespace TalriTix.Tests
             Assert.Contains("== " + activity + " ", Do(command));
         }
 
-        // Taps the row of a list that shows the text, on the screen as it is now.
-        string Pick(string list, string text)
-        {
-            return Do("item " + list + " " + Row(list, text));
-        }
-
         [Fact]
         public void EveryScreenOpensFromTheStart()
         {
