@@ -191,7 +191,7 @@ namespace TalriTix.Core
                 return false;
             }
 
-            string validPattern = "([a-zA-Z0-9][^*/><?\"|:#]*)$";
+            string validPattern = "^([a-zA-Z0-9][^*/><?\"|:#]*)$";
 
             Regex regex = new Regex(validPattern, RegexOptions.IgnoreCase);
 

@@ -162,6 +162,14 @@ namespace TalriTix.Core
             return DACall.Send(() => WebResponseProvider.Post(DACall.Url("project/{0}/planRoom/folder/{1}?PassportKey={2}", projectId, parentFolderKey, User.Instance.passportKey), DACall.Json(new { names = folderNames })), null, new Response<PlanRoom>());
         }
 
+        /// <summary>
+        /// Creates sets in a set ("0" is the root); the answer is that set's content afterwards.
+        /// </summary>
+        public static Response<PlanRoom> PostProjectPlanRoomSet(string projectId, List<string> setNames, string parentSetKey)
+        {
+            return DACall.Send(() => WebResponseProvider.Post(DACall.Url("project/{0}/planRoom/set/{1}?PassportKey={2}", projectId, parentSetKey, User.Instance.passportKey), DACall.Json(new { names = setNames })), null, new Response<PlanRoom>());
+        }
+
         public static Response<ZALLENEXFile> PostProjectPlanRoomFile(ZALLENEXFile file, bool overWrite)
         {
             return DACall.Send(() => WebResponseProvider.Post(DACall.Url("project/{0}/planRoom/folder/{1}/file?PassportKey={2}&Overwrite={3}", file.ProjectId, file.ParentId, User.Instance.passportKey, overWrite), DACall.Json(file)), null, new Response<ZALLENEXFile>());

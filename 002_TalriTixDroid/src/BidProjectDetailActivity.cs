@@ -381,11 +381,10 @@ namespace TalriTix.Droid
             switch (rowType)
             {
                 case PlanRoomBottomSheetItem.rowTypeOptions.Add_Set:
-                    CustomDialog.ShowAlertDialog(this, GeneralString.LabelBadRequest, BidProjectDetailString.LabelSet).Show();
-                    break;
                 case PlanRoomBottomSheetItem.rowTypeOptions.Add_Folder:
-                    AlertDialog dialog = CustomDialog.ShowDialogForRenameOrCreate_FolderOrSet(this, BidProjectDetailString.LabelFolder, string.Empty, out EditText editTextName, out Button buttonSave);
-                    buttonSave.Click += delegate { CreateFolder(editTextName.Text.Trim(), dialog); };
+                    bool isSet = rowType == PlanRoomBottomSheetItem.rowTypeOptions.Add_Set;
+                    AlertDialog dialog = CustomDialog.ShowDialogForRenameOrCreate_FolderOrSet(this, isSet ? BidProjectDetailString.LabelSet : BidProjectDetailString.LabelFolder, string.Empty, out EditText editTextName, out Button buttonSave);
+                    buttonSave.Click += delegate { CreateFolderOrSet(isSet, editTextName.Text.Trim(), dialog); };
                     break;
                 case PlanRoomBottomSheetItem.rowTypeOptions.Add_File when myPlanRoomCurrentCase == PlanRoomCases.Set:
                     PlanRoomExplorerActivity.SetAndStartActivity_CaseAddExistingFile(this, listOfSetsForNavigation.Last().SetKey.ToString());
@@ -399,7 +398,7 @@ namespace TalriTix.Droid
             }
         }
 
-        void CreateFolder(string name, AlertDialog dialog)
+        void CreateFolderOrSet(bool isSet, string name, AlertDialog dialog)
         {
             if (!PlanRoom.ValidateFileOrFolderName(name))
             {
@@ -411,11 +410,11 @@ namespace TalriTix.Droid
                 return;
             }
             dialog.Dismiss();
-            string parentKey = listOfFoldersForNavigation.Count > 0 ? listOfFoldersForNavigation.Last().FolderKey.ToString() : "0";
+            string parentKey = isSet ? (listOfSetsForNavigation.LastOrDefault()?.SetKey ?? 0).ToString() : (listOfFoldersForNavigation.LastOrDefault()?.FolderKey ?? 0).ToString();
             ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(this, GeneralString.LabelPleaseWait);
             new Thread(new ThreadStart(delegate
             {
-                Response<PlanRoom> response = ProjectDA.PostProjectPlanRoomFolder(projectDetailId, new List<string> { name }, parentKey);
+                Response<PlanRoom> response = isSet ? ProjectDA.PostProjectPlanRoomSet(projectDetailId, new List<string> { name }, parentKey) : ProjectDA.PostProjectPlanRoomFolder(projectDetailId, new List<string> { name }, parentKey);
                 RunOnUiThread(() =>
                 {
                     progressDialog.Dismiss();

@@ -40,7 +40,7 @@ namespace TalriTix.Droid
 
         public override void SwipeToRefresh_Refresh(object sender, EventArgs e)
         {
-            IMenuItem searchItem = Activity.GetType() == typeof(BidProjectDetailActivity) ? ((BidProjectDetailActivity)myContext).searchItem : null;
+            IMenuItem searchItem = Activity.GetType() == typeof(BidProjectDetailActivity) ? ((BidProjectDetailActivity)myContext).searchItem : (Activity as BidProjectsListActivity)?.searchItem;
             if (searchItem != null)
             {
                 searchItem.CollapseActionView();
@@ -190,6 +190,7 @@ namespace TalriTix.Droid
             {
                 //Show empty view
                 emptyView.Visibility = ViewStates.Visible;
+                recyclerView.SetAdapter(new BidProjectAdapter(myContext, ProjectDA.New_GetProjectIndexedTable(filteredList, string.Empty)));
             }
             else
             {

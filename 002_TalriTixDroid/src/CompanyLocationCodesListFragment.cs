@@ -588,6 +588,7 @@ namespace TalriTix.Droid
 			else
 			{
 				emptyView.Visibility = ViewStates.Visible;
+				recyclerView.SetAdapter(null);
 			}
 
 			locationDetailActivity_self.searchItem.SetVisible (true);

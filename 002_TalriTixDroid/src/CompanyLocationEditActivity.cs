@@ -12,7 +12,7 @@ namespace TalriTix.Droid
 {
     /// <summary>
     /// The company and location editors: a company (new, then its first location, or edited) in CompanyEditFragment,
-    /// a location (added to a company or edited) in LocationEditFragment. The action is also the request code.
+    /// a location (added to a company, starting empty, or edited) in LocationEditFragment. The action is also the request code.
     /// </summary>
     [Activity(Label = "CompanyLocationEditActivity", Icon = "@drawable/ic_launcher", Theme = "@style/CustomAppTheme", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize, WindowSoftInputMode = SoftInput.AdjustResize)]
     public class CompanyLocationEditActivity : MasterActivity
@@ -54,6 +54,10 @@ namespace TalriTix.Droid
         public static void SetAndStartActivity(Activity context, CompanyEditActions action, CompanyLocationDetails companyLocationDetails, bool comeFromMainMenu = false)
         {
             MainMenu.Instance.menuOpen = false;
+            if (action == CompanyEditActions.ADD_LOCATION_TO_COMPANY)
+            {
+                companyLocationDetails = new CompanyLocationDetails { companyInformation = companyLocationDetails.companyInformation };
+            }
             Bundle bundle = new Bundle();
             bundle.PutString("keyLocationInfoEditAction", action.ToString());
             bundle.PutString("keyCompanyLocationInfoObject", JsonConvert.SerializeObject(companyLocationDetails));

@@ -226,15 +226,15 @@ namespace TalriTix.Droid
             string nameWithoutFileExtension = projectFile.Name;
             if (projectFile.Name.Contains("."))
             {
-                extensionBackUp = projectFile.Name.Split(".".ToCharArray())[1];
-                nameWithoutFileExtension = projectFile.Name.Split(".".ToCharArray())[0];
+                extensionBackUp = projectFile.Name.Substring(projectFile.Name.LastIndexOf('.') + 1);
+                nameWithoutFileExtension = projectFile.Name.Substring(0, projectFile.Name.LastIndexOf('.'));
             }
             AlertDialog dialogForEdit = CustomDialog.ShowDialogForEditFile(myActivity, BidProjectDetailString.LabelEditFile, nameWithoutFileExtension, newPublishDateOriginal, fileDescriptionOriginal, out editTextItemName, out editTextItemPublishDate, out editTextItemDescription, out buttonEditItemConfirm);
             if ((buttonEditItemConfirm != null) && (dialogForEdit != null))
             {
                 buttonEditItemConfirm.Click += delegate
                 {
-                    string newNameChanged = editTextItemName.Text + "." + extensionBackUp;
+                    string newNameChanged = editTextItemName.Text == string.Empty ? string.Empty : editTextItemName.Text + "." + extensionBackUp;
                     FileDetailActivity.ConfirmEditFile(myActivity, projectKey, projectName, projectFile, newNameChanged, editTextItemPublishDate.Text, editTextItemDescription.Text);
                 
                     if (dialogForEdit.IsShowing)
@@ -463,6 +463,8 @@ namespace TalriTix.Droid
             listPopupWindow.Dismiss();
             planRoomFileInfoFragment.buttonOpenFile.Visibility = ViewStates.Gone;
             planRoomFileInfoFragment.buttonDownload.Visibility = ViewStates.Visible;
+            planRoomFileInfoFragment.buttonDownload.Text = BidProjectDetailString.ButtonFileInfoDownload;
+            planRoomFileInfoFragment.buttonDownload.Clickable = true;
         }
     }
 

@@ -140,9 +140,9 @@ namespace TalriTix.Droid
 			invitationDetailObject = invitationSelected.invitationDetails.Find(
 				(invitationDetail) => { return invitationDetail.invitationDetailKey == this.invitationDetailId; });
 
+			LoadInvitedContactEditList();
 			if (invitationDetailObject.invitedContacts.Count > 0)
 			{
-				LoadInvitedContactEditList();
 				generalAdapterEditContact.ItemClick -= HandleSelectContactRow_ForRemove;
 				generalAdapterEditContact.ItemClick += HandleSelectContactRow_ForRemove;
 			}

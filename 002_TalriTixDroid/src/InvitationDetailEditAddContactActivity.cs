@@ -182,6 +182,7 @@ namespace TalriTix.Droid
                             }
                             else
                             {
+                                textViewLabelSection1.Visibility = textViewLabelSection2.Visibility = recyclerViewAddContacts_PreviouslyRemoved.Visibility = recyclerViewAddContacts_NotProjectRecipients.Visibility = ViewStates.Gone;
                                 emptyView.Visibility = ViewStates.Visible;
                                 textViewEmptyMessage.Text = TalriTix.Core.InvitationString.LabelThereAreNoContactsToInvite;
                                 textViewEmptyIcon.Text = "1";

@@ -180,6 +180,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 				emptyView.Visibility = ViewStates.Visible;
 			}
 			SetAndGetCommunicationTemplateSpinner();
+			((TextView)editTextCommunicationSubject).Text = communicationDetails.subject;
 		}
 		else
 		{
@@ -412,6 +413,11 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		SetCodesSelected();
 	}
 
+	public bool IsCodeSelected(Code code)
+	{
+		return codeSelectedKeys.Contains(code) || codesSelectedKeysToAdd.Contains(code);
+	}
+
 	public void SetCodesSelected()
 	{
 		if (invitationCreation_self.searchItem.IsActionViewExpanded && (minusCodesForBidToFilter.Count > 0 || addCodesForBidsToFilter.Count > 0))
@@ -607,6 +613,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		invitationCreation_self.searchItem.CollapseActionView();
 		invitationCreation_self.searchItem.SetVisible(show: false);
 		invitationCreation_self.ClearLeftAndRightButtons(left: false, right: true);
+		communicationDetails.subject = ((TextView)editTextCommunicationSubject).Text;
 		string communicationTemplateValues = JsonConvert.SerializeObject(communicationTemplateList);
 		string arrayNamesToSpinner = JsonConvert.SerializeObject(communicationTemplateNames);
 		string jsonlastCommunicationTemplateDetail = JsonConvert.SerializeObject(lastCommunicationTemplateDetail);
@@ -737,6 +744,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 						communicationDetails.body = communicationTemplateDetailResponse.ResponseObject.body;
 						communicationDetails.subject = communicationTemplateDetailResponse.ResponseObject.subject;
 						communicationDetails.fileKeys = communicationTemplateDetailResponse.ResponseObject.fileKeys;
+						((TextView)editTextCommunicationSubject).Text = communicationDetails.subject;
 						break;
 					case StatusCode.EmptyResponseException:
 						Toast.MakeText((Context)invitationCreation_self, GeneralString.ResponseMessageResponseIsEmpty, ToastLength.Long).Show();
@@ -775,10 +783,11 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			Toast.MakeText((Context)invitationCreation_self, BidProjectDetailString.LabelMustSelectTemplate, ToastLength.Long).Show();
 			return;
 		}
+		Thread addCodes = null;
 		if (codesSelectedKeysToAdd.Count > 0 && UtilitiesHelper.CheckForNetwork(invitationCreation_self))
 		{
 			ProgressDialog progressDialogAddCodes = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
-			new Thread((ThreadStart)delegate
+			(addCodes = new Thread((ThreadStart)delegate
 			{
 				postCodeResponse = LocationDA.PostCompanyLocationCodeBatch_New(locationKey, codesSelectedKeysToAdd);
 				((Activity)invitationCreation_self).RunOnUiThread(delegate
@@ -816,11 +825,12 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 					}
 					progressDialogAddCodes.Hide();
 				});
-			}).Start();
+			})).Start();
 		}
 		ProgressDialog progressDialogSendCommunication = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 		new Thread((ThreadStart)delegate
 		{
+			addCodes?.Join();
 			myCommunicationRecipient.LocationKey = locationKey;
 			myCommunicationRecipient.ContactKeys = null;
 			myCommunicationRecipient.Codes = Enumerable.Concat(codeSelectedKeys, codesSelectedKeysToAdd).ToList();

@@ -151,6 +151,7 @@ namespace TalriTix.Droid
             else
             {
                 emptyView.Visibility = ViewStates.Visible;
+                recyclerViewCertifications.SetAdapter(null);
                 textViewEmptyMessage.Text = CompanyDetailString.AlertNoCertification;
             }
 		}

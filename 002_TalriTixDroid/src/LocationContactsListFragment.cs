@@ -223,6 +223,11 @@ namespace TalriTix.Droid
                         {
                             switch (contactsByTextResponse.Status)
                             {
+                                case TalriTix.Core.StatusCode.EmptyResponseException:
+                                    locationContactsList = contactsByTextResponse.ResponseObject;
+                                    emptyView.Visibility = ViewStates.Visible;
+                                    recyclerView.SetAdapter(null);
+                                    break;
                                 case TalriTix.Core.StatusCode.SerializationError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
@@ -306,6 +311,10 @@ namespace TalriTix.Droid
                         {
                             switch (contactsByLocationIdResponse.Status)
                             {
+                                case TalriTix.Core.StatusCode.EmptyResponseException:
+                                    locationContactsList = contactsByLocationIdResponse.ResponseObject;
+                                    emptyView.Visibility = ViewStates.Visible;
+                                    break;
                                 case TalriTix.Core.StatusCode.SerializationError:
                                     Toast.MakeText(myMasterActivity, TalriTix.Core.GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
                                     break;
@@ -514,6 +523,7 @@ namespace TalriTix.Droid
             }
             else {
                 this.emptyView.Visibility = ViewStates.Visible;
+                recyclerView.SetAdapter(null);
             }
             if (locationContactsAction == "keyCompanyContactsActionFromList")
             {

@@ -175,6 +175,7 @@ namespace TalriTix.Droid
                     //Go to Root
                     BidProjectPlanRoom_SetsAndFoldersAndFilesFragment.StartFragment(aPlanRoomExplorerActivity, aPlanRoomExplorerActivity.projectDetailId, aPlanRoomExplorerActivity.projectDetailName);
                 }
+                aPlanRoomExplorerActivity.SetGeneralToolbar();
             }
         }
     }

@@ -206,6 +206,7 @@ namespace TalriTix.Droid
 						}
 						else
 						{
+							recyclerView.SetAdapter(invitationNotesAdapter = new InvitationNotesAdapter(myInvitationNotesContext, projectInvitationNotes));
 							emptyView.Visibility = ViewStates.Visible;
 						}
 

@@ -113,7 +113,7 @@ namespace TalriTix.Droid
                 this.ZALLENEXTitle = BidProjectDetailString.LabelMoveToSet;
                 this.TitleIcon = "\uE06A";
 
-                if (myFilesToMove.Count > 0 || mySetsToMove.Count > 0)
+                if ((myFilesToMove.Count > 0 || mySetsToMove.Count > 0) && listOfSetsForNavigation.Count > 0)
                     RightButtons.Add(new NavigationBarButton(System.Convert.ToChar("\uE044"), ConfirmMove, myMasterActivityContext));
             }
             else if (myCurrentPlanRoomExplorerCases == PlanRoomExplorerCases.Add_ExistingFile_InSet)
@@ -155,6 +155,7 @@ namespace TalriTix.Droid
                     myFilesToAdd.Add(selectedFile);
                 else
                     myFilesToAdd.Remove(selectedFile);
+                ((PlanRoomAdapter)currentPlanRoomAdapter).ChangeItemSelectStatus(position);
             }
             SetGeneralToolbar();
         }
@@ -287,6 +288,7 @@ namespace TalriTix.Droid
         public static void SetAndStartActivity_CaseMoveFolderOrFile(Activity myActivity, string projectDetailId, string projectDetailName, List<PlanRoomFiles> mySelectedFiles, List<PlanRoomFoldersOrSubfolder> mySelectedFolders)
         {
             MainMenu.Instance.menuOpen = false;
+            bidProjectDetailActivity = BidProjectDetailActivity.self;
 
             Bundle bundle = new Bundle();
 
@@ -310,6 +312,7 @@ namespace TalriTix.Droid
         public static void SetAndStartActivity_CaseMoveSubSetOrFile(Activity myActivity, string projectDetailId, string projectDetailName, List<PlanRoomFiles> mySelectedFiles, List<PlanRoomSetsOrSubset> mySelectedSets)
         {
             MainMenu.Instance.menuOpen = false;
+            bidProjectDetailActivity = BidProjectDetailActivity.self;
 
             Bundle bundle = new Bundle();
 

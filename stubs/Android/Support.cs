@@ -604,6 +604,10 @@ namespace Android.Support.V7.Widget
 
         public void SetAdapter(Adapter adapter)
         {
+            if (adapter != this.adapter)
+            {
+                Holders.Clear();
+            }
             this.adapter?.Views.Remove(this);
             this.adapter = adapter;
             adapter?.Views.Add(this);

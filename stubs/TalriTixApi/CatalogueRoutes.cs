@@ -102,6 +102,19 @@ namespace TalriTixApi
             return new { companyGroupKey = group["companyGroupKey"], name = group["name"] };
         }
 
+        // What the client picked from a lookup, as the server lists it: the client's "select..." entries (key 0) or unknown keys are none.
+        public static void Pick(Store store, JObject body, string field, string list, string keyName)
+        {
+            if (body?[field] is JArray many)
+            {
+                body[field] = new JArray(many.Select(p => store.Find(list, keyName, (string)p[keyName])).Where(p => p != null).Select(p => p.DeepClone()));
+            }
+            else if (body?[field] is JObject picked)
+            {
+                body[field] = store.Find(list, keyName, (string)picked[keyName])?.DeepClone();
+            }
+        }
+
         // A user as a location manager.
         public static object Manager(JToken user)
         {

@@ -39,7 +39,7 @@ namespace TalriTixApi
                 {
                     return Reply.Error(409, "A company named " + name + " already exists.");
                 }
-                var company = ApiServer.Patch(new JObject { ["companyKey"] = store.NewKey() }, (JObject)body["companyInformation"], Fixed);
+                var company = ApiServer.Patch(new JObject { ["companyKey"] = store.NewKey() }, Known(store, (JObject)body["companyInformation"]), Fixed);
                 store.List("companies").Add(company);
                 JObject location = LocationRoutes.Add(store, (string)company["companyKey"], body["locationInformation"]);
                 company["headquartersKey"] = location["locationKey"];
@@ -74,7 +74,7 @@ namespace TalriTixApi
                 {
                     return Reply.Error(400, "A company needs a name.");
                 }
-                return Reply.Json(Info(store, ApiServer.Patch(company, body, Fixed)));
+                return Reply.Json(Info(store, ApiServer.Patch(company, Known(store, body), Fixed)));
             }).Rule(4);
             api.MapDelete("/company/{key}", (string key) =>
             {
@@ -90,6 +90,17 @@ namespace TalriTixApi
                 company.Remove();
                 return Results.Ok();
             }).Rule(3);
+        }
+
+        // The organization and the qualification are ones the server lists; the client's "select..." entries mean none.
+        static JObject Known(Store store, JObject company)
+        {
+            if (company["organization"] is JValue organization && !store.List("organizations").Contains(organization, JToken.EqualityComparer))
+            {
+                company["organization"] = "";
+            }
+            CatalogueRoutes.Pick(store, company, "qualification", "qualifications", "qualificationKey");
+            return company;
         }
 
         static bool Matches(string value, string wanted, bool exact)

@@ -32,7 +32,9 @@ namespace TalriTixApi
                 {
                     return Reply.NotFound("contact");
                 }
-                return Reply.Json(View(ApiServer.Patch(contact, await ApiServer.Body(request), "contactKey", "locationKey")));
+                JObject body = await ApiServer.Body(request);
+                CatalogueRoutes.Pick(store, body, "role", "roles", "roleKey");
+                return Reply.Json(View(ApiServer.Patch(contact, body, "contactKey", "locationKey")));
             }).Rule(6);
             api.MapDelete("/contact/{key}", (string key) =>
             {

@@ -27,7 +27,7 @@ namespace TalriTixApi
             api.MapPatch("/location/{key}", async (HttpRequest request, string key) =>
             {
                 JToken info = (await ApiServer.Body(request))["locationInformation"];
-                return With(store, key, l => string.IsNullOrWhiteSpace((string)info?["name"]) ? Reply.Error(400, "A location needs a name.") : Reply.Json(Details(store, Apply(l, info))));
+                return With(store, key, l => string.IsNullOrWhiteSpace((string)info?["name"]) ? Reply.Error(400, "A location needs a name.") : Reply.Json(Details(store, Apply(store, l, info))));
             }).Rule(4);
             api.MapDelete("/location/{key}", (string key) => With(store, key, l =>
             {
@@ -52,6 +52,7 @@ namespace TalriTixApi
                     {
                         return Reply.Error(400, "A contact needs a first and a last name.");
                     }
+                    CatalogueRoutes.Pick(store, contact, "role", "roles", "roleKey");
                     contact["contactKey"] = store.NewKey();
                     contact["locationKey"] = key;
                     store.List("contacts").Add(contact);
@@ -71,7 +72,7 @@ namespace TalriTixApi
                     }
                     return Reply.Json(new { codes = CodeRoutes.Codes(store, l["codeKeys"].Values<string>()) });
                 });
-            }).Rule(10);
+            }).RuleOrManager(store, 10);
             api.MapDelete("/location/{key}/code/batchDelete", async (HttpRequest request, string key) =>
             {
                 var keys = ApiServer.Array((await ApiServer.Body(request))["keys"]).Values<string>().ToList();
@@ -80,16 +81,16 @@ namespace TalriTixApi
                     l["codeKeys"] = new JArray(l["codeKeys"].Values<string>().Where(k => !keys.Contains(k)));
                     return Reply.Json(new { codes = CodeRoutes.Codes(store, l["codeKeys"].Values<string>()) });
                 });
-            }).Rule(10);
+            }).RuleOrManager(store, 10);
             api.MapPost("/location/{key}/code/{codeKey}", (string key, string codeKey) => With(store, key, l => AddCode(store, l, codeKey)
                 ? Reply.Json(CodeRoutes.Codes(store, new[] { codeKey }).First())
-                : Reply.NotFound("code"))).Rule(10);
+                : Reply.NotFound("code"))).RuleOrManager(store, 10);
             api.MapDelete("/location/{key}/code/{codeKey}", (string key, string codeKey) => With(store, key, l =>
             {
                 JToken held = l["codeKeys"].FirstOrDefault(k => (string)k == codeKey);
                 held?.Remove();
                 return held == null ? Reply.NotFound("code at this location") : Results.Ok();
-            })).Rule(10);
+            })).RuleOrManager(store, 10);
 
             api.MapGet("/location/{key}/locationCertification", (string key) => With(store, key, l => Reply.Json(new
             {
@@ -113,7 +114,7 @@ namespace TalriTixApi
                     ((JArray)l["locationCertifications"]).Add(held);
                     return Reply.Json(Certification(store, held));
                 });
-            }).Rule(9);
+            }).RuleOrManager(store, 9);
             api.MapPatch("/location/{key}/locationCertification/{certKey}", async (HttpRequest request, string key, string certKey) =>
             {
                 JObject body = await ApiServer.Body(request);
@@ -127,13 +128,25 @@ namespace TalriTixApi
                     held["certificationKey"] = (string)body.SelectToken("certification.certificationKey") ?? (string)held["certificationKey"];
                     return Reply.Json(Certification(store, ApiServer.Patch(held, body, "locationCertificationKey", "certification", "selected")));
                 });
-            }).Rule(9);
+            }).RuleOrManager(store, 9);
             api.MapDelete("/location/{key}/locationCertification/{certKey}", (string key, string certKey) => With(store, key, l =>
             {
                 JToken held = l["locationCertifications"].FirstOrDefault(c => (string)c["locationCertificationKey"] == certKey);
                 held?.Remove();
                 return held == null ? Reply.NotFound("certification at this location") : Results.Ok();
-            })).Rule(9);
+            })).RuleOrManager(store, 9);
+        }
+
+        // Codes and certifications: for users with the rule and for the location's manager (as User.HasOrManages in Core).
+        static RouteHandlerBuilder RuleOrManager(this RouteHandlerBuilder route, Store store, int rule)
+        {
+            return route.AddEndpointFilter(async (context, next) =>
+            {
+                JObject user = ApiServer.User(context.HttpContext), location = store.Find("locations", "locationKey", (string)context.HttpContext.GetRouteValue("key"));
+                return user["rules"].Values<int>().Contains(rule) || (location != null && (string)location["managerKey"] == (string)user["userKey"])
+                    ? await next(context)
+                    : Reply.Error(403, "Your user is not allowed to do this.");
+            });
         }
 
         // Runs the call on the location, or answers 404.
@@ -192,12 +205,14 @@ namespace TalriTixApi
         public static JObject Add(Store store, string companyKey, JToken info)
         {
             var location = new JObject { ["locationKey"] = store.NewKey(), ["companyKey"] = companyKey, ["codeKeys"] = new JArray(), ["locationCertifications"] = new JArray() };
-            store.List("locations").Add(Apply(location, info));
+            store.List("locations").Add(Apply(store, location, info));
             return location;
         }
 
-        static JObject Apply(JObject location, JToken info)
+        static JObject Apply(Store store, JObject location, JToken info)
         {
+            CatalogueRoutes.Pick(store, info as JObject, "internalOffice", "internalOffices", "internalOfficeKey");
+            CatalogueRoutes.Pick(store, info as JObject, "sharedOffices", "internalOffices", "internalOfficeKey");
             foreach (string field in new[] { "name", "phone", "fax", "isPublic", "duns", "physicalAddress", "internalOffice", "sharedOffices" })
             {
                 location[field] = info[field]?.DeepClone() ?? location[field];

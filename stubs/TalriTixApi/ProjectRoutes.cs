@@ -56,9 +56,7 @@ namespace TalriTixApi
 
             api.MapGet("/project/{key}/planRoom", (HttpRequest request, string key) => With(store, key, p => Folder(request, p, 0, true)));
             api.MapGet("/project/{key}/planRoom/folder/{folderKey:int}", (HttpRequest request, string key, int folderKey) => With(store, key, p => Folder(request, p, folderKey, false)));
-            api.MapGet("/project/{key}/planRoom/set/{setKey:int}", (HttpRequest request, string key, int setKey) => With(store, key, p => Item(p, "sets", setKey) == null
-                ? Reply.NotFound("set")
-                : Reply.Json(Room(request, p, Children(p, "sets", setKey), Enumerable.Empty<JObject>(), Children(p, "files", setKey, "setKey")))));
+            api.MapGet("/project/{key}/planRoom/set/{setKey:int}", (HttpRequest request, string key, int setKey) => With(store, key, p => Set(request, p, setKey)));
             api.MapGet("/project/{key}/planRoom/file/{fileKey:int}", (HttpRequest request, string key, int fileKey) => WithFile(store, key, fileKey, (p, f) => Reply.Json(FileInfo(request, p, f))));
             api.MapPatch("/project/{key}/planRoom/file/{fileKey:int}", async (HttpRequest request, string key, int fileKey) =>
             {
@@ -122,6 +120,25 @@ namespace TalriTixApi
                         }
                     }
                     return Folder(request, p, folderKey, folderKey == 0);
+                });
+            }).Rule(14);
+            api.MapPost("/project/{key}/planRoom/set/{setKey:int}", async (HttpRequest request, string key, int setKey) =>
+            {
+                JObject body = await ApiServer.Body(request);
+                return With(store, key, p =>
+                {
+                    if (setKey != 0 && Item(p, "sets", setKey) == null)
+                    {
+                        return Reply.NotFound("set");
+                    }
+                    foreach (string name in ApiServer.Array(body["names"]).Values<string>().Where(ValidName))
+                    {
+                        if (!Children(p, "sets", setKey).Any(s => (string)s["name"] == name))
+                        {
+                            ((JArray)p["sets"]).Add(new JObject { ["setKey"] = int.Parse(store.NewKey()), ["parentKey"] = setKey, ["name"] = name, ["updatedOn"] = ApiServer.Now() });
+                        }
+                    }
+                    return setKey == 0 ? Folder(request, p, 0, true) : Set(request, p, setKey);
                 });
             }).Rule(14);
             // The upload: a ZALLENEXFile whose content is base64; a file of the same name in the folder is replaced only with Overwrite=true.
@@ -245,6 +262,11 @@ namespace TalriTixApi
             return false;
         }
 
+        static IResult Set(HttpRequest request, JObject project, int setKey)
+        {
+            return Item(project, "sets", setKey) == null ? Reply.NotFound("set") : Reply.Json(Room(request, project, Children(project, "sets", setKey), Enumerable.Empty<JObject>(), Children(project, "files", setKey, "setKey")));
+        }
+
         static IResult Folder(HttpRequest request, JObject project, int folderKey, bool root)
         {
             if (folderKey != 0 && Item(project, "folders", folderKey) == null)
@@ -302,7 +324,7 @@ namespace TalriTixApi
         // The rule of PlanRoom.ValidateFileOrFolderName in Core.
         static bool ValidName(string name)
         {
-            return !string.IsNullOrEmpty(name) && Regex.IsMatch(name, "([a-zA-Z0-9][^*/><?\"|:#]*)$");
+            return !string.IsNullOrEmpty(name) && Regex.IsMatch(name, "^([a-zA-Z0-9][^*/><?\"|:#]*)$");
         }
     }
 }

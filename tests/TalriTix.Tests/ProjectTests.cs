@@ -86,6 +86,13 @@ namespace TalriTix.Tests
         }
 
         [Fact]
+        public void SetsAreCreatedAtTheRootOrInASet()
+        {
+            Assert.Contains("Rev B", Names(ProjectDA.PostProjectPlanRoomSet("63", new List<string> { "Rev B" }, "0").ResponseObject));
+            Assert.Contains("Bulletin 2", Names(ProjectDA.PostProjectPlanRoomSet("63", new List<string> { "Bulletin 2" }, "161").ResponseObject));
+        }
+
+        [Fact]
         public void FoldersAreCreatedAndFilesUploadedOnlyOverwritingWhenAsked()
         {
             PlanRoom drawings = ProjectDA.PostProjectPlanRoomFolder("62", new List<string> { "Photos" }, "141").ResponseObject;

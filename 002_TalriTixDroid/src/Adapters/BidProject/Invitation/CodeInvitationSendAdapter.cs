@@ -110,6 +110,7 @@ namespace TalriTix.Droid.Adapters.BidProject.Invitation
 					if (position < codesForBid.Count + 1)
 					{
 						vh.codeName.Text = codesForBid[position - 1].GetCodeName();
+						vh.checkbox.Checked = invitationCreationContext.invitationSendFragment.IsCodeSelected(codesForBid[position - 1]);
 					}
 					break;
 				case 2:
@@ -120,6 +121,7 @@ namespace TalriTix.Droid.Adapters.BidProject.Invitation
 					if (position < addCodesForBids.Count + codesForBid.Count + 2)
 					{
 						vh_con.codeName.Text = addCodesForBids[position - codesForBid.Count - 2].GetCodeName();
+						vh_con.checkbox.Checked = invitationCreationContext.invitationSendFragment.IsCodeSelected(addCodesForBids[position - codesForBid.Count - 2]);
 					}
 					break;
 				case 1:
