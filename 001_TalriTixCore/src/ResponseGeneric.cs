@@ -52,14 +52,12 @@ namespace TalriTix.Core
         public void HandleHttpResponseMessage(HttpResponseMessage httpResponseMessage, string rootKey1, string rootKey2, string rootKey3)
         {
             base.HandleHttpResponseMessage(httpResponseMessage);
-            JToken body1 = ResponseBody.Read(this, httpResponseMessage, rootKey1);
-            JToken body2 = ResponseBody.Read(this, httpResponseMessage, rootKey2);
-            JToken body3 = ResponseBody.Read(this, httpResponseMessage, rootKey3);
-            if (body1 != null && body2 != null && body3 != null)
+            JToken body = ResponseBody.Read(this, httpResponseMessage, null);
+            if (body?[rootKey1] != null && body[rootKey2] != null && body[rootKey3] != null)
             {
-                this.ResponseObject1 = body1.ToObject<T1>();
-                this.ResponseObject2 = body2.ToObject<T2>();
-                this.ResponseObject3 = body3.ToObject<T3>();
+                this.ResponseObject1 = body[rootKey1].ToObject<T1>();
+                this.ResponseObject2 = body[rootKey2].ToObject<T2>();
+                this.ResponseObject3 = body[rootKey3].ToObject<T3>();
             }
         }
     }

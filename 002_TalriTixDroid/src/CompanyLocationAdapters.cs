@@ -15,7 +15,7 @@ namespace TalriTix.Droid
     /// </summary>
     public abstract class SectionedListAdapter<T> : BaseRecyclerAdapter where T : class
     {
-        protected readonly Activity myActivity;
+        public readonly Activity myActivity;
         readonly List<string> sections = new List<string>();
         readonly List<T> rows = new List<T>();
 
@@ -57,6 +57,11 @@ namespace TalriTix.Droid
         public List<T> GetSelectedItems()
         {
             return rows.FindAll(item => item != null && IsSelected(item));
+        }
+
+        protected T Find(Predicate<T> match)
+        {
+            return rows.Find(item => item != null && match(item));
         }
 
         public void SetItemState(int position, bool selected)

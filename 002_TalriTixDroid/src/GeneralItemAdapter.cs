@@ -1,8 +1,5 @@
-using System;
 using System.Collections.Generic;
 using Android.App;
-using Android.Support.V7.Widget;
-using Android.Views;
 using TalriTix.Core;
 
 namespace TalriTix.Droid
@@ -10,59 +7,37 @@ namespace TalriTix.Droid
     /// <summary>
     /// A list of general items (icon and name) that can be tapped and selected.
     /// </summary>
-    public class GeneralItemAdapter : RecyclerView.Adapter
+    public class GeneralItemAdapter : SectionedListAdapter<GeneralItem>
     {
-        readonly Activity myContext;
-        readonly List<GeneralItem> items;
-
-        public event EventHandler<int> ItemClick;
-
         public GeneralItemAdapter(Activity context, List<GeneralItem> items)
+            : base(context, new Dictionary<string, List<GeneralItem>> { { string.Empty, items } })
         {
-            myContext = context;
-            this.items = items;
-        }
-
-        public override int ItemCount
-        {
-            get { return items.Count; }
-        }
-
-        public GeneralItem GetItem(int position)
-        {
-            return items[position];
         }
 
         public GeneralItem GetItemByKey(string itemKey)
         {
-            return items.Find(item => item.ItemKey == itemKey);
-        }
-
-        public List<GeneralItem> GetSelectedItems()
-        {
-            return items.FindAll(item => item.IsSelected);
+            return Find(item => item.ItemKey == itemKey);
         }
 
         public void ChangeItemState(int position)
         {
-            items[position].IsSelected = !items[position].IsSelected;
-            NotifyItemChanged(position);
+            SetItemState(position, !GetItem(position).IsSelected);
         }
 
-        public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
+        protected override bool IsSelected(GeneralItem item)
         {
-            View row = myContext.LayoutInflater.Inflate(Resource.Layout.ViewHolderItem, parent, false);
-            return new ViewHolderItem(row, position => ItemClick?.Invoke(this, position), position => { });
+            return item.IsSelected;
         }
 
-        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
+        protected override void SetSelected(GeneralItem item, bool selected)
         {
-            var row = (ViewHolderItem)holder;
-            GeneralItem item = items[position];
+            item.IsSelected = selected;
+        }
+
+        protected override void Bind(ViewHolderItem row, GeneralItem item)
+        {
             row.tvItemName.Text = item.ItemName;
-            row.tvLeftIcon.Text = item.IsSelected ? "\u2714" : item.ItemIcon;
-            row.rowView.Selected = item.IsSelected;
-            row.isSelected = item.IsSelected;
+            row.tvLeftIcon.Text = item.ItemIcon;
         }
     }
 }

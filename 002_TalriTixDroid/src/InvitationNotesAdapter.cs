@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Generic;
-using Android.Support.V7.Widget;
-using Android.Views;
 using TalriTix.Core;
 
 namespace TalriTix.Droid
@@ -9,50 +6,25 @@ namespace TalriTix.Droid
     /// <summary>
     /// The notes of an invitation: the text, the follow-up date, the user and the contact; a note can be selected.
     /// </summary>
-    public class InvitationNotesAdapter : RecyclerView.Adapter
+    public class InvitationNotesAdapter : SectionedListAdapter<ProjectNote>
     {
-        readonly InvitationNotesActivity myContext;
-        readonly List<ProjectNote> notes;
-
-        public event EventHandler<int> ItemClick, ItemLongClick;
-
         public InvitationNotesAdapter(InvitationNotesActivity context, List<ProjectNote> notes)
+            : base(context, new Dictionary<string, List<ProjectNote>> { { string.Empty, notes } })
         {
-            myContext = context;
-            this.notes = notes;
         }
 
-        public override int ItemCount
+        protected override bool IsSelected(ProjectNote note)
         {
-            get { return notes.Count; }
+            return note.Selected;
         }
 
-        public ProjectNote GetItem(int position)
+        protected override void SetSelected(ProjectNote note, bool selected)
         {
-            return notes[position];
+            note.Selected = selected;
         }
 
-        public List<ProjectNote> GetSelectedItems()
+        protected override void Bind(ViewHolderItem row, ProjectNote note)
         {
-            return notes.FindAll(note => note.Selected);
-        }
-
-        public void SetItemState(int position, bool selected)
-        {
-            notes[position].Selected = selected;
-            NotifyItemChanged(position);
-        }
-
-        public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
-        {
-            View row = myContext.LayoutInflater.Inflate(Resource.Layout.ViewHolderItem, parent, false);
-            return new ViewHolderItem(row, position => ItemClick?.Invoke(this, position), position => ItemLongClick?.Invoke(this, position));
-        }
-
-        public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)
-        {
-            var row = (ViewHolderItem)holder;
-            ProjectNote note = notes[position];
             row.tvItemName.Text = note.Note;
             var info = new List<string> { InvitationString.LabelFollowUp + " " + UtilitiesHelper.ConvertDateToString(note.FollowUpDate) };
             if (note.User != null)
@@ -68,9 +40,7 @@ namespace TalriTix.Droid
                 info.Add(InvitationString.LabelNoteCompleted + " " + UtilitiesHelper.ConvertDateToString(note.CompletedDate));
             }
             row.tvItemInfo.Text = string.Join(" · ", info);
-            row.tvLeftIcon.Text = note.Selected ? "\u2714" : note.CompletedDate != null ? "\uE02E" : "1";
-            row.rowView.Selected = note.Selected;
-            row.isSelected = note.Selected;
+            row.tvLeftIcon.Text = note.CompletedDate != null ? "\uE02E" : "1";
         }
     }
 }
