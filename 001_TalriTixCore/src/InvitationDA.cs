@@ -692,7 +692,7 @@ namespace TalriTix.Core
 
         public static Dictionary<Code, List<Invitation>> OrderByCode(List<Invitation> invitations)
         {
-                var d =invitations.SelectMany(invitation => invitation.invitationDetails, (invitation, code) => new { invitation, code }).GroupBy(c => c.code.code, c => c.invitation).ToDictionary(g => g.Key, g => g.ToList());
+                var d =invitations.SelectMany(invitation => invitation.invitationDetails, (invitation, code) => new { invitation, code }).GroupBy(c => c.code.code.codeKey).ToDictionary(g => g.First().code.code, g => g.Select(c => c.invitation).ToList());
                 return d;
         }
 

@@ -193,6 +193,12 @@ namespace TalriTix.Droid
 
         public override void OnBackPressed()
         {
+            //leaving a subfolder: its parent is the destination again
+            if (this.listOfFoldersForNavigation.Count > 0)
+            {
+                this.listOfFoldersForNavigation.RemoveAt(this.listOfFoldersForNavigation.Count - 1);
+            }
+
             base.OnBackPressed();
 
             if (this.bidProjectsListFragment == null && this.addPlanRoomItemFragment == null)

@@ -146,65 +146,68 @@ namespace TalriTix.Droid
 
                     Activity.RunOnUiThread(() =>
                     {
-                        sets = planRoomResponse.ResponseObject.PlanRoomSets;
-                        files = planRoomResponse.ResponseObject.PlanRoomFiles;
-
-                        switch (planRoomResponse.Status)
+                        if (planRoomResponse != null)
                         {
-                            case StatusCode.Successful:
-                                if (sets.Count != 0 || files.Count != 0)
-                                {
-                                    swipeToRefresh_EmptyView.Visibility = ViewStates.Gone;
-                                    swipeToRefresh_Fragment.Visibility = ViewStates.Visible;
+                            sets = planRoomResponse.ResponseObject.PlanRoomSets;
+                            files = planRoomResponse.ResponseObject.PlanRoomFiles;
 
-                                    myRecyclerView.Visibility = ViewStates.Visible;
-                                    emptyView.Visibility = ViewStates.Gone;
-                                    emptyViewScroll.Visibility = ViewStates.Gone;
+                            switch (planRoomResponse.Status)
+                            {
+                                case StatusCode.Successful:
+                                    if (sets.Count != 0 || files.Count != 0)
+                                    {
+                                        swipeToRefresh_EmptyView.Visibility = ViewStates.Gone;
+                                        swipeToRefresh_Fragment.Visibility = ViewStates.Visible;
 
-                                    planRoom_SubSetsAndFilesAdapter = new PlanRoom_SubSetsAndFileAdapter(this.Activity, sets, files);
-                                    myRecyclerView.SetAdapter(planRoom_SubSetsAndFilesAdapter);
+                                        myRecyclerView.Visibility = ViewStates.Visible;
+                                        emptyView.Visibility = ViewStates.Gone;
+                                        emptyViewScroll.Visibility = ViewStates.Gone;
 
-                                    setOnClickEvent();
-                                    setOnLongClickEvent();
-                                }
-                                else if(sets.Count == 0 && files.Count == 0)
-                                {
+                                        planRoom_SubSetsAndFilesAdapter = new PlanRoom_SubSetsAndFileAdapter(this.Activity, sets, files);
+                                        myRecyclerView.SetAdapter(planRoom_SubSetsAndFilesAdapter);
+
+                                        setOnClickEvent();
+                                        setOnLongClickEvent();
+                                    }
+                                    else if(sets.Count == 0 && files.Count == 0)
+                                    {
+                                        myRecyclerView.Visibility = ViewStates.Gone;
+                                        swipeToRefresh_Fragment.Visibility = ViewStates.Gone;
+                                        swipeToRefresh_EmptyView.Visibility = ViewStates.Visible;
+
+                                        emptyView.Visibility = ViewStates.Visible;
+                                        emptyViewScroll.Visibility = ViewStates.Visible;
+                                    }
+                                    break;
+                                case StatusCode.EmptyResponseException:
                                     myRecyclerView.Visibility = ViewStates.Gone;
-                                    swipeToRefresh_Fragment.Visibility = ViewStates.Gone;
-                                    swipeToRefresh_EmptyView.Visibility = ViewStates.Visible;
-
                                     emptyView.Visibility = ViewStates.Visible;
                                     emptyViewScroll.Visibility = ViewStates.Visible;
-                                }
-                                break;
-                            case StatusCode.EmptyResponseException:
-                                myRecyclerView.Visibility = ViewStates.Gone;
-                                emptyView.Visibility = ViewStates.Visible;
-                                emptyViewScroll.Visibility = ViewStates.Visible;
 
-                                swipeToRefresh_EmptyView.Visibility = ViewStates.Visible;
-                                swipeToRefresh_Fragment.Visibility = ViewStates.Gone;
-                                break;
+                                    swipeToRefresh_EmptyView.Visibility = ViewStates.Visible;
+                                    swipeToRefresh_Fragment.Visibility = ViewStates.Gone;
+                                    break;
 
-                            case StatusCode.SerializationError:
-                                Toast.MakeText(this.Activity, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
-                                break;
+                                case StatusCode.SerializationError:
+                                    Toast.MakeText(this.Activity, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
+                                    break;
 
-                            case StatusCode.NetworkError:
-                                Toast.MakeText(this.Activity, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
-                                break;
+                                case StatusCode.NetworkError:
+                                    Toast.MakeText(this.Activity, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
+                                    break;
 
-                            case StatusCode.AuthorizationError:
-                                Toast.MakeText(this.Activity, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
-                                break;
+                                case StatusCode.AuthorizationError:
+                                    Toast.MakeText(this.Activity, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
+                                    break;
 
-                            case StatusCode.ClientError:
-                                Toast.MakeText(this.Activity, GeneralString.LabelClientError, ToastLength.Long).Show();
-                                break;
+                                case StatusCode.ClientError:
+                                    Toast.MakeText(this.Activity, GeneralString.LabelClientError, ToastLength.Long).Show();
+                                    break;
 
-                            default:
-                                Toast.MakeText(this.Activity, planRoomResponse.ErrorResponseObject.message, ToastLength.Long).Show();
-                                break;
+                                default:
+                                    Toast.MakeText(this.Activity, planRoomResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+                                    break;
+                            }
                         }
 
                         swipeToRefresh_Fragment.Refreshing = false;

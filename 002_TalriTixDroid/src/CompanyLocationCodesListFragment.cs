@@ -311,6 +311,8 @@ namespace TalriTix.Droid
 			dialog_titleView.Text = CompanyDetailString.LabelSelectCodes;
 
 			dialog_listViewItems.ChoiceMode = Android.Widget.ChoiceMode.Multiple;
+			dialog_searchField.SetQuery(string.Empty, false);
+			codeFilterList = null;
 			dialog_listViewItems.Adapter = codesToAddAdapter;
 
 

@@ -30,6 +30,12 @@ namespace TalriTix.Droid
             return Tuple.Create(label, start);
         }
 
+        // Core keeps at most six of each kind that the search finds: a full list may stand for more.
+        static string Counted<T>(List<T> found)
+        {
+            return found.Count > 5 ? found.Count + "+" : found.Count.ToString();
+        }
+
         public void GetMenuLeftDynamic(Activity activity)
         {
             var searchView = activity.FindViewById<SearchView>(Resource.Id.searchViewMenu);
@@ -112,9 +118,9 @@ namespace TalriTix.Droid
                             }
                             ShowEntries(activity, new List<Tuple<string, Action<Activity>>>
                             {
-                                Entry(string.Format(MainMenuString.LabelFoundProjects, found.ResponseObject1.Count), a => BidProjectsListActivity.SetAndStartActivity(a, "keyProjectSearch", text, null, null)),
-                                Entry(string.Format(MainMenuString.LabelFoundCompanies, found.ResponseObject2.Count), a => LocationsListActivity.SetAndStartActivity(a, "CompaniesByTextSearchAction", text)),
-                                Entry(string.Format(MainMenuString.LabelFoundContacts, found.ResponseObject3.Count), a => ContactsListActivity.SetAndStartActivity(a, text)),
+                                Entry(string.Format(MainMenuString.LabelFoundProjects, Counted(found.ResponseObject1)), a => BidProjectsListActivity.SetAndStartActivity(a, "keyProjectSearch", text, null, null)),
+                                Entry(string.Format(MainMenuString.LabelFoundCompanies, Counted(found.ResponseObject2)), a => LocationsListActivity.SetAndStartActivity(a, "CompaniesByTextSearchAction", text)),
+                                Entry(string.Format(MainMenuString.LabelFoundContacts, Counted(found.ResponseObject3)), a => ContactsListActivity.SetAndStartActivity(a, text)),
                             });
                             break;
                         case StatusCode.EmptyResponseException:

@@ -357,6 +357,8 @@ namespace TalriTix.Droid
 			if (await FileUtilities.DownloadFile(Activity, getFileByIdResponse.ResponseObject.DownloadLink, ZALLENEXGlobal.FileName,
 										  ZALLENEXGlobal.ProjectName))
 			{
+				buttonDownload.Text = BidProjectDetailString.ButtonFileInfoDownload;
+				buttonDownload.Clickable = true;
 				buttonOpenFile.Enabled = true;
 				buttonOpenFile.Visibility = ViewStates.Visible;
 				buttonDownload.Visibility = ViewStates.Gone;

@@ -23,12 +23,15 @@ namespace TalriTix.Tests
             Tab("Granite Peak Concrete (Denver)", 2);
             Do("tap fabInMaster", "type editText_searchToolbar plumb", "item list_view_items 0", "tap custom_button_1");
             Assert.Contains("22 00 00 - Plumbing", Screen);
+            Do("tap fabInMaster");
+            Assert.Contains("editText_searchToolbar (SearchView): \"\"", Screen);
+            Assert.Contains("09 91 00 - Painting", Do("item list_view_items " + Row("list_view_items", "Painting"), "tap custom_button_1"));
 
             Do("holditem recyclerView " + Row("recyclerView", "Cast-in-Place"), "item recyclerView " + Row("recyclerView", "Unit Masonry"), Save);
             Assert.Contains("Delete the selected codes?", Screen);
             Assert.DoesNotContain("Unit Masonry", Do("dialog OK"));
 
-            Assert.Equal(new[] { "19" }, LocationDA.GetCompanyLocationDetails("31").ResponseObject.Codes.Select(c => c.codeKey));
+            Assert.Equal(new[] { "18", "19" }, LocationDA.GetCompanyLocationDetails("31").ResponseObject.Codes.Select(c => c.codeKey));
         }
 
         [Fact]

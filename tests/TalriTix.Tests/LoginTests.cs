@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using TalriTix.Core;
+using TalriTix.Core.ViewModels.Global;
 using Xunit;
 
 namespace TalriTix.Tests
@@ -32,6 +33,24 @@ namespace TalriTix.Tests
             Assert.Equal(StatusCode.ClientError, login.Status);
             Assert.Equal("The username or password is not correct.", login.Message);
             Assert.Null(login.ResponseObject);
+        }
+
+        [Fact]
+        public void AnUnreachableServerIsANetworkErrorThatSaysWhy()
+        {
+            string apiUrl = ZALLENEXGlobal.apiUrl;
+            ZALLENEXGlobal.apiUrl = "http://127.0.0.1:1/api/";
+            try
+            {
+                Response<User> login = LogIn("bid2026");
+
+                Assert.Equal(StatusCode.NetworkError, login.Status);
+                Assert.Contains("refused", login.Message);
+            }
+            finally
+            {
+                ZALLENEXGlobal.apiUrl = apiUrl;
+            }
         }
 
         [Fact]

@@ -84,6 +84,7 @@ namespace TalriTix.Tests
             OpenPlanRoom("Riverside Medical");
             Pick("my_recycler_view", "Bid Set");
             Pick("fragmentPlanRoomSubsetScrollView", "A-101 Floor Plan.pdf");
+            Assert.Contains("buttonDownload (Button): Download\n", Do("tap buttonDownload", "tap buttonQuickView", "back"));
             Do("tap buttonDownload", "tap buttonOpenFile");
             string copy = Screen.Substring(Screen.IndexOf("data=file://") + 12).Split('\n')[0];
 
@@ -193,7 +194,10 @@ namespace TalriTix.Tests
             Assert.DoesNotContain("linearLayoutMasterRightButtons.0", Do("share " + NewFile("IMG_0003.jpg")));
             Do("tap linearLayoutFolderOrSetDestination", "type searchView lincoln\\n");
             Pick("recyclerView", "Lincoln Elementary");
-            Do("tap linearLayoutMasterRightButtons.0", "type editTextFileName \\n", "tap linearLayoutMasterRightButtons.0");
+            Pick("my_recycler_view", "Drawings");
+            Pick("recyclerV", "Interiors");
+            Assert.Contains("textViewDestinationValue (TextView): Drawings", Do("tap linearLayoutNavegation", "tap linearLayoutMasterRightButtons.0"));
+            Do("type editTextFileName \\n", "tap linearLayoutMasterRightButtons.0");
 
             Assert.Contains("toast: File name is required.", Screen);
         }

@@ -40,6 +40,7 @@ namespace TalriTix.Tests
             CommunicationDetails sent = CommunicationDA.GetLastProjectCommunicationDetails("61", "json").ResponseObject;
             Assert.Equal(("Bids due March 20", "211"), (sent.subject, sent.fileKeys.Single()));
             Assert.Equal(new[] { "11", "13" }, CodeDA.GetCodes("61", "32", Response.GetSetOptions.Intersection).ResponseObject.Select(c => c.codeKey).OrderBy(k => k));
+            Assert.Equal(2, InvitationDA.OrderByCode(ProjectDA.GetProjectInvitations("61", null).ResponseObject).Single(c => c.Key.codeKey == "11").Value.Count);
         }
 
         [Fact]

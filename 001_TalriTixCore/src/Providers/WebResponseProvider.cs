@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Text;
@@ -31,27 +32,42 @@ namespace TalriTix.Core.Providers
         /// </summary>
         public static string CallService(string url)
         {
-            return Client.GetAsync(url).Result.Content.ReadAsStringAsync().Result;
+            return Wait(Client.GetAsync(url)).Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>
+        /// Wait for the call; a failed connection reaches the caller as the WebException it looks for.
+        /// </summary>
+        static HttpResponseMessage Wait(Task<HttpResponseMessage> call)
+        {
+            try
+            {
+                return call.Result;
+            }
+            catch (AggregateException aggEx) when (aggEx.InnerException is HttpRequestException)
+            {
+                throw new AggregateException(new WebException(aggEx.InnerException.Message, aggEx.InnerException));
+            }
         }
 
         public static HttpResponseMessage Get(string url, Dictionary<string, string> header=null) 
         {
-            return Client.GetAsync(url).Result;
+            return Wait(Client.GetAsync(url));
         }
 
         public static HttpResponseMessage Post(string url, HttpContent httpContent=null)
         {
-            return Client.PostAsync(url, httpContent).Result;
+            return Wait(Client.PostAsync(url, httpContent));
         }
 
         public static HttpResponseMessage Put(string url, HttpContent httpContent)
         {
-            return Client.PutAsync(url, httpContent).Result;
+            return Wait(Client.PutAsync(url, httpContent));
         }
 
         public static HttpResponseMessage Delete(string url)
         {
-            return Client.DeleteAsync(url).Result;
+            return Wait(Client.DeleteAsync(url));
         }
             
         public static HttpResponseMessage DeleteBatch(string url, string httpContent)
@@ -63,12 +79,12 @@ namespace TalriTix.Core.Providers
                 RequestUri = new Uri(url)
             };
 
-            return Client.SendAsync(request).Result;
+            return Wait(Client.SendAsync(request));
         }
 
         public static HttpResponseMessage Patch(string url, HttpContent httpContent)
         {
-            return Client.PatchAsync(new Uri(url), httpContent).Result;
+            return Wait(Client.PatchAsync(new Uri(url), httpContent));
         }
 
         public async static Task<HttpResponseMessage> PatchAsync(this HttpClient client, Uri requestUri, HttpContent iContent)
