@@ -133,6 +133,8 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		textViewCommunicationInfo.Text = BidProjectDetailString.LabelInvitationSendSpinnerComunicationTitle;
 		textViewChangeTemplateSubjectTitle.Text = BidProjectDetailString.LabelChangeCommunicationSubject;
 		((TextView)editTextCommunicationSubject).Hint = BidProjectDetailString.LabelChangeSubject;
+		//the subject is kept in communicationDetails and shown from it when the fragment comes back
+		((View)editTextCommunicationSubject).SaveEnabled = false;
 		StylesManager.Instance.Set01_Body2Menu(textViewCommunicationInfo);
 		StylesManager.Instance.Set01_Body2Menu(textViewChangeTemplateSubjectTitle);
 		StylesManager.Instance.Set01_Body2Menu(editTextCommunicationSubject);

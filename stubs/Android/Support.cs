@@ -22,6 +22,8 @@ namespace Android.Support.V4.App
         internal int ContainerId;
         internal bool Created;
         internal FragmentManager Manager, Children;
+        // What its views with an id held when it went to the back stack: an EditText's text, a CheckBox's tick.
+        internal Dictionary<int, object> ViewState;
 
         public FragmentActivity Activity { get; internal set; }
 
@@ -202,6 +204,19 @@ namespace Android.Support.V4.App
                 f.OnViewCreated(f.view, null);
             }
             f.OnActivityCreated(null);
+            foreach (var state in f.ViewState ?? new Dictionary<int, object>())
+            {
+                switch (f.view?.FindViewById(state.Key))
+                {
+                    case EditText edit:
+                        edit.Text = (string)state.Value;
+                        break;
+                    case CheckBox box:
+                        box.Checked = (bool)state.Value;
+                        break;
+                }
+            }
+            f.ViewState = null;
             f.OnStart();
             f.OnResume();
             (f as DialogFragment)?.Open();
@@ -214,6 +229,10 @@ namespace Android.Support.V4.App
                 return;
             }
             f.Children?.DestroyAll();
+            if (!destroy)
+            {
+                SaveViewState(f.view, f.ViewState = new Dictionary<int, object>());
+            }
             (f.view?.Parent as ViewGroup)?.RemoveView(f.view);
             f.view = null;
             (f as DialogFragment)?.Close();
@@ -221,6 +240,22 @@ namespace Android.Support.V4.App
             {
                 f.Created = false;
                 f.OnDestroy();
+            }
+        }
+
+        static void SaveViewState(View view, Dictionary<int, object> state)
+        {
+            switch (view)
+            {
+                case EditText edit when edit.Id != 0 && edit.SaveEnabled:
+                    state[edit.Id] = edit.Text;
+                    break;
+                case CheckBox box when box.Id != 0 && box.SaveEnabled:
+                    state[box.Id] = box.Checked;
+                    break;
+                case ViewGroup group:
+                    group.Children.ForEach(child => SaveViewState(child, state));
+                    break;
             }
         }
 

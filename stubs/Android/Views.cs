@@ -97,7 +97,20 @@ namespace Android.Views
 
         public bool IsActionViewExpanded => Expanded;
 
-        public bool CollapseActionView() => Expanded && Listener?.OnMenuItemActionCollapse(this) != false && !(Expanded = false);
+        // As on Android, a collapsed search view's query is cleared, and its listener told.
+        public bool CollapseActionView()
+        {
+            if (!Expanded || Listener?.OnMenuItemActionCollapse(this) == false)
+            {
+                return false;
+            }
+            Expanded = false;
+            if (ActionView is Android.Support.V7.Widget.SearchView search && search.Edit.Text != string.Empty)
+            {
+                search.Edit.Text = string.Empty;
+            }
+            return true;
+        }
 
         internal bool Expand() => !Expanded && ActionView != null && Listener?.OnMenuItemActionExpand(this) != false && (Expanded = true);
 
@@ -319,6 +332,8 @@ namespace Android.Views
         public bool Selected { get; set; }
 
         public bool Clickable { get; set; }
+
+        public bool SaveEnabled { get; set; } = true;
 
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
 

@@ -196,7 +196,7 @@ namespace Android.Widget
         public void SetQuery(string query, bool submit)
         {
             Edit.Text = query;
-            if (submit)
+            if (submit && !string.IsNullOrWhiteSpace(query))
             {
                 QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(query));
             }

@@ -99,7 +99,7 @@ namespace TalriTix.Tests
         }
 
         [Fact]
-        public void TheTextSearchFindsAnyPartOfATitleInAnyCaseAndNoTextFindsEveryProject()
+        public void TheTextSearchFindsAnyPartOfATitleInAnyCase()
         {
             LogIn();
             Do("tap linearLayoutMasterLeftButtons.0", "type searchViewMenu Riverside\\n");
@@ -108,10 +108,6 @@ namespace TalriTix.Tests
             Do("type searchView SCHOOL\\n");
             Assert.Contains("recyclerView (RecyclerView): 2 items", Screen);
             Assert.Contains("Lincoln Elementary School Renovation", Screen);
-
-            Do("type searchView \\n");
-            Assert.Contains("recyclerView (RecyclerView): 6 items", Screen);
-            Assert.Contains("Harbor View Parking Garage", Screen);
         }
 
         [Fact]
