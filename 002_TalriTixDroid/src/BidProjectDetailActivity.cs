@@ -188,10 +188,13 @@ namespace TalriTix.Droid
             return fragment;
         }
 
-        // Links the tabs to the pages again, as the pages of the plan room and the codes change.
+        // Links the tabs to the pages again, as the pages of the plan room and the codes change, and gives them their text again.
         public void SetupCustomTabWithIconsAndText()
         {
             tabLayout.SetupWithViewPager(viewPager);
+            tabLayout.GetTabAt(0).SetText(BidProjectDetailString.LabelTabInfo);
+            tabLayout.GetTabAt(1).SetText(BidProjectDetailString.LabelTabPlanRoom);
+            tabLayout.GetTabAt(2).SetText(BidProjectDetailString.LabelTabCodes);
         }
 
         public void OnPageSelected(int position)

@@ -114,6 +114,13 @@ namespace TalriTix.Droid
             companiesViewPagerAdapter = new CompanyViewPagerTabsAdapter(this, SupportFragmentManager);
             viewPager.Adapter = companiesViewPagerAdapter;
             tabLayout.SetupWithViewPager(viewPager);
+            for (int i = 0; i < companiesViewPagerAdapter.Count; i++)
+            {
+                Type page = companiesViewPagerAdapter.GetFragment(i);
+                tabLayout.GetTabAt(i).SetText(page == typeof(LocationInfoFragment) ? CompanyDetailString.LabelTabInfo
+                    : page == typeof(LocationContactsListFragment) ? CompanyDetailString.LabelTabContacts
+                    : page == typeof(CompanyLocationCodesListFragment) ? CompanyDetailString.LabelTabCodes : CompanyDetailString.LabelTabCertifications);
+            }
             viewPager.CurrentItem = Math.Min(tab, companiesViewPagerAdapter.Count - 1);
         }
 

@@ -758,12 +758,31 @@ namespace Android.Support.Design.Widget
         public void Hide() => Visibility = ViewStates.Gone;
     }
 
-    // Pager tabs: the device selects page n of the ViewPager.
+    // Pager tabs: linking a ViewPager makes one tab per page, with no text until the app sets it; the device selects page n.
     public class TabLayout : ViewGroup
     {
         internal V4.View.ViewPager Pager;
+        internal readonly List<Tab> Tabs = new List<Tab>();
 
-        public void SetupWithViewPager(V4.View.ViewPager viewPager) => Pager = viewPager;
+        public void SetupWithViewPager(V4.View.ViewPager viewPager)
+        {
+            Pager = viewPager;
+            Tabs.Clear();
+            Tabs.AddRange(Enumerable.Range(0, viewPager.Adapter?.Count ?? 0).Select(_ => new Tab()));
+        }
+
+        public Tab GetTabAt(int index) => index >= 0 && index < Tabs.Count ? Tabs[index] : null;
+
+        public sealed class Tab : Java.Lang.Object
+        {
+            internal string Text;
+
+            public Tab SetText(string text)
+            {
+                Text = text;
+                return this;
+            }
+        }
     }
 
     public class BottomSheetDialogFragment : V7.App.AppCompatDialogFragment { }

@@ -456,7 +456,7 @@ namespace TalriTix.Device
                 TextView t => Esc(t.Text),
                 WebView w => Esc(Android.Text.Html.FromHtml(w.Html).ToString()),
                 ViewPager p => $"page {p.CurrentItem} of {p.Adapter?.Count ?? 0}",
-                TabLayout t => t.Pager != null ? $"tab {t.Pager.CurrentItem} of {t.Pager.Adapter?.Count ?? 0}" : "",
+                TabLayout t => t.Pager != null ? $"tab {t.Pager.CurrentItem} of {t.Pager.Adapter?.Count ?? 0}" + (t.Tabs.Count > 0 ? ": " + string.Join(" | ", t.Tabs.Select(tab => Esc(tab.Text))) : "") : "",
                 SwipeRefreshLayout s => s.Refreshing ? "refreshing" : "",
                 DrawerLayout d => d.Open ? "drawer open" : "",
                 AdapterView a => $"{a.Children.Count} items" + string.Concat(a.Children.Select((r, i) => $"\n    [{i}]{((a as AbsListView)?.CheckedItems.Contains(i) == true ? " *" : "")} {Row(r)}")),

@@ -50,6 +50,7 @@ namespace TalriTix.Tests
             LogIn();
             Menu("Companies A-Z");
             Pick("recyclerView", "Granite Peak Concrete (Denver)");
+            Assert.Contains("tabLayoutLocationDetail (TabLayout): tab 0 of 4: Info | Contacts | Codes | Certifications", Screen);
             Assert.Contains("textViewContractLimitValue (TextView): $5,000,000", Screen);
             Assert.Contains("textViewSharedOfficesValue (TextView): Salt Lake City", Screen);
             Assert.Contains("intent: android.intent.action.VIEW data=http://granitepeakconcrete.com", Do("tap textViewWebSiteValue"));

@@ -62,7 +62,7 @@ namespace TalriTix.Tests
         [Fact]
         public void AddNeedsATickedCodeAndRemovingNeedsTheRuleOrTheLocationsManager()
         {
-            Tab("Summit Steel Erectors (Salt Lake City)", 1, "sam@talritix.com");
+            Assert.Contains("tabLayoutLocationDetail (TabLayout): tab 1 of 3: Info | Codes | Certifications", Tab("Summit Steel Erectors (Salt Lake City)", 1, "sam@talritix.com"));
             Assert.Contains("custom_button_1 (Button): Add (disabled)", Do("tap fabInMaster"));
             Assert.Contains("custom_button_1 (Button): Add\n", Do("item list_view_items 0"));
             Assert.Contains("custom_button_1 (Button): Add (disabled)", Do("item list_view_items 0"));

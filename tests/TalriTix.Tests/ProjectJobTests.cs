@@ -46,7 +46,7 @@ namespace TalriTix.Tests
         [Fact]
         public void AProjectsInfoTabShowsItsDetailsAndItsManagersPhoneDials()
         {
-            OpenRiverside();
+            Assert.Contains("tabLayoutBidProjectDetail (TabLayout): tab 0 of 3: Info | Plan room | Codes", OpenRiverside());
 
             foreach (string shown in new[] { "txtStatus (TextView): Bidding", "textDueDate (TextView): 2026-03-20", "txtSquareFt (TextView): 48,000", "txtBidAmount (TextView): 12500000",
                 "txtType (TextView): Medical Office", "txtOfficeName (TextView): Denver", "txtBidManager (TextView): Dana Whitfield", "txtOwner (TextView): Riverside Health Partners",
