@@ -267,7 +267,7 @@ namespace TalriTix.Core
 
 				foreach (var companyGroup in companyGroups) {
 					// Get companyGroup name
-					string name = (companyGroup.name != null) ? companyGroup.name : string.Empty;
+					string name = !string.IsNullOrEmpty(companyGroup.name) ? companyGroup.name : "#";
 					// Check if this letter is a key
 					if (indexedTable.ContainsKey (name [0].ToString ().ToUpper ())) {
 						// Add this to the List at position of the first letter

@@ -128,6 +128,7 @@ namespace TalriTix.Core
             }
         }
 
+        [JsonProperty]
         private List<LocationLicenses> locationLicenses { get; set; }
 
         [JsonIgnore]
@@ -437,7 +438,7 @@ namespace TalriTix.Core
 
         public Boolean CertificationsListIsEqualTo(IList<Certification> anotherCertificationsList)
         {
-            String myParsedObject = ViewModels.Global.ZALLENEXToolBox.SerializeToJSON<List<LocationCertification>>(this.locationCertifications);
+            String myParsedObject = ViewModels.Global.ZALLENEXToolBox.SerializeToJSON<List<Certification>>(this.locationCertifications.Select(c => c.certification).ToList());
             String anotherParsedObject = ViewModels.Global.ZALLENEXToolBox.SerializeToJSON<IList<Certification>>(anotherCertificationsList);
 
             if (Object.Equals(myParsedObject, anotherParsedObject))

@@ -116,7 +116,7 @@ namespace TalriTix.Core
                 int i = 0;
                 foreach (GeneralItem generalItem in generalItemList)
                 {
-                    var itemName = generalItem.ItemName != null ? generalItem.ItemName : string.Empty;
+                    var itemName = !string.IsNullOrEmpty(generalItem.ItemName) ? generalItem.ItemName : "#";
                     if (returnedList.ContainsKey(itemName[0].ToString().ToUpper()))
                     {
                         returnedList[itemName[0].ToString().ToUpper()].Add(generalItem);

@@ -204,7 +204,7 @@ namespace TalriTix.Core
         {
             string[] parts = fileName.Split(".".ToCharArray());
             string extension = parts[parts.Length - 1];
-            string newFileName = fileName.Replace("." + extension, "");
+            string newFileName = parts.Length > 1 ? fileName.Substring(0, fileName.Length - extension.Length - 1) : fileName;
 
             if (newFileName.Length > 200)
             {

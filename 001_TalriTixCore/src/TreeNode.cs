@@ -228,6 +228,12 @@ namespace TalriTix.Core
 				projectSubfolders = ProjectDA.GetProjectSubfoldersAndFiles(User.Instance.passportKey, Convert.ToInt32(ZALLENEXGlobal.ProjectId), treeNode.Key);
 			}
 
+			if (projectSubfolders.ResponseObject == null)
+			{
+				treeNode.ConnectionError = true;
+				return treeNode;
+			}
+
 			foreach (TreeNode<T> child in treeNode.Children)
 			{
 				//com folders

@@ -35,13 +35,13 @@ namespace TalriTix.Core
 				truncDeviceName = truncDeviceName.Length > 19 ? truncDeviceName.Substring(0, 20) : truncDeviceName;
 
 				// Response info
-				var message = WebResponseProvider.Get(ZALLENEXGlobal.apiUrl + "user/loginMobile?Username=" + WebUtility.UrlEncode(username) +
-					"&Password=" + WebUtility.UrlEncode(password) +
-					"&DeviceId=" + deviceId + 
+				// The credentials travel in the body, not in the URL
+				var credentials = new FormUrlEncodedContent(new Dictionary<string, string> { { "Username", username }, { "Password", password } });
+				var message = WebResponseProvider.Post(ZALLENEXGlobal.apiUrl + "user/loginMobile?DeviceId=" + deviceId + 
 					"&DeviceName=" + truncDeviceName + 
 					"&Platform=" + platform + 
 					"&PlatformVersion=" + platformVersion + 
-					"&AppVersion=" + appVersion);
+					"&AppVersion=" + appVersion, credentials);
 				response.HandleHttpResponseMessage(message);
 				if (response.Status == StatusCode.Successful)
 				{

@@ -13,7 +13,7 @@ namespace TalriTix.Core
             Response<bool> response = new Response<bool>();
             try
             {
-                var httpResponse = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "permission?UserKey={0}", WebUtility.UrlEncode(myBidProjectId), WebUtility.UrlEncode(User.Instance.userKey)), null);
+                var httpResponse = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "permission?UserKey={1}&ProjectKey={0}", WebUtility.UrlEncode(myBidProjectId), WebUtility.UrlEncode(User.Instance.userKey)), null);
                 response.HandleHttpResponseMessage(httpResponse, "permission");
             }
             catch (AggregateException ex)
@@ -43,7 +43,7 @@ namespace TalriTix.Core
             Response<bool> response = new Response<bool>();
             try
             {
-                var httpResponse = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "permission?UserKey={0}", WebUtility.UrlEncode(myLocationId), WebUtility.UrlEncode(User.Instance.userKey)), null);
+                var httpResponse = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "permission?UserKey={1}&LocationKey={0}", WebUtility.UrlEncode(myLocationId), WebUtility.UrlEncode(User.Instance.userKey)), null);
                 response.HandleHttpResponseMessage(httpResponse, "permission");
             }
             catch (AggregateException ex)
@@ -73,7 +73,7 @@ namespace TalriTix.Core
             Response<bool> response = new Response<bool>();
             try
             {
-                var httpResponse = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "permission?UserKey={0}", WebUtility.UrlEncode(myLocationId), WebUtility.UrlEncode(User.Instance.userKey)), null);
+                var httpResponse = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "permission?UserKey={1}&LocationKey={0}", WebUtility.UrlEncode(myLocationId), WebUtility.UrlEncode(User.Instance.userKey)), null);
                 response.HandleHttpResponseMessage(httpResponse, "permission");
             }
             catch (AggregateException ex)
@@ -103,7 +103,7 @@ namespace TalriTix.Core
             Response<bool> response = new Response<bool>();
             try
             {
-                var httpResponse = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "permission?UserKey={0}", WebUtility.UrlEncode(myLocationId), WebUtility.UrlEncode(User.Instance.userKey)), null);
+                var httpResponse = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "permission?UserKey={1}&LocationKey={0}", WebUtility.UrlEncode(myLocationId), WebUtility.UrlEncode(User.Instance.userKey)), null);
                 response.HandleHttpResponseMessage(httpResponse, "permission");
             }
             catch (AggregateException ex)

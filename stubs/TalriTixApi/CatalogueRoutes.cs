@@ -23,8 +23,12 @@ namespace TalriTixApi
             api.MapGet("/contact/title", () => Reply.Json(new { titles = store.List("titles") }));
             api.MapGet("/invitationDetail/invitationStatus", () => Reply.Json(new { invitationStatuses = store.List("invitationStatuses") }));
             api.MapGet("/location/manager", () => Reply.Json(new { userLocationManagers = store.List("users").Select(u => Manager(u)) }));
-            // The id Core sends (as UserKey) does not say which permission it asks for: the user's rules answer it.
-            api.MapGet("/permission", (HttpContext context) => Reply.Json(new { permission = ApiServer.User(context)["rules"].HasValues }));
+            // Whether the user named by UserKey may act on the project or location: that user's rules answer it.
+            api.MapGet("/permission", (HttpRequest request) =>
+            {
+                JObject user = store.Find("users", "userKey", ApiServer.Query(request, "UserKey"));
+                return user == null ? Reply.NotFound("user") : Reply.Json(new { permission = user["rules"].HasValues });
+            });
 
             api.MapGet("/certification", (HttpRequest request) =>
             {

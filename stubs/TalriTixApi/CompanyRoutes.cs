@@ -21,7 +21,7 @@ namespace TalriTixApi
             // Locations that look like the one described: every criterion given must match.
             api.MapGet("/company/duplicateCompanies", (HttpRequest request) =>
             {
-                var criteria = new[] { ("LocationName", "name"), ("LocationPhone", "phone"), ("LocationPhysicalAddress1", "physicalAddress.address1"), ("LocationPhysicalCity", "physicalAddress.city"),
+                var criteria = new[] { ("LocationName", "name"), ("LocationPhone", "phone"), ("LocationFax", "fax"), ("LocationPhysicalAddress1", "physicalAddress.address1"), ("LocationPhysicalCity", "physicalAddress.city"),
                     ("LocationPhysicalStateKey", "physicalAddress.state.stateKey"), ("LocationPhysicalCountryKey", "physicalAddress.country.countryKey") };
                 return Reply.Json(store.List("locations").Select(l => new { l, company = store.Find("companies", "companyKey", (string)l["companyKey"]) })
                     .Where(x => ApiServer.Has((string)x.company["name"], ApiServer.Query(request, "CompanyName")) && criteria.All(c => Matches((string)x.l.SelectToken(c.Item2), ApiServer.Query(request, c.Item1), c.Item1.EndsWith("Key"))))

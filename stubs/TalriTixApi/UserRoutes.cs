@@ -12,10 +12,11 @@ namespace TalriTixApi
     {
         public static void Map(RouteGroupBuilder api, Store store)
         {
-            api.MapGet("/user/loginMobile", (HttpRequest request) =>
+            api.MapPost("/user/loginMobile", async (HttpRequest request) =>
             {
-                JObject user = store.Find("users", "username", ApiServer.Query(request, "Username"));
-                if (user == null || (string)user["password"] != ApiServer.Query(request, "Password"))
+                IFormCollection form = await request.ReadFormAsync();
+                JObject user = store.Find("users", "username", (string)form["Username"]);
+                if (user == null || (string)user["password"] != (string)form["Password"])
                 {
                     return Reply.Error(400, "The username or password is not correct.");
                 }

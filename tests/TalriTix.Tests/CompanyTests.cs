@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using TalriTix.Core;
 using TalriTix.Core.DataAccess;
@@ -14,6 +15,14 @@ namespace TalriTix.Tests
             Assert.Equal("22", CompanyDA.GetCompaniesByText("steel").ResponseObject.Single().companyKey);
             Assert.Equal("Salt Lake City", CompanyDA.GetCompanyDetail("22").ResponseObject.headquarters.name);
             Assert.Equal("Colorado Springs", CompanyDA.GetDuplicateCompanies(null, "granite", locationPhysicalCity: "springs").ResponseObject.Single().locationName);
+        }
+
+        [Fact]
+        public void NamelessCompaniesGroupsAndItemsAreIndexedUnderHash()
+        {
+            Assert.Equal(new[] { "#" }, CompanyDA.GetCompanyIndexedTable(new List<CompanyForList> { new CompanyForList() }, "").Keys);
+            Assert.Equal(new[] { "#" }, CompanyGroupDA.GetCompanyGroupsIndexedTable(new List<CompanyGroup> { new CompanyGroup { name = "" } }, "").Keys);
+            Assert.Equal(new[] { "#" }, GeneralItem.GetGeneralItemIndexedTable(new List<GeneralItem> { new GeneralItem() }, "").Keys);
         }
 
         [Fact]

@@ -28,6 +28,9 @@ namespace TalriTix.Tests
             Assert.Equal(new[] { "41", "42" }, details.Contacts.Select(c => c.contactKey));
             Assert.Equal(new[] { "11", "12" }, details.Codes.Select(c => c.codeKey));
             Assert.Equal(new DateTime(2026, 12, 31), details.LocationCertifications.Single().Expiration);
+            Assert.True(details.CertificationsListIsEqualTo(details.LocationCertifications.Select(c => c.certification).ToList()));
+            details.LocationLicenses.Add(new LocationLicenses { Number = "C-1234" });
+            Assert.Equal("C-1234", details.CopyLocation().LocationLicenses.Single().Number);
         }
 
         [Fact]

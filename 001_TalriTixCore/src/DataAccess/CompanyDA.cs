@@ -200,6 +200,8 @@ namespace TalriTix.Core.DataAccess
                     builder.Parameters.Add("LocationName", locationName);
                 if(!string.IsNullOrEmpty(locationPhone))
                     builder.Parameters.Add("LocationPhone", locationPhone);
+                if (!string.IsNullOrEmpty(locationFax))
+                    builder.Parameters.Add("LocationFax", locationFax);
                 if (!string.IsNullOrEmpty(locationPhysicalAddress1))
                     builder.Parameters.Add("LocationPhysicalAddress1", locationPhysicalAddress1);
                 if (!string.IsNullOrEmpty(locationPhysicalCity))
@@ -412,7 +414,7 @@ namespace TalriTix.Core.DataAccess
                 int myIndex = 0;
                 foreach (var company in myCompanies)
                 {
-                    var companyName = (company.companyName != null) ? company.companyName : company.name;
+                    var companyName = !string.IsNullOrEmpty(company.companyName) ? company.companyName : !string.IsNullOrEmpty(company.name) ? company.name : "#";
                     if (companyTable.ContainsKey(companyName[0].ToString().ToUpper()))
                     {
                         companyTable[companyName[0].ToString().ToUpper()].Add(myIndex);

@@ -36,7 +36,7 @@ namespace TalriTix.Core.Providers
         }
 
         /// <summary>
-        /// Wait for the call; a failed connection reaches the caller as the WebException it looks for.
+        /// Wait for the call; a failed or timed-out connection reaches the caller as the WebException it looks for.
         /// </summary>
         static HttpResponseMessage Wait(Task<HttpResponseMessage> call)
         {
@@ -44,7 +44,7 @@ namespace TalriTix.Core.Providers
             {
                 return call.Result;
             }
-            catch (AggregateException aggEx) when (aggEx.InnerException is HttpRequestException)
+            catch (AggregateException aggEx) when (aggEx.InnerException is HttpRequestException || aggEx.InnerException is TaskCanceledException)
             {
                 throw new AggregateException(new WebException(aggEx.InnerException.Message, aggEx.InnerException));
             }
@@ -96,8 +96,9 @@ namespace TalriTix.Core.Providers
             {
                 response = await client.SendAsync(request);
             }
-            catch (TaskCanceledException)
+            catch (TaskCanceledException ex)
             {
+                throw new WebException(ex.Message, ex);
             }
 
             return response;
