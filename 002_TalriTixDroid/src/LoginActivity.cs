@@ -132,7 +132,7 @@ namespace TalriTix.Droid
 
                     myActivity.RunOnUiThread(() =>
                     {
-                        HandleLoginResponse(loginResponse);
+                        HandleLoginResponse(loginResponse, userRuleResponse);
                     });
                 })).Start();
             }
@@ -153,9 +153,11 @@ namespace TalriTix.Droid
                 {
                     Response<User> autoLoginResponse = UserDA.GetUserByKey(UserSharedPreferences.Instance.GetUserkey(), UserSharedPreferences.Instance.GetPassportkey());
 
+                    Response<List<int>> userRuleResponse = UserDA.GetUserRules();
+
                     myActivity.RunOnUiThread(() =>
                     {
-                        HandleLoginResponse(autoLoginResponse);
+                        HandleLoginResponse(autoLoginResponse, userRuleResponse);
                     });
                 })).Start();
             }
@@ -173,11 +175,10 @@ namespace TalriTix.Droid
             }
         }
 
-        public void HandleLoginResponse(Response<User> loginResponse)
+        public void HandleLoginResponse(Response<User> loginResponse, Response<List<int>> userRuleResponse)
         {
             if (loginResponse.Status == StatusCode.Successful)
             {
-                Response<List<int>> userRuleResponse = UserDA.GetUserRules();
                 if (userRuleResponse.Status == StatusCode.Successful)
                 {
                     if (!Xamarin.Insights.IsInitialized)
@@ -285,7 +286,7 @@ namespace TalriTix.Droid
             UserSharedPreferences.Instance.ClearUserSharedPrefereces();
             ZALLENEXGlobal.textForGlobalSearch = null;
             var activity2 = new Intent(context, typeof(LoginActivity));
-            activity2.SetFlags(ActivityFlags.ClearTask | ActivityFlags.ClearTop | ActivityFlags.NoHistory);
+            activity2.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask | ActivityFlags.ClearTop | ActivityFlags.NoHistory);
             context.StartActivity(activity2);
             context.Finish();
         }

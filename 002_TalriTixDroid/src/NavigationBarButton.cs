@@ -83,6 +83,7 @@ namespace TalriTix.Droid
             LayoutParameters = Navigationvar;
             Gravity = GravityFlags.Center;
 
+            Click -= action;
             Click += action;
         }
     }

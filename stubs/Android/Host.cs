@@ -370,7 +370,7 @@ namespace Android.App
         static void Open(Intent intent, Activity caller, int code)
         {
             int top = Activities.FindIndex(a => a.GetType() == intent.Component);
-            if (intent.Flags.HasFlag(ActivityFlags.ClearTask))
+            if (intent.Flags.HasFlag(ActivityFlags.ClearTask) && intent.Flags.HasFlag(ActivityFlags.NewTask))
             {
                 Close(Activities.ToList());
             }

@@ -83,5 +83,17 @@ namespace TalriTix.Tests
             Assert.Contains("== LoginActivity", Screen);
             Assert.Contains("== LoginActivity", Start());
         }
+
+        [Fact]
+        public void BackToLoginFromADeeperScreenLeavesNoScreenBehind()
+        {
+            LogIn();
+            Menu("Companies A-Z");
+            WebResponseProvider.Client.DefaultRequestHeaders.Remove("PassportKey");
+            WebResponseProvider.Client.DefaultRequestHeaders.Add("PassportKey", "expired");
+
+            Assert.Contains("== LoginActivity", Pick("recyclerView", "Bluebird Electric (Boise)"));
+            Assert.Contains("the app is closed", Do("back"));
+        }
     }
 }

@@ -48,7 +48,7 @@ namespace TalriTix.Droid.Fragment
             new Thread(new ThreadStart(delegate
             {
                 Response<List<DashboardNotifications>> response = UserDA.GetUserNotifications();
-                Activity.RunOnUiThread(() =>
+                Activity?.RunOnUiThread(() =>
                 {
                     progressDialog.Dismiss();
                     swipeRefreshLayout.Refreshing = false;
