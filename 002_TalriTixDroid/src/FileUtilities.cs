@@ -225,7 +225,8 @@ namespace TalriTix.Droid
             cursor.MoveToFirst();
 
             // Read the server's filename from the column.
-            var fileName = cursor.GetString(nameIndex);
+            var fileName = System.IO.Path.GetFileName(cursor.GetString(nameIndex));
+            cursor.Close();
 
             // Download the file.
             InputStream readStream = null;
@@ -253,6 +254,7 @@ namespace TalriTix.Droid
                     writeStream.Write(buffer, 0, length.Result);
                     length = readStream.ReadAsync(buffer);
                 }
+                writeStream.Close();
 
                 File resultingFile = new File(destFile);
                 if (readStream != null)
@@ -261,6 +263,7 @@ namespace TalriTix.Droid
                 var x = new FileStream(destFile, FileMode.Open, FileAccess.Read);
                 byte[] b = new byte[x.Length];
                 x.Read(b, 0, b.Length);
+                x.Close();
 
                 return new AndroidLocalFile(resultingFile, b);
             }

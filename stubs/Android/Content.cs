@@ -218,6 +218,7 @@ namespace Android.Content
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
         public const string ActionInsert = "android.intent.action.INSERT";
+        public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string ExtraStream = "android.intent.extra.STREAM";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
@@ -360,6 +361,8 @@ namespace Android.Content
         public int GetColumnIndex(string columnName) => Array.IndexOf(cols, columnName);
 
         public int GetColumnIndexOrThrow(string columnName) => GetColumnIndex(columnName) is int i && i >= 0 ? i : throw new ArgumentException(columnName);
+
+        public void Close() { }
     }
 }
 
@@ -453,6 +456,7 @@ namespace Android.Database
         string GetString(int columnIndex);
         int GetColumnIndex(string columnName);
         int GetColumnIndexOrThrow(string columnName);
+        void Close();
     }
 }
 

@@ -159,6 +159,8 @@ namespace Java.IO
             Stream.Write(b, off, len);
             Stream.Flush();
         }
+
+        public void Close() => Stream.Dispose();
     }
 
     public class FileOutputStream : OutputStream
