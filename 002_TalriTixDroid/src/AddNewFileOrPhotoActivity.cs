@@ -24,8 +24,8 @@ namespace TalriTix.Droid
     [Activity(Label = "@string/app_name", Icon = "@drawable/ic_launcher", Theme = "@style/CustomAppTheme",
               LaunchMode = LaunchMode.SingleInstance, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation,
               WindowSoftInputMode = SoftInput.AdjustResize | SoftInput.StateHidden)]
-    [IntentFilter(new[] { Intent.ActionSend }, Categories = new[] { Intent.ActionSend }, DataMimeType = "*/*")]
-    [IntentFilter(new[] { Intent.ActionSendMultiple }, Categories = new[] { Intent.ActionSendMultiple }, DataMimeType = "*/*")]
+    [IntentFilter(new[] { Intent.ActionSend }, Categories = new[] { Intent.CategoryDefault }, DataMimeType = "*/*")]
+    [IntentFilter(new[] { Intent.ActionSendMultiple }, Categories = new[] { Intent.CategoryDefault }, DataMimeType = "*/*")]
     public class AddNewFileOrPhotoActivity : MasterActivity
     {
         //search
@@ -153,7 +153,7 @@ namespace TalriTix.Droid
                             this.GetFileInfoFromURI_AndStartFragment();
 
                             UtilitiesHelper.SetSnackBar(myActivity, this.sceneView, BidProjectDetailString.LabelFeedbackStoragePermssionGranted).Show();
-                            this.haveCameraPermission = false;
+                            this.haveStoragePermission = true;
                             this.addPlanRoomItemFragment.linearLayoutAlert.Visibility = ViewStates.Gone;
 
                             if (this.trueFolderSelected != null || this.planRoomRootSelected)
@@ -286,8 +286,8 @@ namespace TalriTix.Droid
                     Java.IO.File file = new Java.IO.File(path);
                     if (file.Exists())
                     {
-                        this.filePathStringList.Insert(i, path);
-                        this.fileNameStringList.Insert(i, FileUtilities.GetFileNameWithExtensionFromPath(path));
+                        this.filePathStringList.Add(path);
+                        this.fileNameStringList.Add(FileUtilities.GetFileNameWithExtensionFromPath(path));
                     }
                     else if (UtilitiesHelper.CheckForNetwork(this))
                     {
@@ -300,8 +300,8 @@ namespace TalriTix.Droid
                         AndroidLocalFile localFile = FileUtilities.DownloadFileFromUri(this, this.fileUriArray[i], temporalDirectory);
                         if (localFile != null)
                         {
-                            this.filePathStringList.Insert(i, localFile.File.Path);
-                            this.fileNameStringList.Insert(i, localFile.File.Name);
+                            this.filePathStringList.Add(localFile.File.Path);
+                            this.fileNameStringList.Add(localFile.File.Name);
                         }
                     }
                 }

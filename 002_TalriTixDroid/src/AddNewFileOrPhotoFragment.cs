@@ -110,7 +110,7 @@ namespace TalriTix.Droid
             buttonGoToZALLENEX.Click -= HandleButtonGoToZALLENEX;
             buttonGoToZALLENEX.Click += delegate
             {
-                addPlanRoomItemActivity.haveCameraPermission = UtilitiesHelper.RequestDangerousPermission(addPlanRoomItemActivity, ZALLENEXAndroidConstants.permissionsStorage, rootView, Core.BidProjectDetailString.LabelStoragePermissionNecesaryToUpload, (int)ZALLENEXAndroidConstants.PERMISSION_CODES.STORAGE_ADD_FROM_OUTSIDE);
+                addPlanRoomItemActivity.haveStoragePermission = UtilitiesHelper.RequestDangerousPermission(addPlanRoomItemActivity, ZALLENEXAndroidConstants.permissionsStorage, rootView, Core.BidProjectDetailString.LabelStoragePermissionNecesaryToUpload, (int)ZALLENEXAndroidConstants.PERMISSION_CODES.STORAGE_ADD_FROM_OUTSIDE);
             };
         }
 
@@ -187,7 +187,7 @@ namespace TalriTix.Droid
                         addPlanRoomItemActivity.RunOnUiThread(() => {
                             textViewUserLabel.Text = Core.GeneralString.LabelUser;
                             textViewUserInfoValue.Text = Core.User.Instance.FullName;
-                            pd.Hide();
+                            pd.Dismiss();
                         });
                     })).Start();
                 }
