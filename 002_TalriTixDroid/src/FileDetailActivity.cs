@@ -216,6 +216,10 @@ namespace TalriTix.Droid
                 newPublishDateOriginal = projectFile.PublishDate;
                 fileDescriptionOriginal = projectFile.Description;
             }
+            else
+            {
+                return;
+            }
 
             EditText editTextItemName;
             TextView editTextItemPublishDate;

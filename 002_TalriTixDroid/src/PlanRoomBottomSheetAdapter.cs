@@ -48,10 +48,11 @@ namespace TalriTix.Droid
                 holder = view.Tag as PlanRoomBottomSheetItem;
 
 
-            if (view == null)
+            if (view == null || holder != this.myFabOptionsList[position])
             {
                 holder = this.myFabOptionsList[position];
                 view = myBidProjectDetailActivity.LayoutInflater.Inflate(Resource.Layout.ItemPlanRoomFabOption, parent, false);
+                view.Tag = holder;
                 holder.itemName = view.FindViewById<TextView>(Resource.Id.textViewItemName);
                 holder.tvLeftIcon = view.FindViewById<TextView>(Resource.Id.tvLeftIcon);
 

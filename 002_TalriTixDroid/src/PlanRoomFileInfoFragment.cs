@@ -209,7 +209,7 @@ namespace TalriTix.Droid
 				{
 					//Get information for File
 					getFileByIdResponse = ProjectDA.GetProjectFileByKey(projectDetailId, fileId);
-					Activity.RunOnUiThread(() =>
+					Activity?.RunOnUiThread(() =>
 					{
 						switch (getFileByIdResponse.Status)
 						{
@@ -314,7 +314,7 @@ namespace TalriTix.Droid
 
 			//QuikView Button
 			//If don't have a link to view, disable it
-			if (getFileByIdResponse.ResponseObject.DeepZoomLink == string.Empty)
+			if (string.IsNullOrEmpty(getFileByIdResponse.ResponseObject.DeepZoomLink))
 			{
 				buttonQuickView.Enabled = false;
 			}

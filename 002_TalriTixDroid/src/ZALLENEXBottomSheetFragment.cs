@@ -12,6 +12,10 @@ namespace TalriTix.Droid
         BidProjectDetailActivity myContext;
         List<PlanRoomBottomSheetItem> myBotomSheetOptionsList;
 
+        public ZALLENEXBottomSheetFragment() : base()
+        {
+        }
+
         public ZALLENEXBottomSheetFragment(BidProjectDetailActivity context, List<PlanRoomBottomSheetItem> botomSheetOptionsList) : base()
         {
             myContext = context;
