@@ -314,7 +314,6 @@ namespace TalriTix.Droid
         {
             if (MainMenu.Instance.menuOpen == false)
             {
-                invitationDetailActivity_self = null;
                 if (SupportFragmentManager.BackStackEntryCount > 1)
                 {
                     base.OnBackPressed();
@@ -444,7 +443,7 @@ namespace TalriTix.Droid
 
         public class BroadCastReceiverUpdateContact : BroadcastReceiver
         {
-            static InvitationDetailActivity invitationDetailActivity;
+            InvitationDetailActivity invitationDetailActivity;
 
             public BroadCastReceiverUpdateContact() { }
 
