@@ -137,7 +137,7 @@ namespace TalriTix.Droid
                     //Hide progress and draw the names
                     myActivity.RunOnUiThread(() =>
                     {
-                        if (responseExcludeContactList.Status != StatusCode.Successful && responseRemovedContactList.Status != StatusCode.Successful)
+                        if (responseExcludeContactList.Status != StatusCode.Successful || responseRemovedContactList.Status != StatusCode.Successful)
                         {
                             Toast.MakeText(myActivity, GeneralString.LabelError, ToastLength.Long).Show();
                         }
