@@ -46,12 +46,14 @@ namespace TalriTix.Droid
 
             TextView txtTitle = view.FindViewById<TextView>(Resource.Id.listTitle);
             txtTitle.Text = companyList[position].title;
+            txtTitle.Tag = companyList[position].projectKey;
             StylesManager.Instance.Set01_Subheadline(txtTitle);
+            if (convertView == null)
             txtTitle.Click += (sender, e) =>
             {
                 // Send data to other activity
-                string locationKey = companyList[position].projectKey;
-                string locationName = companyList[position].title;
+                string locationKey = txtTitle.Tag.ToString();
+                string locationName = txtTitle.Text;
                 LocationDetailActivity.SetAndStartActivity(context, locationKey, locationName, false, null);
             };
             return view;

@@ -46,12 +46,14 @@ namespace TalriTix.Droid
 
             TextView txtTitle = view.FindViewById<TextView>(Resource.Id.listTitle);
             txtTitle.Text = companiesInvitedbyCode[position].companyName;
+            txtTitle.Tag = companiesInvitedbyCode[position].locationKey;
             StylesManager.Instance.Set01_Subheadline(txtTitle);
+            if (convertView == null)
             txtTitle.Click += (sender, e) =>
             {
                 // Send data to other activity
-                string locationKey = companiesInvitedbyCode[position].locationKey;
-                string locationName = companiesInvitedbyCode[position].companyName;
+                string locationKey = txtTitle.Tag.ToString();
+                string locationName = txtTitle.Text;
                 LocationDetailActivity.SetAndStartActivity(context, locationKey, locationName, false, null);
             };
             return view;
