@@ -195,8 +195,8 @@ namespace TalriTix.Droid
                         //Handle the Response
                         HandleComunicationTemplateDetailResponse();
 
-                        //Hide Progress Dialog
-                        progressDialog.Hide();
+                        //Dismiss Progress Dialog
+                        progressDialog.Dismiss();
 
                     });
                 })).Start();
@@ -207,8 +207,6 @@ namespace TalriTix.Droid
         //This Method handles the response of the CommunicationTemplateDetail/ZALLENEX/rs/communicationTemplates/{code} of the ZALLENEX REST API.
         private void HandleComunicationTemplateDetailResponse()
         {
-            communicationTemplateDetailSelected = new CommunicationTemplateDetail();
-
             switch (communicationTemplateDetailResponse.Status)
             {
                 case StatusCode.Successful:

@@ -772,7 +772,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 						}
 						break;
 					}
-					pprogressDialog.Hide();
+					pprogressDialog.Dismiss();
 				});
 			}).Start();
 		}
@@ -833,6 +833,11 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		new Thread((ThreadStart)delegate
 		{
 			addCodes?.Join();
+			if (addCodes != null && postCodeResponse.Status != StatusCode.Successful)
+			{
+				((Activity)invitationCreation_self).RunOnUiThread(progressDialogSendCommunication.Dismiss);
+				return;
+			}
 			myCommunicationRecipient.LocationKey = locationKey;
 			myCommunicationRecipient.ContactKeys = null;
 			myCommunicationRecipient.Codes = Enumerable.Concat(codeSelectedKeys, codesSelectedKeysToAdd).ToList();

@@ -103,7 +103,7 @@ namespace TalriTix.Droid
                             Toast.MakeText(this, invitationResponse.ErrorResponseObject != null ? invitationResponse.ErrorResponseObject.message : invitationResponse.Status + " " + GeneralString.LabelError, ToastLength.Long).Show();
                             break;
                     }
-                    progressDialog.Hide();
+                    progressDialog.Dismiss();
                     swipeRefreshLayout.Refreshing = false;
                 });
             })).Start();

@@ -95,7 +95,7 @@ namespace TalriTix.Droid.Managers
                             Toast.MakeText(myContext, response.ErrorResponseObject != null ? response.ErrorResponseObject.message : response.Status + " " + GeneralString.LabelError, ToastLength.Long).Show();
                             break;
                     }
-                    progressDialog.Hide();
+                    progressDialog.Dismiss();
                 });
             })).Start();
         }
