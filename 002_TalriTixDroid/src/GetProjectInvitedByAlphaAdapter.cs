@@ -49,13 +49,15 @@ namespace TalriTix.Droid
             txtTitle.Tag = companyList[position].projectKey;
             StylesManager.Instance.Set01_Subheadline(txtTitle);
             if (convertView == null)
-            txtTitle.Click += (sender, e) =>
             {
-                // Send data to other activity
-                string locationKey = txtTitle.Tag.ToString();
-                string locationName = txtTitle.Text;
-                LocationDetailActivity.SetAndStartActivity(context, locationKey, locationName, false, null);
-            };
+                txtTitle.Click += (sender, e) =>
+                {
+                    // Send data to other activity
+                    string locationKey = txtTitle.Tag.ToString();
+                    string locationName = txtTitle.Text;
+                    LocationDetailActivity.SetAndStartActivity(context, locationKey, locationName, false, null);
+                };
+            }
             return view;
         }//End GetView
     }

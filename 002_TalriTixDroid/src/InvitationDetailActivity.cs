@@ -176,7 +176,7 @@ namespace TalriTix.Droid
                 new Thread(new ThreadStart(() =>
                {
                    var invitationResponse = InvitationDA.GetOneInvitation(invitationSelectedKey);
-                   invitationDetailActivity_self.RunOnUiThread(() =>
+                   invitationDetailActivity_self?.RunOnUiThread(() =>
                    {
                        switch (invitationResponse.Status)
                        {
@@ -434,6 +434,7 @@ namespace TalriTix.Droid
         {
             base.OnDestroy();
             UnregisterReceiver(receiver);
+            invitationDetailActivity_self = null;
 
         }
 
