@@ -183,22 +183,34 @@ namespace TalriTix.Droid
 				{
 					ZALLENEXGlobal.ParentID = "0";
 
-					this.planRoomResponse = ProjectDA.GetProjectRoot(User.Instance.passportKey, Convert.ToInt32(projectDetailId));
+					Response<PlanRoom> response = ProjectDA.GetProjectRoot(User.Instance.passportKey, Convert.ToInt32(projectDetailId));
 
-					if (this.planRoomResponse.Status == StatusCode.Successful)
+					if (response.Status == StatusCode.Successful)
 					{
-						this.LoadViewsPlanroomRoot(this.planRoomResponse.ResponseObject);
+						this.planRoomResponse = response;
+						this.LoadViewsPlanroomRoot(response.ResponseObject);
 					}
-					else if (this.planRoomResponse.Status == StatusCode.PassportKeyError)
+					else if (response.Status == StatusCode.PassportKeyError)
 					{
 						LoginActivity.GoToLogin(this.Activity);
 					}
+					else
+					{
+						this.Activity?.RunOnUiThread(() => Toast.MakeText(this.Activity, response.ErrorResponseObject?.message ?? response.Status + GeneralString.LabelError, ToastLength.Short).Show());
+					}
 
-					this.Activity.RunOnUiThread(() =>
+					this.Activity?.RunOnUiThread(() =>
 				   {
 						progressDialog.Hide(); // hide progress bar
+						swipeToRefreshPlanRoom_Fragment.Refreshing = false;
+						swipeToRefresh_EmptyView.Refreshing = false;
 					});
 				})).Start();
+			}
+			else
+			{
+				swipeToRefreshPlanRoom_Fragment.Refreshing = false;
+				swipeToRefresh_EmptyView.Refreshing = false;
 			}
 		}
 
@@ -268,7 +280,7 @@ namespace TalriTix.Droid
 			files = planRoomResponseObject.PlanRoomFiles;
 
 			// Update the UI
-			this.Activity.RunOnUiThread(() =>
+			this.Activity?.RunOnUiThread(() =>
 			{
 				if (folders.Count != 0 || sets.Count != 0 || files.Count != 0)
 				{

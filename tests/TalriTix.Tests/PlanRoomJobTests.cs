@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using TalriTix.Core;
 using TalriTix.Core.ViewModels.Common;
+using TalriTix.Core.ViewModels.Global;
 using Xunit;
 
 namespace TalriTix.Tests
@@ -200,6 +201,24 @@ namespace TalriTix.Tests
             Do("type editTextFileName \\n", "tap linearLayoutMasterRightButtons.0");
 
             Assert.Contains("toast: File name is required.", Screen);
+        }
+
+        [Fact]
+        public void ARefreshTheServerCannotAnswerStopsSpinningAndSaysSo()
+        {
+            OpenPlanRoom("Riverside Medical");
+            string api = ZALLENEXGlobal.apiUrl;
+            ZALLENEXGlobal.apiUrl = "http://127.0.0.1:1/api/";
+            try
+            {
+                Do("tap swipeToRefreshPlanRoom_Fragment");
+            }
+            finally
+            {
+                ZALLENEXGlobal.apiUrl = api;
+            }
+            Assert.DoesNotContain("still busy", Screen);
+            Assert.Contains("toast: NetworkError Error", Screen);
         }
     }
 }
