@@ -190,7 +190,7 @@ namespace TalriTix.Droid
 								break;
 
 							case StatusCode.ServerError:
-								Toast.MakeText(myContext, GeneralString.LabelClientError, ToastLength.Long).Show();
+								Toast.MakeText(myContext, GeneralString.LabelFeedbackServerError, ToastLength.Long).Show();
 								myContext.OnBackPressed();
 								break;
 

@@ -161,7 +161,7 @@ namespace TalriTix.Droid
                     }
 
 
-                    Activity.RunOnUiThread(() =>
+                    Activity?.RunOnUiThread(() =>
                     {
                         if (planRoomResponse != null)
                         {
@@ -259,6 +259,11 @@ namespace TalriTix.Droid
                         swipeToRefresh_EmptyView.Refreshing = false;
                     });
                 })).Start();
+            }
+            else
+            {
+                swipeToRefresh_Fragment.Refreshing = false;
+                swipeToRefresh_EmptyView.Refreshing = false;
             }
         }
 

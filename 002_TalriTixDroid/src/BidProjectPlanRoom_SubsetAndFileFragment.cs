@@ -144,7 +144,7 @@ namespace TalriTix.Droid
                     if (planRoomResponse == null)
                         this.planRoomResponse = ProjectDA.GetProjectSubsetsAndFiles(Convert.ToInt32(projectDetailId), Convert.ToInt32(setId));
 
-                    Activity.RunOnUiThread(() =>
+                    Activity?.RunOnUiThread(() =>
                     {
                         if (planRoomResponse != null)
                         {
@@ -205,7 +205,7 @@ namespace TalriTix.Droid
                                     break;
 
                                 default:
-                                    Toast.MakeText(this.Activity, planRoomResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+                                    Toast.MakeText(this.Activity, planRoomResponse.ErrorResponseObject?.message ?? planRoomResponse.Status + GeneralString.LabelError, ToastLength.Long).Show();
                                     break;
                             }
                         }
@@ -216,6 +216,11 @@ namespace TalriTix.Droid
                         progressDialog.Dismiss();
                     } );
                 })).Start();
+            }
+            else
+            {
+                swipeToRefresh_Fragment.Refreshing = false;
+                swipeToRefresh_EmptyView.Refreshing = false;
             }
         }
 

@@ -130,7 +130,7 @@ namespace TalriTix.Droid
                 Java.Interop.JavaObjectExtensions.JavaCast<SearchView>(MenuItemCompat.GetActionView(item)).QueryTextChange += (sender, e) =>
                 {
                     var filterText = e.NewText.ToLower();
-                    bidProjectsListFragment.DoFilter(filterText);
+                    bidProjectsListFragment?.DoFilter(filterText);
                 };
             }
             return base.OnOptionsItemSelected(item);
