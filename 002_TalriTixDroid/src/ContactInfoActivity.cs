@@ -390,22 +390,10 @@ namespace TalriTix.Droid
                                 if (contactDetail.mobile != string.Empty)
                                 {
                                     StylesManager.Instance.SetAppOrangeIcon_Headline(textViewMobileIcon);
-                                    textViewMobileValue.Click -= (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.MakeACall(self, contactDetail.mobile);
-                                    };
-                                    textViewMobileValue.Click += (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.MakeACall(self, contactDetail.mobile);
-                                    };
-                                    textViewMobileIcon.Click -= (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.MakeACall(self, contactDetail.mobile);
-                                    };
-                                    textViewMobileIcon.Click += (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.MakeACall(self, contactDetail.mobile);
-                                    };
+                                    textViewMobileValue.Click -= HandleCallMobile;
+                                    textViewMobileValue.Click += HandleCallMobile;
+                                    textViewMobileIcon.Click -= HandleCallMobile;
+                                    textViewMobileIcon.Click += HandleCallMobile;
                                 }
                                 else
                                 {
@@ -417,22 +405,10 @@ namespace TalriTix.Droid
                                 if (contactDetail.phone != string.Empty)
                                 {
                                     StylesManager.Instance.SetAppOrangeIcon_Headline(textViewPhoneIcon);
-                                    textViewPhoneValue.Click -= (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.MakeACall(self, contactDetail.phone);
-                                    };
-                                    textViewPhoneValue.Click += (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.MakeACall(self, contactDetail.phone);
-                                    };
-                                    textViewPhoneIcon.Click -= (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.MakeACall(self, contactDetail.phone);
-                                    };
-                                    textViewPhoneIcon.Click += (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.MakeACall(self, contactDetail.phone);
-                                    };
+                                    textViewPhoneValue.Click -= HandleCallPhone;
+                                    textViewPhoneValue.Click += HandleCallPhone;
+                                    textViewPhoneIcon.Click -= HandleCallPhone;
+                                    textViewPhoneIcon.Click += HandleCallPhone;
                                 }
                                 else
                                 {
@@ -444,22 +420,10 @@ namespace TalriTix.Droid
                                 if (contactDetail.email != string.Empty)
                                 {
                                     StylesManager.Instance.SetAppOrangeIcon_Headline(textViewEmailIcon);
-                                    textViewEmailValue.Click -= (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.SendEmail(self, contactDetail.email);
-                                    };
-                                    textViewEmailValue.Click += (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.SendEmail(self, contactDetail.email);
-                                    };
-                                    textViewEmailIcon.Click -= (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.SendEmail(self, contactDetail.email);
-                                    };
-                                    textViewEmailIcon.Click += (object sender, EventArgs e) =>
-                                    {
-                                        UtilitiesHelper.SendEmail(self, contactDetail.email);
-                                    };
+                                    textViewEmailValue.Click -= HandleSendEmail;
+                                    textViewEmailValue.Click += HandleSendEmail;
+                                    textViewEmailIcon.Click -= HandleSendEmail;
+                                    textViewEmailIcon.Click += HandleSendEmail;
                                 }
                                 else
                                 {
@@ -533,6 +497,7 @@ namespace TalriTix.Droid
                     textViewContactInfoLeft1_Title.Text = ContactInfoString.LabelFax + ":";
                     textViewContactInfoLeft2_TItle.Text = ContactInfoString.LabelTimeZone + ":";
                     textViewContactInfoRight1_Value.Text = contactDetail.fax;
+                    textViewContactInfoRight2_Value.Text = string.Empty;
                     if (contactDetail.timeZone != null)
                     {
                         textViewContactInfoRight2_Value.Text = contactDetail.timeZone.fullName;
@@ -595,6 +560,21 @@ namespace TalriTix.Droid
         private void HandleSaveContact(object sender, EventArgs e)
         {
             UtilitiesHelper.AddContact(self, contactDetail.GetFullName(), contactDetail.title, contactDetail.email, contactDetail.mobile, contactDetail.phone, contactDetail.fax);        
+        }
+
+        private void HandleCallMobile(object sender, EventArgs e)
+        {
+            UtilitiesHelper.MakeACall(self, contactDetail.mobile);
+        }
+
+        private void HandleCallPhone(object sender, EventArgs e)
+        {
+            UtilitiesHelper.MakeACall(self, contactDetail.phone);
+        }
+
+        private void HandleSendEmail(object sender, EventArgs e)
+        {
+            UtilitiesHelper.SendEmail(self, contactDetail.email);
         }
 
         private bool RequestReadAndWriteContactsPermission()

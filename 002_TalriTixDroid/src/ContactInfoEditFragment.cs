@@ -285,6 +285,7 @@ namespace TalriTix.Droid
                                     {
                                         ContactInfoActivity.SetAndStartActivity(contactInfoEditContext, patchContactResponse.ResponseObject.contactKey, false);
                                     }
+                                    contactInfoEditContext.Finish();
                                     break;                                
                                 case StatusCode.SerializationError:
                                     Toast.MakeText(contactInfoEditContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Short).Show();
@@ -307,8 +308,7 @@ namespace TalriTix.Droid
                                     }
                                     break;
                             }
-                            progressDialog.Hide();
-                            contactInfoEditContext.Finish();
+                            progressDialog.Dismiss();
                         });
                     })).Start();
                 }               
@@ -719,7 +719,7 @@ namespace TalriTix.Droid
         void SetTimeZoneSpinner()
         {
             spinnerTimeZoneHandler.LoadSpinner(contactInfoEditContext, timeZoneNamesList);
-            if (String.IsNullOrWhiteSpace(myContactInfo.timeZone.timeZoneKey))
+            if (String.IsNullOrWhiteSpace(myContactInfo.timeZone?.timeZoneKey))
             {
                 foreach (ZALLENEXTimeZone timeZone in timeZoneList)
                 {
@@ -731,7 +731,7 @@ namespace TalriTix.Droid
                     }
                 }
 
-                if (String.IsNullOrEmpty(myContactInfo.timeZone.timeZoneKey))
+                if (String.IsNullOrEmpty(myContactInfo.timeZone?.timeZoneKey))
                 {
                     timeZoneSelected = timeZoneList[1];
                     myContactInfo.SetTimeZone(timeZoneSelected);

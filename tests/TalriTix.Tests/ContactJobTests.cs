@@ -1,4 +1,5 @@
 using System.Linq;
+using Newtonsoft.Json;
 using TalriTix.Core;
 using Xunit;
 
@@ -134,6 +135,22 @@ namespace TalriTix.Tests
             Assert.DoesNotContain("buttonChooseLocation", Screen);
             Do("type editTextContactFirstNameValue Thomas", Save);
             Assert.Equal("42", ContactDA.GetContactsByText("thomas").ResponseObject.Single().contactKey);
+        }
+
+        [Fact]
+        public void ACardWithoutATimeZoneShowsNoneCallsOnceAfterAnEditAndAFailedSaveKeepsTheForm()
+        {
+            LogIn();
+            string key = LocationDA.PostCompanyLocationContact("31", JsonConvert.DeserializeObject<Contact>("{firstName:'Zoe',lastName:'Notz',title:'Site Lead',mobile:'3035550198',timeZone:null}")).ResponseObject.contactKey;
+            Search("notz");
+            Do("item recyclerView 1");
+            Assert.DoesNotContain("Site Lead", Do("tap textViewArrowRight"));
+            Do("tap linearLayoutMasterRightButtons.0", "type editTextContactCompanyTitleValue Site Manager", Save);
+            Assert.Equal(2, Do("tap textViewMobileValue").Split("data=tel:").Length);
+            Do("tap linearLayoutMasterRightButtons.0", "type editTextContactCompanyTitleValue Site Boss");
+            ContactDA.DeleteContact(key);
+            Assert.Contains("toast: Request failed", Do(Save));
+            Assert.Contains("editTextContactCompanyTitleValue (EditText): \"Site Boss\"", Screen);
         }
     }
 }
