@@ -128,6 +128,7 @@ namespace TalriTix.Droid
             if (newFilteredList.Count == 0)
             {
                 emptyView.Visibility = ViewStates.Visible;
+                recyclerView.SetAdapter(null);
                 return;
             }
             else

@@ -86,7 +86,7 @@ namespace TalriTix.Droid
             if (requestCode == Convert.ToInt32(CompanyEditActions.ADD))
             {
                 //IfResult.Ok, means new contact added, refresh the list, mark with true
-                if (resultCode == Result.Ok)
+                if (resultCode == Result.Ok && locationContactsListFragment != null)
                 {
                     locationContactsListFragment.swipeToRefreshLayout.Refreshing = true;
                 }
@@ -187,7 +187,7 @@ namespace TalriTix.Droid
                 {
                     //Action performed when user enters/changes text 
                     string text = e.NewText.ToLower();
-                    locationContactsListFragment.DoFilter(text);
+                    locationContactsListFragment?.DoFilter(text);
                 };
 
             }
