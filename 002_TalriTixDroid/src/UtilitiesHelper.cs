@@ -268,8 +268,10 @@ namespace TalriTix.Droid
             Android.Database.ICursor cursor = new Android.Content.CursorLoader(context, lookupUri, projection, selection, selectionArgs, null).LoadInBackground();
             if (cursor.Count > 0)
             {
+                cursor.Close();
                 return true;
             }
+            cursor.Close();
             return false;
         }
 

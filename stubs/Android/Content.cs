@@ -360,6 +360,8 @@ namespace Android.Content
         public int GetColumnIndex(string columnName) => Array.IndexOf(cols, columnName);
 
         public int GetColumnIndexOrThrow(string columnName) => GetColumnIndex(columnName) is int i && i >= 0 ? i : throw new ArgumentException(columnName);
+
+        public void Close() { }
     }
 }
 
@@ -453,6 +455,7 @@ namespace Android.Database
         string GetString(int columnIndex);
         int GetColumnIndex(string columnName);
         int GetColumnIndexOrThrow(string columnName);
+        void Close();
     }
 }
 
