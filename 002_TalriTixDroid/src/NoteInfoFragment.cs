@@ -185,7 +185,7 @@ namespace TalriTix.Droid
             IniitalizeUserSpinner();
 
             //Follow Up Date
-            invitationNote.FollowUpDate = invitationNote.FollowUpDate is { } ? invitationNote.FollowUpDate.Value : DateTime.Now;
+            invitationNote.FollowUpDate = invitationNote.FollowUpDate is { } ? invitationNote.FollowUpDate.Value : DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
             textViewSimulateSpinnerFollowUp.Text = invitationNote.FollowUpDate.Value.ToString("MM-dd-yyyy");
             textViewSimulateSpinnerFollowUp.Click += (sender, e) => { CustomDialog.ShowDatePickerDialog(invitationNotesContext, textViewSimulateSpinnerFollowUp, true); };
 
@@ -445,9 +445,9 @@ namespace TalriTix.Droid
                                 else
                                 {
                                     int userPosition = userProjectManagers.FindIndex(u => u.userKey == invitationNote.User.userKey);
-                                    string userName = userProjectManagers[userPosition].FullName;
+                                    string userName = userPosition < 0 ? invitationNote.User.FullName : userProjectManagers[userPosition].FullName;
                                     spinnerSelectUserHandler.SetSpinnerValueAndUpdatePosition(userPosition, userName);
-                                    userSelected = userProjectManagers.Find(u => u.userKey == invitationNote.User.userKey);
+                                    userSelected = userProjectManagers.Find(u => u.userKey == invitationNote.User.userKey) ?? invitationNote.User;
                                     invitationNote.User = userSelected;
                                     newInvitationNote.User = userSelected;
                                 }

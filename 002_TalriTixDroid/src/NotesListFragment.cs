@@ -122,6 +122,10 @@ namespace TalriTix.Droid
 					});
 				})).Start();
 			}
+			else
+			{
+				swipeToRefreshLayout.Refreshing = false;
+			}
 		}
 
 		public void HandleNoteRowClick(object sender, int position)
