@@ -211,6 +211,10 @@ namespace TalriTix.Droid
                     }));
                 })).Start();
             }
+            else
+            {
+                SwipeToRefresh.Refreshing = false;
+            }
         }
         static void HanddleCertificationResponse()
         {
@@ -415,7 +419,6 @@ namespace TalriTix.Droid
                                 break;
                         }
                         progress.Hide();
-                        myContext.Finish();
                     }));
                 })).Start();
             }

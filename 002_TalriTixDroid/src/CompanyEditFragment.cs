@@ -206,17 +206,17 @@ namespace TalriTix.Droid
             StylesManager.Instance.Set01_Button(buttonDismiss);
 
             //get visibilities for checkboxes
-            if (!User.Instance.CanManageLocationDoNotuse(myLocationInfo.UserLocationManager.UserKey) && !User.Instance.CanManageLocationOutOfBusiness(myLocationInfo.UserLocationManager.UserKey))
+            if (!User.Instance.CanManageLocationDoNotuse(myLocationInfo.UserLocationManager?.UserKey) && !User.Instance.CanManageLocationOutOfBusiness(myLocationInfo.UserLocationManager?.UserKey))
             {
                 linearLayoutCheckBoxes.Visibility = ViewStates.Gone;
             }
             else
             {
-                if (!User.Instance.CanManageLocationDoNotuse(myLocationInfo.UserLocationManager.UserKey))
+                if (!User.Instance.CanManageLocationDoNotuse(myLocationInfo.UserLocationManager?.UserKey))
                 {
                     checkBoxDoNotUse.Visibility = ViewStates.Gone;
                 }
-                if (!User.Instance.CanManageLocationOutOfBusiness(myLocationInfo.UserLocationManager.UserKey))
+                if (!User.Instance.CanManageLocationOutOfBusiness(myLocationInfo.UserLocationManager?.UserKey))
                 {
                     checkBoxOutOfBusiness.Visibility = ViewStates.Gone;
                 }
@@ -326,6 +326,7 @@ namespace TalriTix.Droid
                                 returnIntent.PutExtras(mybundle);
 
                                 myContext.SetResult(Result.Ok, returnIntent);
+                                myContext.Finish();
                                 break;
                             case StatusCode.SerializationError:
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
@@ -352,7 +353,6 @@ namespace TalriTix.Droid
                                 break;
                         }
                         progressDialog.Hide();
-                        myContext.Finish();
 
                     });
                 })).Start();
@@ -455,7 +455,7 @@ namespace TalriTix.Droid
                 {
                     editTextContractLimit.AfterTextChanged -= HandleChangesInCompanyInfo;
                     editTextContractLimit.Text = Regex.Replace(editTextContractLimit.Text, @"\D", string.Empty);
-                    newCompanyInfo.SetContractLimit(editTextContractLimit.Text);
+                    newCompanyInfo.SetContractLimit(Regex.Replace(editTextContractLimit.Text, @"\D", string.Empty));
                     editTextContractLimit.SetSelection(editTextContractLimit.Length());
                     editTextContractLimit.AfterTextChanged += HandleChangesInCompanyInfo;
                 }

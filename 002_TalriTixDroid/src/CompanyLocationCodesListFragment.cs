@@ -161,7 +161,8 @@ namespace TalriTix.Droid
 				recyclerView.SetAdapter(companyCodesAdapter);
 				fastScroller.SetRecyclerView(recyclerView);
 
-				companyCodesAdapter.ItemLongClick -= HandleCodeRowLongClick;
+				companyCodesAdapter.ItemClick += HandleCodeRowClick;
+				companyCodesAdapter.ItemLongClick += HandleCodeRowLongClick;
 			}
 		}
 
@@ -179,11 +180,11 @@ namespace TalriTix.Droid
 				var t = new Thread(() =>
 				{
 					codesByLocationIdResponse = CodeDA.GetCodes(null, locationDetailActivity_self.myCompanyAndLocationDetail.LocationInformation.locationKey, Response.GetSetOptions.Nothing);
-					locationDetailActivity_self.myCompanyAndLocationDetail.Codes = codesByLocationIdResponse.ResponseObject;
 					locationDetailActivity_self.RunOnUiThread(() =>
 					{
 						if (codesByLocationIdResponse.Status == StatusCode.Successful)
 						{
+							locationDetailActivity_self.myCompanyAndLocationDetail.Codes = codesByLocationIdResponse.ResponseObject;
 							emptyView.Visibility = ViewStates.Gone;
 
 							codeDictionary = CodeDA.GetCompanyCodesIndexedTable(codesByLocationIdResponse.ResponseObject, string.Empty);
@@ -634,16 +635,16 @@ namespace TalriTix.Droid
 						codeKeys.Add(selectedCodeList[i].codeKey);
 					}
 
-					for(int i = 0;i<selectedCodeList.Count;i++)
-					{
-						locationDetailActivity_self.myCompanyAndLocationDetail.Codes.Remove(selectedCodeList[i]);
-					}
 					deleteCompanyCodeResponse = LocationDA.DeleteCompanyLocationCodeBatch(locationDetailActivity_self.myCompanyAndLocationDetail.LocationInformation.locationKey, codeKeys);
 
 					locationDetailActivity_self.RunOnUiThread(() =>
 					{
 						if (deleteCompanyCodeResponse.Status == StatusCode.Successful)
 						{
+							for(int i = 0;i<selectedCodeList.Count;i++)
+							{
+								locationDetailActivity_self.myCompanyAndLocationDetail.Codes.Remove(selectedCodeList[i]);
+							}
 							Toast.MakeText(locationDetailActivity_self, ContactListString.LabelActionSuccessful, ToastLength.Long).Show();
 						}
 						else

@@ -77,7 +77,7 @@ namespace TalriTix.Droid
 			SwipeToRefresh.SetColorSchemeColors(colors);
 			SwipeToRefresh.Refresh += SwipeToRefreshLocationsContact_Refresh;
 
-			if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager.UserKey))
+			if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager?.UserKey))
             {
 				((LocationDetailActivity)myContext).fabInMaster.Visibility = ViewStates.Visible;
 			}
@@ -136,7 +136,7 @@ namespace TalriTix.Droid
 
                 locationCertificationsAdapter = new GetLocationCertificationsAdapter(myContext, ((LocationDetailActivity)myContext).myCompanyAndLocationDetail.LocationCertifications, ((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation);
 				recyclerViewCertifications.SetAdapter(locationCertificationsAdapter);
-                if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager.UserKey)) {
+                if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager?.UserKey)) {
 
 					((LocationDetailActivity)myContext).fabInMaster.Visibility = ViewStates.Visible;
 
@@ -209,13 +209,13 @@ namespace TalriTix.Droid
 			myContext.ClearLeftAndRightButtons();
             myContext.RemoveTitle();
 			if (selectedRows.Count == 1) {
-                if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager.UserKey))
+                if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager?.UserKey))
                 {
                     myContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\ue03a"), HandleEditCertificationButtonClick, myContext));
                     myContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\ue036"), HandleRemoveCertificationsButtonClick, myContext));
                 }
 			} else {
-                if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager.UserKey)) {
+                if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager?.UserKey)) {
 					myContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\ue036"), HandleRemoveCertificationsButtonClick, myContext));
 				}
 			}
@@ -263,11 +263,11 @@ namespace TalriTix.Droid
                 myContext.LeftButtons.Add(new NavigationBarButton(selectedRows.Count + "   " + CompanyDetailString.LabelToolbarSelected, (object sender, EventArgs e) => {
                 }, myContext));
 
-                if (selectedRows.Count == 1 && User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager.UserKey)) {
+                if (selectedRows.Count == 1 && User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager?.UserKey)) {
 					myContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\ue03a"), HandleEditCertificationButtonClick, myContext));
 				}
 
-				if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager.UserKey)) {
+				if (User.Instance.CanManageLocationCertification(((LocationDetailActivity)myContext).myCompanyAndLocationDetail.locationInformation.UserLocationManager?.UserKey)) {
                     myContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\ue036"), HandleRemoveCertificationsButtonClick, myContext));
 				}
 			}
@@ -324,7 +324,7 @@ namespace TalriTix.Droid
             List<LocationCertification> realLocationCertifications = ((LocationDetailActivity)myContext).myCompanyAndLocationDetail.LocationCertifications;
 
 
-			List<LocationCertification> auxLocationCertifications = realLocationCertifications;
+			List<LocationCertification> auxLocationCertifications = new List<LocationCertification>(realLocationCertifications);
 
 			connectionON = UtilitiesHelper.CheckForNetwork(myContext);
 
@@ -352,12 +352,12 @@ namespace TalriTix.Droid
 
 					myContext.RunOnUiThread(() => {
 
+						((LocationDetailActivity)myContext).myCompanyAndLocationDetail.LocationCertifications = auxLocationCertifications;
 						if (removeCertificationsResponse.Status == StatusCode.Successful)
 						{
 							progressDialog.Hide();
 							Toast.MakeText(myContext, ContactListString.LabelActionSuccessful, ToastLength.Long).Show();
 							ShowLocationCertificationList();
-							((LocationDetailActivity)myContext).myCompanyAndLocationDetail.LocationCertifications = auxLocationCertifications;
 						}
 						else
 						{

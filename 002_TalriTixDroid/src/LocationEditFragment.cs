@@ -183,7 +183,7 @@ namespace TalriTix.Droid
             textViewInternalOfficeTitle = rootView.FindViewById<TextView>(Resource.Id.textView_HRLocation_TitleHeader_2);
             textViewInternalOfficeTitle.Text = CompanyDetailString.LabelInternalOffice;
             StylesManager.Instance.Set02_Body1(textViewInternalOfficeTitle);
-            if (!User.Instance.CanManageLocationInternalOffice(myLocationInfo.UserLocationManager.UserKey))
+            if (!User.Instance.CanManageLocationInternalOffice(myLocationInfo.UserLocationManager?.UserKey))
             {
                 linearLayoutInternalOffice.Visibility = ViewStates.Gone;
             }
@@ -373,6 +373,7 @@ namespace TalriTix.Droid
                                     Android.Content.Intent intent = new Android.Content.Intent();
                                     intent.PutExtras(b);
                                     myContext.SetResult(Android.App.Result.Ok, intent);
+                                    myContext.Finish();
                                     break;
                                 case StatusCode.SerializationError:
                                     Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
@@ -403,7 +404,6 @@ namespace TalriTix.Droid
                             }
 
                             progressDialog.Hide();
-                            myContext.Finish();
                         });
                     })).Start();
                 }
@@ -836,7 +836,7 @@ namespace TalriTix.Droid
                     }
                     spinnerManagedByHandler.LoadSpinner(myContext, managedNamesList);
 
-                    if (string.IsNullOrEmpty(myLocationInfo.UserLocationManager.UserKey))
+                    if (string.IsNullOrEmpty(myLocationInfo.UserLocationManager?.UserKey))
                     {
                         managedSelected = managedResponseList[0];
                         myLocationInfo.SetUserLocationManager(managedSelected);
@@ -1103,6 +1103,8 @@ namespace TalriTix.Droid
                     }
                     else
                     {
+                        stateSelected = stateResponseList[0];
+                        spinnerStateHandler.SetSpinnerValueAndUpdatePosition(0, stateSelected.name);
                         for (int i = 0; i < stateResponseList.Count; i++)
                         {
                             if (stateResponseList[i].stateKey == myLocationInfo.PhysicalAddress.state.stateKey)
@@ -1423,7 +1425,7 @@ namespace TalriTix.Droid
                                 LoginActivity.GoToLogin(myContext);
                                 break;
                             default:
-                                Toast.MakeText(myContext, companyLocationDetailResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+                                Toast.MakeText(myContext, companyLocationDetailResponse.ErrorResponseObject?.message ?? companyLocationDetailResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
                                 break;
                         }
 

@@ -295,7 +295,7 @@ namespace TalriTix.Droid
                 buttonAddLocation.Visibility = ViewStates.Gone;
             }
 
-            var selectedUserKey = locationDetailContext.myCompanyAndLocationDetail.locationInformation.UserLocationManager.UserKey;
+            var selectedUserKey = locationDetailContext.myCompanyAndLocationDetail.locationInformation.UserLocationManager?.UserKey;
             if (!User.Instance.CanManageCompanyQualifications(selectedUserKey))
             {
                 textViewQualificationsTitle.Visibility = ViewStates.Gone;

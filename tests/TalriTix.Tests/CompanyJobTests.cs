@@ -188,5 +188,50 @@ namespace TalriTix.Tests
 
             Assert.Equal("98-765-4321", Stored("Granite Peak Concrete (Pueblo)").locationInformation.duns.Single());
         }
+
+        // A company with one location in Arizona, for one test alone.
+        string NewCompany(string name)
+        {
+            var details = new CompanyLocationDetails();
+            details.companyInformation.SetCompanyName(name);
+            details.locationInformation.SetLocationName("Tempe");
+            details.locationInformation.PhysicalAddress.state = new State { stateKey = "3", name = "Arizona" };
+            return TalriTix.Core.DataAccess.CompanyDA.PostCompanyWithLocation(details).ResponseObject.companyInformation.companyKey;
+        }
+
+        [Fact]
+        public void ACompanyEditTheServerRefusesKeepsTheFormOpen()
+        {
+            LogIn();
+            string company = NewCompany("Mesa Drywall");
+            Menu("Companies A-Z");
+            Pick("recyclerView", "Mesa Drywall (Tempe)");
+            Do("tap buttonEditCompanyInfo", "type EditText_Company_Website www.mesadrywall.example");
+            TalriTix.Core.DataAccess.CompanyDA.DeleteCompany(company);
+            Assert.Contains("EditText_Company_Website (EditText): \"www.mesadrywall.example\"", Do(Save));
+        }
+
+        [Fact]
+        public void ALocationEditTheServerRefusesKeepsTheFormOpen()
+        {
+            LogIn();
+            string company = NewCompany("Yuma Roofing");
+            Menu("Companies A-Z");
+            Do("holditem recyclerView " + Row("recyclerView", "Yuma Roofing (Tempe)"), "dialog Edit", "type textView_HRLocation_TitleHeaderValue_1 Mesa");
+            TalriTix.Core.DataAccess.CompanyDA.DeleteCompany(company);
+            Assert.Contains("textView_HRLocation_TitleHeaderValue_1 (EditText): \"Mesa\"", Do(Save));
+        }
+
+        [Fact]
+        public void ALocationMovedToAnotherCountryDropsTheOldCountrysState()
+        {
+            LogIn();
+            NewCompany("Tempe Tile");
+            Menu("Companies A-Z");
+            Do("holditem recyclerView " + Row("recyclerView", "Tempe Tile (Tempe)"), "dialog Edit");
+            Choose("linearLayout_HRLocation_CountryValueContainer", "Canada");
+            Do(Save);
+            Assert.NotEqual("Arizona", Stored("Tempe Tile (Tempe)").locationInformation.PhysicalAddress.state?.name);
+        }
     }
 }

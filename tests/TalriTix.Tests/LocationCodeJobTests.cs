@@ -90,5 +90,30 @@ namespace TalriTix.Tests
             Do("item rvListViewWithoutSearchView " + Row("rvListViewWithoutSearchView", "MBE"));
             Assert.Contains("editTextCertificationNumberValue (EditText): \"\"", Screen);
         }
+
+        [Fact]
+        public void ACodeFoundBySearchCanBeSelected()
+        {
+            Tab("Granite Peak Concrete (Denver)", 2);
+            Assert.Contains("1   selected", Do("menu action_search", "type action_search mason", "holditem recyclerView 1"));
+        }
+
+        [Fact]
+        public void CodesStayShownWhenTheServerFailsToDeleteOrRefreshThem()
+        {
+            Tab("Bluebird Electric (Bogota)", 2);
+            LocationDA.DeleteCompanyLocation("35");
+            Assert.Contains("22 00 00 - Plumbing", Do("holditem recyclerView 1", Save, "dialog OK"));
+            Assert.Contains("22 00 00 - Plumbing", Do("tap swipeToRefreshLayout", "tap fabInMaster", "back"));
+        }
+
+        [Fact]
+        public void ACertificationEditTheServerRefusesKeepsTheFormOpen()
+        {
+            Tab("Summit Steel Erectors (Salt Lake City)", 3);
+            Do("item recyclerViewLocationsContacts 0", "type editTextCertificationNumberValue OSHA-1");
+            CertificationDA.DeleteLocationCertification("312", "33");
+            Assert.Contains("editTextCertificationNumberValue (EditText): \"OSHA-1\"", Do(Save));
+        }
     }
 }
