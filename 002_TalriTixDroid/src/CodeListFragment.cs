@@ -144,7 +144,7 @@ namespace TalriTix.Droid
 
                             //Stop the refreshing animation if we do swipe to refresh
                             swipeToRefreshLayout.Refreshing = false;
-                            progressDialog.Hide();
+                            progressDialog.Dismiss();
                         });
 
                     }).Start();
@@ -229,7 +229,7 @@ namespace TalriTix.Droid
 
                             //Stop the refreshing animation if we do swipe to refresh
                             swipeToRefreshLayout.Refreshing = false;
-                            progressDialog.Hide();
+                            progressDialog.Dismiss();
                             ((BidProjectDetailActivity)myContext).searchItem.CollapseActionView();
                         } );
 

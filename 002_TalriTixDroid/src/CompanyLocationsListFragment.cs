@@ -342,6 +342,12 @@ namespace TalriTix.Droid
                 }
                 catch (FormatException)
                 {
+                    myContext.RunOnUiThread(() =>
+                    {
+                        Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
+                        progressDialog.Hide();
+                        swipeToRefreshLayout.Refreshing = false;
+                    });
                 }
             }).Start();
         }
@@ -421,6 +427,12 @@ namespace TalriTix.Droid
 				}
 				catch (FormatException)
 				{
+					myContext.RunOnUiThread(() =>
+					{
+						Toast.MakeText(myContext, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
+						progressDialog.Hide();
+						swipeToRefreshLayout.Refreshing = false;
+					});
 				}
 			}).Start();
 		}
