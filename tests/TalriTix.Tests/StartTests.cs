@@ -6,6 +6,12 @@ namespace TalriTix.Tests
     // Jobs 1a, 1b, 2a, 2b, 15 and 16: log in, the dashboard's notifications and their detail, About, Support, log out.
     public class StartTests : DeviceTest
     {
+        static void ExpireThePassport()
+        {
+            WebResponseProvider.Client.DefaultRequestHeaders.Remove("PassportKey");
+            WebResponseProvider.Client.DefaultRequestHeaders.Add("PassportKey", "expired");
+        }
+
         [Fact]
         public void LoggingInOpensTheDashboardWithTheUsersNotifications()
         {
@@ -75,8 +81,7 @@ namespace TalriTix.Tests
         {
             LogIn();
             Do("item recyclerV 0");
-            WebResponseProvider.Client.DefaultRequestHeaders.Remove("PassportKey");
-            WebResponseProvider.Client.DefaultRequestHeaders.Add("PassportKey", "expired");
+            ExpireThePassport();
 
             Do("back");
 
@@ -89,8 +94,7 @@ namespace TalriTix.Tests
         {
             LogIn();
             Menu("Companies A-Z");
-            WebResponseProvider.Client.DefaultRequestHeaders.Remove("PassportKey");
-            WebResponseProvider.Client.DefaultRequestHeaders.Add("PassportKey", "expired");
+            ExpireThePassport();
 
             Assert.Contains("== LoginActivity", Pick("recyclerView", "Bluebird Electric (Boise)"));
             Assert.Contains("the app is closed", Do("back"));
