@@ -152,7 +152,7 @@ namespace TalriTix.Droid
                         {
                             this.GetFileInfoFromURI_AndStartFragment();
 
-                            UtilitiesHelper.SetSnackBar(myActivity, this.sceneView, BidProjectDetailString.LabelFeedbackStoragePermssionGranted).Show();
+                            UtilitiesHelper.SetSnackBar(myActivity, this.sceneView, BidProjectDetailString.LabelFeedbackStoragePermissionGranted).Show();
                             this.haveStoragePermission = true;
                             this.addPlanRoomItemFragment.linearLayoutAlert.Visibility = ViewStates.Gone;
 
@@ -177,7 +177,7 @@ namespace TalriTix.Droid
                     {
                         if (this.addPlanRoomItemFragment != null)
                         {
-                            UtilitiesHelper.SetSnackBar(myActivity, this.sceneView, BidProjectDetailString.LabelFeedbackStoragePermssionDenied).Show();
+                            UtilitiesHelper.SetSnackBar(myActivity, this.sceneView, BidProjectDetailString.LabelFeedbackStoragePermissionDenied).Show();
                             this.addPlanRoomItemFragment.linearLayoutAlert.Visibility = ViewStates.Visible;
                             this.ClearLeftAndRightButtons(false, true);
 

@@ -89,7 +89,7 @@ namespace TalriTix.Droid
                 ShowButtonGoToZALLENEX();
                 return;
             }
-            addPlanRoomItemActivity.haveStoragePermission = UtilitiesHelper.RequestDangerousPermission(addPlanRoomItemActivity, ZALLENEXAndroidConstants.permissionsStorage, rootView, Core.BidProjectDetailString.LabelStoragePermissionNecesaryToUpload, (int)ZALLENEXAndroidConstants.PERMISSION_CODES.STORAGE_ADD_FROM_OUTSIDE);
+            addPlanRoomItemActivity.haveStoragePermission = UtilitiesHelper.RequestDangerousPermission(addPlanRoomItemActivity, ZALLENEXAndroidConstants.permissionsStorage, rootView, Core.BidProjectDetailString.LabelStoragePermissionNecessaryToUpload, (int)ZALLENEXAndroidConstants.PERMISSION_CODES.STORAGE_ADD_FROM_OUTSIDE);
             if (addPlanRoomItemActivity.haveStoragePermission)
             {
                
@@ -110,7 +110,7 @@ namespace TalriTix.Droid
             buttonGoToZALLENEX.Click -= HandleButtonGoToZALLENEX;
             buttonGoToZALLENEX.Click += delegate
             {
-                addPlanRoomItemActivity.haveStoragePermission = UtilitiesHelper.RequestDangerousPermission(addPlanRoomItemActivity, ZALLENEXAndroidConstants.permissionsStorage, rootView, Core.BidProjectDetailString.LabelStoragePermissionNecesaryToUpload, (int)ZALLENEXAndroidConstants.PERMISSION_CODES.STORAGE_ADD_FROM_OUTSIDE);
+                addPlanRoomItemActivity.haveStoragePermission = UtilitiesHelper.RequestDangerousPermission(addPlanRoomItemActivity, ZALLENEXAndroidConstants.permissionsStorage, rootView, Core.BidProjectDetailString.LabelStoragePermissionNecessaryToUpload, (int)ZALLENEXAndroidConstants.PERMISSION_CODES.STORAGE_ADD_FROM_OUTSIDE);
             };
         }
 

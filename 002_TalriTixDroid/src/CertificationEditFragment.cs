@@ -284,7 +284,7 @@ namespace TalriTix.Droid
         static void ShowAndSetADDView()
         {
             myContext.TitleIcon = "p";
-            myContext.ZALLENEXTitle = CompanyDetailString.TitleAsignCertification;
+            myContext.ZALLENEXTitle = CompanyDetailString.TitleAssignCertification;
 
             myContext.LeftButtons.Add(new NavigationBarButton(NavigationBarButtonType.BACK, myContext));
             GetCertificationListToAdd();

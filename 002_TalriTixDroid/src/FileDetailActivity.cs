@@ -186,7 +186,7 @@ namespace TalriTix.Droid
                 // Check if the permission has been granted
                 if (grantResults[0] == Permission.Granted)
                 {
-                    UtilitiesHelper.SetSnackBar(myActivity, this.coordinatorLayout, BidProjectDetailString.LabelFeedbackStoragePermssionGranted).Show();
+                    UtilitiesHelper.SetSnackBar(myActivity, this.coordinatorLayout, BidProjectDetailString.LabelFeedbackStoragePermissionGranted).Show();
                     haveStoragePermission = true;
                     planRoomFileInfoFragment.buttonDownload.Visibility = ViewStates.Visible;
                     // FIRST!!! remove just in case was added
@@ -196,7 +196,7 @@ namespace TalriTix.Droid
                 }
                 else
                 {
-                    UtilitiesHelper.SetSnackBar(myActivity, this.coordinatorLayout, BidProjectDetailString.LabelFeedbackStoragePermssionDenied).Show();
+                    UtilitiesHelper.SetSnackBar(myActivity, this.coordinatorLayout, BidProjectDetailString.LabelFeedbackStoragePermissionDenied).Show();
                     haveStoragePermission = false;
                     planRoomFileInfoFragment.buttonDownload.Click -= planRoomFileInfoFragment.HandleButtonDownloadClicked;
                     StylesManager.Instance.Set03_Button(planRoomFileInfoFragment.buttonDownload);

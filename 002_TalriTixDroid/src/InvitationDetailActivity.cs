@@ -140,7 +140,7 @@ namespace TalriTix.Droid
 
             textViewInvitedOnInfo.Text = InvitationString.LabelInvitedOn;
             textViewUpdatedOnInfo.Text = InvitationString.LabelUpdatedOn;
-            tvTitleInvitedContacts.Text = InvitationString.LabelInvitedContacs;
+            tvTitleInvitedContacts.Text = InvitationString.LabelInvitedContacts;
 
 
             StylesManager.Instance.Set02_Body1(textViewInvitedOnInfo);

@@ -102,7 +102,7 @@ namespace TalriTix.Droid
 			recyclerViewEditContacts.AddItemDecoration(itemDecoration);
 
 			textViewLabelSection1 = base.FindViewById<TextView>(Resource.Id.textViewLabelSection1);
-			textViewLabelSection1.Text = InvitationString.LabelInvitedContacs;
+			textViewLabelSection1.Text = InvitationString.LabelInvitedContacts;
 
 			var iconBitmap = SvgFactory.GetBitmap(
 				Resources,

@@ -130,7 +130,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		buttonChangeTemplate = rootView.FindViewById<ImageView>(Resource.Id.imageView_changeTemplateProject);
 		textViewChangeTemplateSubjectTitle = rootView.FindViewById<TextView>(Resource.Id.textView_change_communicationTemplate);
 		editTextCommunicationSubject = rootView.FindViewById<EditText>(Resource.Id.editText_invitationSend_communicationSubject);
-		textViewCommunicationInfo.Text = BidProjectDetailString.LabelInvitationSendSpinnerComunicationTitle;
+		textViewCommunicationInfo.Text = BidProjectDetailString.LabelInvitationSendSpinnerCommunicationTitle;
 		textViewChangeTemplateSubjectTitle.Text = BidProjectDetailString.LabelChangeCommunicationSubject;
 		((TextView)editTextCommunicationSubject).Hint = BidProjectDetailString.LabelChangeSubject;
 		//the subject is kept in communicationDetails and shown from it when the fragment comes back

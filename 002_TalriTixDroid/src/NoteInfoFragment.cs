@@ -300,7 +300,7 @@ namespace TalriTix.Droid
                                 invitationNotesContext.notesListFragment.projectInvitationNotesResponse = null;
                                 //We need to go back one fragment
                                 invitationNotesContext.OnBackPressed();
-                                Toast.MakeText(invitationNotesContext, InvitationString.LabelNoteCreatedSuccesfuly, ToastLength.Long).Show();
+                                Toast.MakeText(invitationNotesContext, InvitationString.LabelNoteCreatedSuccessfully, ToastLength.Long).Show();
                                 break;
                             case StatusCode.PassportKeyError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
@@ -367,7 +367,7 @@ namespace TalriTix.Droid
                                 invitationNotesContext.notesListFragment.projectInvitationNotesResponse = null;
                                 //We need to go back one fragment
                                 invitationNotesContext.OnBackPressed();
-                                Toast.MakeText(invitationNotesContext, InvitationString.LabelNoteUpdatedSuccesfuly, ToastLength.Long).Show();
+                                Toast.MakeText(invitationNotesContext, InvitationString.LabelNoteUpdatedSuccessfully, ToastLength.Long).Show();
                                 break;
                             case StatusCode.PassportKeyError:
                                 Toast.MakeText(invitationNotesContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();

@@ -143,7 +143,7 @@ namespace TalriTix.Droid.Adapters.BidProject.Invitation
 				case 4:
 					CodeInvitationSectionViewHolder vh_con11 = holder as CodeInvitationSectionViewHolder;
 					vh_con11.row.SetBackgroundColor(invitationCreationContext.Resources.GetColor(Resource.Color.main));
-					vh_con11.name.Text = BidProjectDetailString.LabelTitleShowPojectCodes;
+					vh_con11.name.Text = BidProjectDetailString.LabelTitleShowProjectCodes;
 					StylesManager.Instance.Set01_Body2Menu(vh_con11.name);
 					vh_con11.ItemView.Click -= invitationCreationContext.invitationSendFragment.ShowProjectCodes;
 					vh_con11.ItemView.Click += invitationCreationContext.invitationSendFragment.ShowProjectCodes;
