@@ -80,12 +80,12 @@ namespace TalriTix.Core
             else
                 return false;
         }
-        public bool SetUpdateKey(string companyKey)
+        public bool SetUpdateKey(string updateKey)
         {
             bool success = true;
             if (success)
             {
-                codeKey = companyKey;
+                codeKey = updateKey;
             }
             return success;
         }

@@ -72,19 +72,16 @@ namespace TalriTix.Core
 			Dictionary<string, List<Code>> returnDictionary = new Dictionary<string, List<Code>>();
 			if (myfilter == string.Empty)
 			{
-				int i = 0;	
 				foreach (var companyCode in companyCodesList) 
 				{
 					if (returnDictionary.ContainsKey(companyCode.GetCodeName().Substring(0,2).ToUpper()))	// One word we can have secondary code with the first 2 characters capital
 						returnDictionary[companyCode.GetCodeName().Substring(0,2).ToUpper()].Add(companyCode);
 					else
 						returnDictionary.Add(companyCode.GetCodeName().Substring(0,2).ToUpper(), new List<Code>(){companyCode});
-					i++;
 				}
 			}
 			else
 			{
-				int i = 0;	
 				foreach (var companyCode in companyCodesList) 
 				{
 					if (companyCode.GetCodeName().Contains(myfilter, StringComparison.OrdinalIgnoreCase))
@@ -94,7 +91,6 @@ namespace TalriTix.Core
 						else
 							returnDictionary.Add(companyCode.GetCodeName().Substring(0,2).ToUpper(), new List<Code>(){companyCode});
 					}
-					i++;
 				}
 			}
 			return returnDictionary;

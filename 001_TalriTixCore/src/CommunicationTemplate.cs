@@ -18,7 +18,7 @@ namespace TalriTix.Core
         public string body { get; set; }
 
         [JsonIgnore]
-        private List<string> _fileKyes;
+        private List<string> _fileKeys;
 
         [JsonProperty]
         public List<TemplateFile> templateFiles
@@ -32,16 +32,16 @@ namespace TalriTix.Core
         {
             get
             {
-                _fileKyes = new List<string>();
+                _fileKeys = new List<string>();
                 foreach (var item in templateFiles)
                 {
-                    _fileKyes.Add(item.fileKey);
+                    _fileKeys.Add(item.fileKey);
                 }
-                return _fileKyes;
+                return _fileKeys;
             }
             set
             {
-                _fileKyes = value;
+                _fileKeys = value;
             }
         }
 

@@ -31,8 +31,7 @@ namespace TalriTix.Core
                 if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count != 0)
                 {
-                    List<CompanyGroup> returnedResult = response.ResponseObject.OrderBy(companyGroup => companyGroup.name).ToList();
-                    response.ResponseObject = returnedResult;
+                    response.ResponseObject = response.ResponseObject.OrderBy(companyGroup => companyGroup.name).ToList();
                 }
                 else
                     throw new EmptyResponseException();
@@ -112,8 +111,7 @@ namespace TalriTix.Core
                 if (response.Status != StatusCode.Successful) return response;
                 if (response.ResponseObject.Count != 0)
                 {
-                    List<LocationForList> returnedResult = response.ResponseObject.OrderBy(location => location.GetCompanyLocationName()).ToList();
-                    response.ResponseObject = returnedResult;
+                    response.ResponseObject = response.ResponseObject.OrderBy(location => location.GetCompanyLocationName()).ToList();
                 }
                 else
                     throw new EmptyResponseException();
@@ -153,7 +151,7 @@ namespace TalriTix.Core
                 var urlBuilder = new URLBuilder() {
                     Domain = ZALLENEXGlobal.apiUrl + "companyGroup?"
                 };
-                var httpContent = new StringContent(ZALLENEXToolBox.SerializeToJsonWhitoutNulls(companyGroup), Encoding.UTF8, "application/json");
+                var httpContent = new StringContent(ZALLENEXToolBox.SerializeToJsonWithoutNulls(companyGroup), Encoding.UTF8, "application/json");
                 HttpResponseMessage httpResponseMessage = WebResponseProvider.Post(urlBuilder.GetURL(), httpContent);
                 response.HandleHttpResponseMessage(httpResponseMessage);
             }

@@ -348,12 +348,12 @@ namespace TalriTix.Core
             return success;
         }
 
-        public bool SetIsPrequalRecipient(bool? isPrecualRecipient)
+        public bool SetIsPrequalRecipient(bool? isPrequalRecipient)
         {
             bool success = true;
             if (success)
             {
-                prequalRecipient = isPrecualRecipient;
+                prequalRecipient = isPrequalRecipient;
             }
             return success;
         }
@@ -391,20 +391,20 @@ namespace TalriTix.Core
         {
             string errormessage = null;
 
-            List<string> RequieredFieldsList = new List<string>();
+            List<string> requiredFieldsList = new List<string>();
 
             if (string.IsNullOrWhiteSpace(myNewContactToValidate.firstName) || string.IsNullOrEmpty(myNewContactToValidate.firstName))
             {
-                RequieredFieldsList.Add(ContactInfoString.LabelFirstName);
+                requiredFieldsList.Add(ContactInfoString.LabelFirstName);
             }
             if (string.IsNullOrWhiteSpace(myNewContactToValidate.lastName) || string.IsNullOrEmpty(myNewContactToValidate.lastName))
             {
-                RequieredFieldsList.Add(ContactInfoString.LabelLastName);
+                requiredFieldsList.Add(ContactInfoString.LabelLastName);
             }
 
-            errormessage = ZALLENEXToolBox.ConcatRequieredFieldsForMessange(RequieredFieldsList);
+            errormessage = ZALLENEXToolBox.ConcatRequiredFieldsForMessage(requiredFieldsList);
 
-            if (RequieredFieldsList.Count < 1)
+            if (requiredFieldsList.Count < 1)
             {
                 if (!string.IsNullOrEmpty(myNewContactToValidate.email))
                 {

@@ -295,26 +295,23 @@ namespace TalriTix.Core
 
             if (myfilter == string.Empty)
             {
-                int i = 0;
                 foreach (Contact contact in companyContactList)
                 {
                     if (contact.GetFullName() != string.Empty)
                     {
                         if (contactsIndexedTable.ContainsKey(contact.GetFullName()[0].ToString().ToUpper()))
                         {
-                            contactsIndexedTable[contact.GetFullName()[0].ToString().ToUpper()].Add((Contact)contact);
+                            contactsIndexedTable[contact.GetFullName()[0].ToString().ToUpper()].Add(contact);
                         }
                         else
                         {
-                            contactsIndexedTable.Add(contact.GetFullName()[0].ToString().ToUpper(), new List<Contact>() { (Contact)contact });
+                            contactsIndexedTable.Add(contact.GetFullName()[0].ToString().ToUpper(), new List<Contact>() { contact });
                         }
-                        i++;
                     }
                 }
             }
             else
             {
-                int i = 0;
                 foreach (Contact contact in companyContactList)
                 {
                     if (contact.GetFullName() != string.Empty)
@@ -323,15 +320,13 @@ namespace TalriTix.Core
                         {
                             if (contactsIndexedTable.ContainsKey(contact.GetFullName()[0].ToString().ToUpper()))
                             {
-                                contactsIndexedTable[contact.GetFullName()[0].ToString().ToUpper()].Add((Contact)contact);
+                                contactsIndexedTable[contact.GetFullName()[0].ToString().ToUpper()].Add(contact);
                             }
                             else
                             {
-                                var temp = new List<Contact>() { (Contact)contact };
-                                contactsIndexedTable.Add(contact.GetFullName()[0].ToString().ToUpper(), temp);
+                                contactsIndexedTable.Add(contact.GetFullName()[0].ToString().ToUpper(), new List<Contact>() { contact });
                             }
                         }
-                        i++;
                     }
                 }
             }

@@ -61,7 +61,7 @@ namespace TalriTix.Core
 		public static List<GeneralItem> ConvertList_PlanRoomLists_To_GeneralItem(PlanRoom myPlanRoomLists)
         {
             var finalList = new List<GeneralItem>();
-			GeneralItem myGeneralItem = new GeneralItem();
+			GeneralItem myGeneralItem;
 
             foreach (PlanRoomSetsOrSubset set in myPlanRoomLists.PlanRoomSets)
             {
@@ -113,7 +113,6 @@ namespace TalriTix.Core
             myfilter = myfilter.ToUpper();
             if (myfilter == string.Empty)
             {
-                int i = 0;
                 foreach (GeneralItem generalItem in generalItemList)
                 {
                     var itemName = !string.IsNullOrEmpty(generalItem.ItemName) ? generalItem.ItemName : "#";
@@ -125,12 +124,10 @@ namespace TalriTix.Core
                     {
                         returnedList.Add(itemName[0].ToString().ToUpper(), new List<GeneralItem>() { generalItem });
                     }
-                    i++;
                 }
             }
             else
             {
-                int i = 0;
                 foreach (GeneralItem generalItem in generalItemList)
                 {
                     if (generalItem.ItemName != null && generalItem.ItemName.Contains(myfilter, StringComparison.OrdinalIgnoreCase))
@@ -144,7 +141,6 @@ namespace TalriTix.Core
                             returnedList.Add(generalItem.ItemName[0].ToString().ToUpper(), new List<GeneralItem>() { generalItem });
                         }
                     }
-                    i++;
                 }
 
             }

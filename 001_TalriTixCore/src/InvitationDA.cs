@@ -69,7 +69,7 @@ namespace TalriTix.Core
                 var builder = new URLBuilder();
                 builder.Domain = ZALLENEXGlobal.apiUrl + "invitation/" + invitationKey + "/note";
 
-                HttpContent content = new StringContent(projectNote.SerializeToJsonWhitoutNulls(), Encoding.UTF8,
+                HttpContent content = new StringContent(projectNote.SerializeToJsonWithoutNulls(), Encoding.UTF8,
                     "application/json");
                 HttpResponseMessage responseMessage = WebResponseProvider.Post(builder.GetURL(), content);
                 response.HandleHttpResponseMessage(responseMessage, "projectNotes");
@@ -145,7 +145,7 @@ namespace TalriTix.Core
                 var builder = new URLBuilder();
                 builder.Domain = ZALLENEXGlobal.apiUrl + "invitation/" + invitationKey + "/note/" + note.ProjectNoteKey;
 
-                HttpContent content = new StringContent(note.SerializeToJsonWhitoutNulls(), Encoding.UTF8,
+                HttpContent content = new StringContent(note.SerializeToJsonWithoutNulls(), Encoding.UTF8,
                     "application/json");
                 HttpResponseMessage responseMessage = WebResponseProvider.Patch(builder.GetURL(), content);
                 response.HandleHttpResponseMessage(responseMessage, "projectNotes");
@@ -313,7 +313,7 @@ namespace TalriTix.Core
 
         #region Patch
 
-        public static Response<Invitation> PathInvitationDetailStatus(string invitationDetailKey, string statusKey)
+        public static Response<Invitation> PatchInvitationDetailStatus(string invitationDetailKey, string statusKey)
         {
             var response = new Response<Invitation>();
             try
@@ -692,8 +692,7 @@ namespace TalriTix.Core
 
         public static Dictionary<Code, List<Invitation>> OrderByCode(List<Invitation> invitations)
         {
-                var d =invitations.SelectMany(invitation => invitation.invitationDetails, (invitation, code) => new { invitation, code }).GroupBy(c => c.code.code.codeKey).ToDictionary(g => g.First().code.code, g => g.Select(c => c.invitation).ToList());
-                return d;
+                return invitations.SelectMany(invitation => invitation.invitationDetails, (invitation, code) => new { invitation, code }).GroupBy(c => c.code.code.codeKey).ToDictionary(g => g.First().code.code, g => g.Select(c => c.invitation).ToList());
         }
 
         #endregion

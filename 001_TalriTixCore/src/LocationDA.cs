@@ -52,9 +52,9 @@ namespace TalriTix.Core
                         return true;
                     });
             }
-            catch (JsonException eSerializaiton)
+            catch (JsonException eSerialization)
             {
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
             }
             catch (EmptyResponseException eEmpty)
             {
@@ -102,9 +102,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-				myResponse.SetStatus (StatusCode.SerializationError, eSerializaiton.Message);
+				myResponse.SetStatus (StatusCode.SerializationError, eSerialization.Message);
 			}
             catch (EmptyResponseException eEmpty)
             {
@@ -154,9 +154,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-				myResponse.SetStatus (StatusCode.SerializationError, eSerializaiton.Message);
+				myResponse.SetStatus (StatusCode.SerializationError, eSerialization.Message);
 			}
             catch (EmptyResponseException eEmpty)
             {
@@ -195,9 +195,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
             catch (EmptyResponseException eEmpty)
             {
@@ -244,9 +244,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
             catch (EmptyResponseException eEmpty)
             {
@@ -298,9 +298,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
             catch (EmptyResponseException eEmpty)
             {
@@ -339,16 +339,16 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
             catch (EmptyResponseException eEmpty)
             {
                 myResponse.SetStatus(StatusCode.EmptyResponseException, eEmpty.Message);
             }
 
-			if ((myResponse.Status == StatusCode.NotFound)) // If not found, we need to assign empty.
+			if (myResponse.Status == StatusCode.NotFound) // If not found, we need to assign empty.
 			{
 				myResponse.Status = StatusCode.Successful;
 				myResponse.ResponseObject = new List<UserLocationManager>();
@@ -393,9 +393,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
 
 			return myResponse;
@@ -434,9 +434,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
 
 			return myResponse;
@@ -447,7 +447,7 @@ namespace TalriTix.Core
 		/// <summary>
 		/// This method ads a locationCertification for a specific location.
 		/// </summary>
-        public static Response<LocationCertification> PostCompanyLocationCertification(LocationCertification vlocationCert, string locationKey)
+        public static Response<LocationCertification> PostCompanyLocationCertification(LocationCertification locationCertification, string locationKey)
 		{
             var myResponse = new Response<LocationCertification>();
 
@@ -458,7 +458,7 @@ namespace TalriTix.Core
 					WebUtility.UrlEncode(locationKey), WebUtility.UrlEncode(User.Instance.passportKey));
 
 				// This is the content that we are passing to the web service and the format (application/json).
-				HttpContent contentPost = new StringContent (ZALLENEXToolBox.SerializeToJSON (vlocationCert), Encoding.UTF8, "application/json");
+				HttpContent contentPost = new StringContent (ZALLENEXToolBox.SerializeToJSON (locationCertification), Encoding.UTF8, "application/json");
 
 				// We make the request.
 				HttpResponseMessage httpMsg = WebResponseProvider.Post (methodPath, contentPost);
@@ -478,9 +478,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
 
 			return myResponse;
@@ -503,7 +503,7 @@ namespace TalriTix.Core
                             WebUtility.UrlEncode(locationKey), WebUtility.UrlEncode(User.Instance.passportKey));
         
                         // This is the content that we are passing to the web service and the format (application/json).
-                        HttpContent contentPost = new StringContent (ZALLENEXToolBox.SerializeToJSON(new m<List<string>> (myCodeKeys)), Encoding.UTF8, "application/json");
+                        HttpContent contentPost = new StringContent (ZALLENEXToolBox.SerializeToJSON(new KeysBody<List<string>> (myCodeKeys)), Encoding.UTF8, "application/json");
         
                         // We make the request.
                         HttpResponseMessage httpMsg = WebResponseProvider.Post (methodPath, contentPost);
@@ -523,9 +523,9 @@ namespace TalriTix.Core
                                 return true;
                             });
                     }
-                    catch (JsonException eSerializaiton)
+                    catch (JsonException eSerialization)
                     {
-                        myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                        myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
                     }
         
                     return myResponse;
@@ -542,7 +542,7 @@ namespace TalriTix.Core
                                         WebUtility.UrlEncode(locationKey), WebUtility.UrlEncode(User.Instance.passportKey));
 
                 // This is the content that we are passing to the web service and the format (application/json).
-                HttpContent contentPost = new StringContent (ZALLENEXToolBox.SerializeToJSON(new m<List<string>> ((myCodeKeys.Select(code=>code.codeKey).ToList()))), Encoding.UTF8, "application/json");
+                HttpContent contentPost = new StringContent (ZALLENEXToolBox.SerializeToJSON(new KeysBody<List<string>> ((myCodeKeys.Select(code=>code.codeKey).ToList()))), Encoding.UTF8, "application/json");
 
                 // We make the request.
                 HttpResponseMessage httpMsg = WebResponseProvider.Post (methodPath, contentPost);
@@ -562,9 +562,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
 
 			return myResponse;
@@ -574,17 +574,17 @@ namespace TalriTix.Core
 		/// <summary>
 		/// This method updates company's location.
 		/// </summary>
-        public static Response<CompanyLocationDetails> PatchCompanyLocation(CompanyLocationDetails vcompanyDetails)
+        public static Response<CompanyLocationDetails> PatchCompanyLocation(CompanyLocationDetails companyDetails)
         {
             var myResponse = new Response<CompanyLocationDetails>();
 
             try
             {
                 string methodPath = string.Format(ZALLENEXGlobal.apiUrl+"location/{0}?PassportKey={1}",
-                                                     WebUtility.UrlEncode(vcompanyDetails.locationInformation.locationKey), 
+                                                     WebUtility.UrlEncode(companyDetails.locationInformation.locationKey), 
                                                      WebUtility.UrlEncode(User.Instance.passportKey));
 
-                HttpContent contentPost = new StringContent(ZALLENEXToolBox.SerializeToJSON(vcompanyDetails),
+                HttpContent contentPost = new StringContent(ZALLENEXToolBox.SerializeToJSON(companyDetails),
                                                                   Encoding.UTF8, "application/json");
 
                 HttpResponseMessage httpMsg = WebResponseProvider.Patch(methodPath, contentPost);
@@ -604,9 +604,9 @@ namespace TalriTix.Core
                     return true;
                 });
             }
-            catch (JsonException eSerializaiton)
+            catch (JsonException eSerialization)
             {
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
             }
 
             return myResponse;
@@ -641,9 +641,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
 
 			return myResponse;
@@ -678,9 +678,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
 
 			return myResponse;
@@ -700,7 +700,7 @@ namespace TalriTix.Core
 				string methodPath = string.Format(ZALLENEXGlobal.apiUrl+"location/{0}/code/batchDelete?PassportKey={1}" ,
 										locationKey,WebUtility.UrlEncode(User.Instance.passportKey));
 
-				string json = ZALLENEXToolBox.SerializeToJSON (new m<List<string>> (myCodeKeys));
+				string json = ZALLENEXToolBox.SerializeToJSON (new KeysBody<List<string>> (myCodeKeys));
 				
 				HttpResponseMessage httpMsg = WebResponseProvider.DeleteBatch ( 
 					methodPath, json);
@@ -719,9 +719,9 @@ namespace TalriTix.Core
 						return true;
 					});
 			}
-			catch (JsonException eSerializaiton)
+			catch (JsonException eSerialization)
 			{
-                myResponse.SetStatus(StatusCode.SerializationError, eSerializaiton.Message);
+                myResponse.SetStatus(StatusCode.SerializationError, eSerialization.Message);
 			}
 
 			return myResponse;

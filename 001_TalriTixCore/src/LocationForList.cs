@@ -15,21 +15,21 @@ namespace TalriTix.Core
         public bool SetLocationKey(string locationKey)
         {
             bool result = true;
-            if (!result == false)
+            if (result)
                 this.locationKey = locationKey;
             return result;
         }
         public bool SetCompanyName(string companyName)
         {
             bool result = true;
-            if (!result == false)
+            if (result)
                 this.companyName = companyName;
             return result;
         }
         public bool SetLocationName(string locationName)
         {
             bool result = true;
-            if (!result == false)
+            if (result)
                 this.locationName = locationName;
             return result;
         }

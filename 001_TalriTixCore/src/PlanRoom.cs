@@ -184,9 +184,9 @@ namespace TalriTix.Core
         #endregion
 
         #region Semantic Validation
-        public static bool ValidateFileOrFolderName(string posibleNewName)
+        public static bool ValidateFileOrFolderName(string possibleNewName)
         {
-            if (string.IsNullOrEmpty(posibleNewName))
+            if (string.IsNullOrEmpty(possibleNewName))
             {
                 return false;
             }
@@ -195,7 +195,7 @@ namespace TalriTix.Core
 
             Regex regex = new Regex(validPattern, RegexOptions.IgnoreCase);
 
-            Match match = regex.Match(posibleNewName);
+            Match match = regex.Match(possibleNewName);
 
             return match.Success;
         }

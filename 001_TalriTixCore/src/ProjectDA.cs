@@ -30,7 +30,7 @@ namespace TalriTix.Core
         /// <summary>
         /// The projects indexed by the first letter of their title; with a filter, only the titles that hold it.
         /// </summary>
-        public static Dictionary<string, List<ProjectForList>> New_GetProjectIndexedTable(List<ProjectForList> projects, string myfilter)
+        public static Dictionary<string, List<ProjectForList>> GetProjectIndexedTable(List<ProjectForList> projects, string myfilter)
         {
             var returnDictionary = new Dictionary<string, List<ProjectForList>>();
             foreach (var project in projects.Where(p => string.IsNullOrEmpty(myfilter) || (p.title ?? string.Empty).Contains(myfilter, StringComparison.OrdinalIgnoreCase)))
@@ -119,7 +119,7 @@ namespace TalriTix.Core
                 version,
                 pagesSize,
             };
-            var content = new System.Net.Http.StringContent(ViewModels.Global.ZALLENEXToolBox.SerializeToJsonWhitoutNulls(body), System.Text.Encoding.UTF8, "application/json");
+            var content = new System.Net.Http.StringContent(ViewModels.Global.ZALLENEXToolBox.SerializeToJsonWithoutNulls(body), System.Text.Encoding.UTF8, "application/json");
             return DACall.Send(() => WebResponseProvider.Patch(DACall.Url("project/{0}/planRoom/file/{1}?PassportKey={2}", projectKey, fileKey, User.Instance.passportKey), content), null, new Response<ProjectFiles>());
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -51,9 +52,9 @@ namespace TalriTix.Core
                     break;
                 case '4':
                     this.Status = StatusCode.ClientError;
-                    if (statusInt == 401)
+                    if (httpResponseMessage.StatusCode == HttpStatusCode.Unauthorized)
                         this.Status = StatusCode.PassportKeyError;
-                    if (statusInt == 403)
+                    if (httpResponseMessage.StatusCode == HttpStatusCode.Forbidden)
                         this.Status = StatusCode.AuthorizationError;
                     JObject json = JObject.Parse(httpResponseMessage.Content.ReadAsStringAsync().Result);
                     this.ErrorResponseObject = json.ToObject<ErrorResponse>();

@@ -187,7 +187,7 @@ namespace TalriTix.Core
 			return 0;
 		}
 
-		public static List<TreeNode<T>> GeTreeNodeListApi(TreeNode<T> treeNode)
+		public static List<TreeNode<T>> GetTreeNodeListApi(TreeNode<T> treeNode)
 		{
 			List<TreeNode<T>> treeNodeList = new List<TreeNode<T>>();
 			//find the conlficts and add on list
@@ -419,10 +419,10 @@ namespace TalriTix.Core
 
 		public static string GetSizeInMb(ulong sizeFile)
 		{
-			double sizeKb = double.Parse(sizeFile.ToString()) / 1024;
-			double sizeMb = double.Parse(sizeFile.ToString()) / 1048576;
-			double sizeGb = double.Parse(sizeFile.ToString()) / 1073741824;
-			double sizeTb = double.Parse(sizeFile.ToString()) / 1099511627776;
+			double sizeKb = (double)sizeFile / 1024;
+			double sizeMb = (double)sizeFile / 1048576;
+			double sizeGb = (double)sizeFile / 1073741824;
+			double sizeTb = (double)sizeFile / 1099511627776;
 
 			if (sizeFile < 1024)
 				return sizeFile.ToString() + " Bytes";

@@ -82,7 +82,7 @@ namespace TalriTix.Core
         public bool CanManageCompanyQualifications(string userKey) { return HasOrManages(Rule.ManageCompanyQualifications, userKey); }
         public bool CanManageLocationCertification(string userKey) { return HasOrManages(Rule.ManageLocationCertification, userKey); }
         public bool CanManageLocationCodes(string userKey) { return HasOrManages(Rule.ManageLocationCodes, userKey); }
-        public bool CanManageLocationDoNotuse(string userKey) { return HasOrManages(Rule.ManageLocationDoNotUse, userKey); }
+        public bool CanManageLocationDoNotUse(string userKey) { return HasOrManages(Rule.ManageLocationDoNotUse, userKey); }
         public bool CanManageLocationOutOfBusiness(string userKey) { return HasOrManages(Rule.ManageLocationOutOfBusiness, userKey); }
         public bool CanManageLocationInternalOffice(string userKey) { return HasOrManages(Rule.ManageLocationInternalOffice, userKey); }
     }

@@ -194,7 +194,7 @@ namespace TalriTix.Core
 			var response = new Response<DashboardNotifications>();
 			try
 			{
-				var message = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "/user/notification/{0}?markAsRead={1}", WebUtility.UrlEncode(notificationKey), WebUtility.UrlEncode(markAsRead)).ToString());
+				var message = WebResponseProvider.Get(string.Format(ZALLENEXGlobal.apiUrl + "/user/notification/{0}?markAsRead={1}", WebUtility.UrlEncode(notificationKey), WebUtility.UrlEncode(markAsRead)));
 				response.HandleHttpResponseMessage(message);
 			}
 			catch (AggregateException aggEx)

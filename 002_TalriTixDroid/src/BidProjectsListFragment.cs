@@ -118,7 +118,7 @@ namespace TalriTix.Droid
                                 projectList = projectsByStatusResponse.ResponseObject;
 
                                 //Create Dictionary
-                                projectForListDictionary = ProjectDA.New_GetProjectIndexedTable(projectList, string.Empty);
+                                projectForListDictionary = ProjectDA.GetProjectIndexedTable(projectList, string.Empty);
 
                                 bidProjectAdapter = new BidProjectAdapter(myContext, projectForListDictionary);
                                 recyclerView.SetAdapter(bidProjectAdapter);
@@ -190,13 +190,13 @@ namespace TalriTix.Droid
             {
                 //Show empty view
                 emptyView.Visibility = ViewStates.Visible;
-                recyclerView.SetAdapter(new BidProjectAdapter(myContext, ProjectDA.New_GetProjectIndexedTable(filteredList, string.Empty)));
+                recyclerView.SetAdapter(new BidProjectAdapter(myContext, ProjectDA.GetProjectIndexedTable(filteredList, string.Empty)));
             }
             else
             {
                 emptyView.Visibility = ViewStates.Gone;
                 //Create Dictionary
-                projectForListDictionary = ProjectDA.New_GetProjectIndexedTable(filteredList, string.Empty);
+                projectForListDictionary = ProjectDA.GetProjectIndexedTable(filteredList, string.Empty);
 
                 bidProjectAdapter = new BidProjectAdapter(myContext, projectForListDictionary);
                 recyclerView.SetAdapter(bidProjectAdapter);
@@ -276,7 +276,7 @@ namespace TalriTix.Droid
                     projectList = projectsByTextResponse.ResponseObject;
 
                     //Create Dictionary
-                    projectForListDictionary = ProjectDA.New_GetProjectIndexedTable(projectList, string.Empty);
+                    projectForListDictionary = ProjectDA.GetProjectIndexedTable(projectList, string.Empty);
 
                     bidProjectAdapter = new BidProjectAdapter(myContext, projectForListDictionary);
                     recyclerView.SetAdapter(bidProjectAdapter);
@@ -292,7 +292,7 @@ namespace TalriTix.Droid
                     projectList.Clear();
 
                     //Create Dictionary
-                    projectForListDictionary = ProjectDA.New_GetProjectIndexedTable(projectList, string.Empty);
+                    projectForListDictionary = ProjectDA.GetProjectIndexedTable(projectList, string.Empty);
 
                     bidProjectAdapter = new BidProjectAdapter(myContext, projectForListDictionary);
                     recyclerView.SetAdapter(bidProjectAdapter);

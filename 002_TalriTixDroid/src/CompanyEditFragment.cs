@@ -206,13 +206,13 @@ namespace TalriTix.Droid
             StylesManager.Instance.Set01_Button(buttonDismiss);
 
             //get visibilities for checkboxes
-            if (!User.Instance.CanManageLocationDoNotuse(myLocationInfo.UserLocationManager?.UserKey) && !User.Instance.CanManageLocationOutOfBusiness(myLocationInfo.UserLocationManager?.UserKey))
+            if (!User.Instance.CanManageLocationDoNotUse(myLocationInfo.UserLocationManager?.UserKey) && !User.Instance.CanManageLocationOutOfBusiness(myLocationInfo.UserLocationManager?.UserKey))
             {
                 linearLayoutCheckBoxes.Visibility = ViewStates.Gone;
             }
             else
             {
-                if (!User.Instance.CanManageLocationDoNotuse(myLocationInfo.UserLocationManager?.UserKey))
+                if (!User.Instance.CanManageLocationDoNotUse(myLocationInfo.UserLocationManager?.UserKey))
                 {
                     checkBoxDoNotUse.Visibility = ViewStates.Gone;
                 }

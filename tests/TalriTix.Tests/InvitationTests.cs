@@ -34,10 +34,10 @@ namespace TalriTix.Tests
         [Fact]
         public void AStatusChangesOnlyToAStatusItEnables()
         {
-            Invitation changed = InvitationDA.PathInvitationDetailStatus("85", "3").ResponseObject;
+            Invitation changed = InvitationDA.PatchInvitationDetailStatus("85", "3").ResponseObject;
 
             Assert.Equal("Bidding", changed.invitationDetails.Single(d => d.invitationDetailKey == "85").invitationStatus.name);
-            Assert.Equal(StatusCode.ClientError, InvitationDA.PathInvitationDetailStatus("83", "1").Status);
+            Assert.Equal(StatusCode.ClientError, InvitationDA.PatchInvitationDetailStatus("83", "1").Status);
         }
 
         [Fact]

@@ -245,17 +245,16 @@ namespace TalriTix.Core.DataAccess
         /// <summary>
         /// Method to add Add Company with Location
         /// </summary>
-        public static Response<CompanyLocationDetails> PostCompanyWithLocation(CompanyLocationDetails vcompanyDetails)
+        public static Response<CompanyLocationDetails> PostCompanyWithLocation(CompanyLocationDetails companyDetails)
         {
-            var companyName = vcompanyDetails.companyInformation.name; //not used
             Response<CompanyLocationDetails> response = new Response<CompanyLocationDetails>();
 
             try
             {
                 var endPoint = string.Format(ViewModels.Global.ZALLENEXGlobal.apiUrl + "company/createWithLocation?PassportKey={0}", WebUtility.UrlEncode(User.Instance.passportKey));
-                var iContent = new StringContent(ViewModels.Global.ZALLENEXToolBox.SerializeToJSON(vcompanyDetails), Encoding.UTF8, "application/json");
+                var content = new StringContent(ViewModels.Global.ZALLENEXToolBox.SerializeToJSON(companyDetails), Encoding.UTF8, "application/json");
 
-                var httpResponse = WebResponseProvider.Post(endPoint, iContent);
+                var httpResponse = WebResponseProvider.Post(endPoint, content);
 
                 response.HandleHttpResponseMessage(httpResponse, null);
             }
@@ -283,17 +282,16 @@ namespace TalriTix.Core.DataAccess
         /// <summary>
         /// Method to add a location to a company
         /// </summary>
-        public static Response<CompanyLocationDetails> PostCompanyLocation(CompanyLocationDetails vcompanyDetails)
+        public static Response<CompanyLocationDetails> PostCompanyLocation(CompanyLocationDetails companyDetails)
         {
-            var companyLocationName = vcompanyDetails.locationInformation.name; //not used
             Response<CompanyLocationDetails> response = new Response<CompanyLocationDetails>();
 
             try
             {
-                var endPoint = string.Format(ViewModels.Global.ZALLENEXGlobal.apiUrl + "company/{0}/location?PassportKey={1}", WebUtility.UrlEncode(vcompanyDetails.companyInformation.companyKey), WebUtility.UrlEncode(User.Instance.passportKey));
-                var iContent = new StringContent(ViewModels.Global.ZALLENEXToolBox.SerializeToJSON(vcompanyDetails), Encoding.UTF8, "application/json");
+                var endPoint = string.Format(ViewModels.Global.ZALLENEXGlobal.apiUrl + "company/{0}/location?PassportKey={1}", WebUtility.UrlEncode(companyDetails.companyInformation.companyKey), WebUtility.UrlEncode(User.Instance.passportKey));
+                var content = new StringContent(ViewModels.Global.ZALLENEXToolBox.SerializeToJSON(companyDetails), Encoding.UTF8, "application/json");
 
-                var httpResponse = WebResponseProvider.Post(endPoint, iContent);
+                var httpResponse = WebResponseProvider.Post(endPoint, content);
 
                 response.HandleHttpResponseMessage(httpResponse, null);
             }
@@ -321,27 +319,26 @@ namespace TalriTix.Core.DataAccess
         /// <summary>
         /// Method to add update company detail
         /// </summary>
-        public static Response<CompanyInfo> PatchCompanyDetail(CompanyLocationDetails vcompanyDetails)
+        public static Response<CompanyInfo> PatchCompanyDetail(CompanyLocationDetails companyDetails)
         {
 
-            var companyName = vcompanyDetails.companyInformation.name; //not used
             Response<CompanyInfo> response = new Response<CompanyInfo>();
 
             try
             {
                 //START SERIALIZATION
                 var selectedFields = new List<Expression<Func<CompanyInfo, object>>>();
-                var endPoit = string.Format(ViewModels.Global.ZALLENEXGlobal.apiUrl + "company/{0}?PassportKey={1}", WebUtility.UrlEncode(vcompanyDetails.companyInformation.companyKey), WebUtility.UrlEncode(User.Instance.passportKey));
+                var endPoint = string.Format(ViewModels.Global.ZALLENEXGlobal.apiUrl + "company/{0}?PassportKey={1}", WebUtility.UrlEncode(companyDetails.companyInformation.companyKey), WebUtility.UrlEncode(User.Instance.passportKey));
 
                 selectedFields.Add(c => c.headquarters);
 
                 //IMPORTANT: USED HERE TO PATCH ONLY SPECIFIC PROPERTIES
                 var resolver = new DynamicContractResolver<CompanyInfo>(selectedFields.ToArray());
                 var serializerSettings = new JsonSerializerSettings { ContractResolver = resolver, Formatting = Newtonsoft.Json.Formatting.Indented };
-                var iContent = new StringContent(JsonConvert.SerializeObject(vcompanyDetails.companyInformation, serializerSettings), Encoding.UTF8, "application/json");
+                var content = new StringContent(JsonConvert.SerializeObject(companyDetails.companyInformation, serializerSettings), Encoding.UTF8, "application/json");
                 //END SERIALIZATION
 
-                var httpResponse = WebResponseProvider.Patch(endPoit, iContent);
+                var httpResponse = WebResponseProvider.Patch(endPoint, content);
 
                 response.HandleHttpResponseMessage(httpResponse, null);
             }
@@ -375,8 +372,8 @@ namespace TalriTix.Core.DataAccess
 
             try
             {
-                var endPoit = String.Format(ViewModels.Global.ZALLENEXGlobal.apiUrl + "company/{0}?PassportKey={1}", WebUtility.UrlEncode(companyKey), WebUtility.UrlEncode(User.Instance.passportKey));
-                var httpResponse = WebResponseProvider.Delete(endPoit);
+                var endPoint = String.Format(ViewModels.Global.ZALLENEXGlobal.apiUrl + "company/{0}?PassportKey={1}", WebUtility.UrlEncode(companyKey), WebUtility.UrlEncode(User.Instance.passportKey));
+                var httpResponse = WebResponseProvider.Delete(endPoint);
 
                 response.HandleHttpResponseMessage(httpResponse);
             }
@@ -431,16 +428,16 @@ namespace TalriTix.Core.DataAccess
                 int myIndex = 0;
                 foreach (var company in myCompanies)
                 {
-                    var projectName = (company.companyName != null) ? company.companyName : company.name;
-                    if (projectName != null && projectName.Contains(myfilter, StringComparison.OrdinalIgnoreCase))
+                    var companyName = (company.companyName != null) ? company.companyName : company.name;
+                    if (companyName != null && companyName.Contains(myfilter, StringComparison.OrdinalIgnoreCase))
                     {
-                        if (companyTable.ContainsKey(projectName[0].ToString().ToUpper()))
+                        if (companyTable.ContainsKey(companyName[0].ToString().ToUpper()))
                         {
-                            companyTable[projectName[0].ToString().ToUpper()].Add(myIndex);
+                            companyTable[companyName[0].ToString().ToUpper()].Add(myIndex);
                         }
                         else
                         {
-                            companyTable.Add(projectName[0].ToString().ToUpper(), new List<int>() { myIndex });
+                            companyTable.Add(companyName[0].ToString().ToUpper(), new List<int>() { myIndex });
                         }
                     }
                     myIndex++;

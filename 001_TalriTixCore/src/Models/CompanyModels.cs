@@ -73,12 +73,12 @@ namespace TalriTix.Core
 
         public static string ValidAllData(CompanyInfo company)
         {
-            var requieredFields = new List<string>();
+            var requiredFields = new List<string>();
             if (string.IsNullOrWhiteSpace(company.name))
             {
-                requieredFields.Add(CompanyDetailString.LabelCompanyName);
+                requiredFields.Add(CompanyDetailString.LabelCompanyName);
             }
-            return ZALLENEXToolBox.ConcatRequieredFieldsForMessange(requieredFields);
+            return ZALLENEXToolBox.ConcatRequiredFieldsForMessage(requiredFields);
         }
     }
 
@@ -138,12 +138,12 @@ namespace TalriTix.Core
 
         public static string ValidAllData(LocationInfo location)
         {
-            var requieredFields = new List<string>();
+            var requiredFields = new List<string>();
             if (string.IsNullOrWhiteSpace(location.name))
             {
-                requieredFields.Add(CompanyDetailString.LabelLocationName);
+                requiredFields.Add(CompanyDetailString.LabelLocationName);
             }
-            return ZALLENEXToolBox.ConcatRequieredFieldsForMessange(requieredFields);
+            return ZALLENEXToolBox.ConcatRequiredFieldsForMessage(requiredFields);
         }
     }
 

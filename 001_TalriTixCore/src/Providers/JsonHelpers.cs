@@ -70,11 +70,11 @@ namespace TalriTix.Core
     /// <summary>
     /// The body of the location code batch calls: { "keys": [...] }.
     /// </summary>
-    public class m<T>
+    public class KeysBody<T>
     {
         public T keys { get; set; }
 
-        public m(T keys)
+        public KeysBody(T keys)
         {
             this.keys = keys;
         }

@@ -87,9 +87,9 @@ namespace TalriTix.Core.Providers
             return Wait(Client.PatchAsync(new Uri(url), httpContent));
         }
 
-        public async static Task<HttpResponseMessage> PatchAsync(this HttpClient client, Uri requestUri, HttpContent iContent)
+        public async static Task<HttpResponseMessage> PatchAsync(this HttpClient client, Uri requestUri, HttpContent content)
         {
-            var request = new HttpRequestMessage(new HttpMethod("PATCH"), requestUri) { Content = iContent };
+            var request = new HttpRequestMessage(new HttpMethod("PATCH"), requestUri) { Content = content };
             var response = new HttpResponseMessage();
 
             try

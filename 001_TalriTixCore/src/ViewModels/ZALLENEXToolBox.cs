@@ -14,7 +14,7 @@ namespace TalriTix.Core.ViewModels.Global
             return JsonConvert.SerializeObject(obj);
         }
 
-        public static string SerializeToJsonWhitoutNulls<T>(this T obj)
+        public static string SerializeToJsonWithoutNulls<T>(this T obj)
         {
             return JsonConvert.SerializeObject(obj, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
         }
@@ -32,16 +32,16 @@ namespace TalriTix.Core.ViewModels.Global
         /// <summary>
         /// "A", "A and B", "A, B and C" followed by the required-fields text; null when nothing is missing.
         /// </summary>
-        public static string ConcatRequieredFieldsForMessange(List<string> requieredFields)
+        public static string ConcatRequiredFieldsForMessage(List<string> requiredFields)
         {
-            if (requieredFields.Count == 0)
+            if (requiredFields.Count == 0)
             {
                 return null;
             }
-            string fields = requieredFields.Last();
-            if (requieredFields.Count > 1)
+            string fields = requiredFields.Last();
+            if (requiredFields.Count > 1)
             {
-                fields = string.Join(", ", requieredFields.Take(requieredFields.Count - 1)) + " " + GeneralString.LabelAnd + " " + fields;
+                fields = string.Join(", ", requiredFields.Take(requiredFields.Count - 1)) + " " + GeneralString.LabelAnd + " " + fields;
             }
             return string.Format(GeneralString.LabelFeedbackRequiredFields, fields);
         }

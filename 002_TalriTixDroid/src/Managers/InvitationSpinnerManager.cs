@@ -65,7 +65,7 @@ namespace TalriTix.Droid.Managers
             ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(myContext, GeneralString.LabelPleaseWait);
             new Thread(new ThreadStart(() =>
             {
-                Response<Invitation> response = InvitationDA.PathInvitationDetailStatus(invitationDetailKey, status.invitationStatusKey);
+                Response<Invitation> response = InvitationDA.PatchInvitationDetailStatus(invitationDetailKey, status.invitationStatusKey);
                 myContext.RunOnUiThread(() =>
                 {
                     switch (response.Status)
