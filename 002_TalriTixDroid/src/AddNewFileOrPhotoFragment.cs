@@ -254,7 +254,7 @@ namespace TalriTix.Droid
 
         void ShowImagePreview() {
            
-            if (ZALLENEXAndroidConstants.imageExtensionsPosibility.Contains(Path.GetExtension(addPlanRoomItemActivity.filePathStringList[0]).ToUpperInvariant()))
+            if (ZALLENEXAndroidConstants.imageExtensionsPossibility.Contains(Path.GetExtension(addPlanRoomItemActivity.filePathStringList[0]).ToUpperInvariant()))
             {
                 //PEQUEÑA
                 int height = Resources.DisplayMetrics.HeightPixels / 2;

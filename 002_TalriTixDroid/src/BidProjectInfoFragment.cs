@@ -15,7 +15,7 @@ namespace TalriTix.Droid
 	//Each page of the ViewPager should be a Fragment and its contents will be what you want to show as this page
 	public class BidProjectInfoFragment : Android.Support.V4.App.Fragment
 	{
-		private static bool connetionON;
+		private static bool connectionON;
 		private static TextView txtType;
 		private static TextView txtStatus;
 		private static TextView txtSquareFt;
@@ -145,9 +145,9 @@ namespace TalriTix.Droid
 				return;
 			}
 
-			connetionON = UtilitiesHelper.CheckForNetwork(myContext);
+			connectionON = UtilitiesHelper.CheckForNetwork(myContext);
 
-			if (connetionON == true)
+			if (connectionON == true)
 			{
 				Android.App.ProgressDialog loading = CustomDialog.ShowProgressDialog(myContext, GeneralString.LabelPleaseWait);
 

@@ -97,7 +97,7 @@ namespace TalriTix.Droid
 
             myLocationBar.ShowLeftArrow();
             myLocationBar.SetClickAndIconForGoToParentFolder();
-            myLocationBar.SetNavegationBarTextTitleCenter(folderName);
+            myLocationBar.SetNavigationBarTextTitleCenter(folderName);
 
             //Plus Bottom Sheet Icon Depending on the caller and case---------------------------------------------------------
             if (myContext.GetType() == typeof(BidProjectDetailActivity))

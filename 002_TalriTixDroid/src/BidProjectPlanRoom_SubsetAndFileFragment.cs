@@ -102,7 +102,7 @@ namespace TalriTix.Droid
             myLocationBar = new MiddleToolBar(Activity, rootView);
             myLocationBar.ShowLeftArrow();
             myLocationBar.SetClickAndIconForGoToParentSet();
-            myLocationBar.SetNavegationBarTextTitleCenter(setName);
+            myLocationBar.SetNavigationBarTextTitleCenter(setName);
 
             //////////////////////////////////////////////////////////////////////////////
             //Bottom sheet add Set or File

@@ -28,7 +28,7 @@ namespace TalriTix.Droid
 	//(tabs in our case).
 	public class BidProjectViewPagerTabsAdapter : FragmentPagerAdapter
 	{
-		private const int TabsAmmount = 3;
+		private const int TabsAmount = 3;
 		public static FragmentManager myFragmentManager;
 		public Android.Support.V4.App.Fragment fragmentPlanroom;
 		public Android.Support.V4.App.Fragment fragmentCodes;
@@ -54,7 +54,7 @@ namespace TalriTix.Droid
 		{
 			get
 			{
-				return TabsAmmount;
+				return TabsAmount;
 			}
 		}
 

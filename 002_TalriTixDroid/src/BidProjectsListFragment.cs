@@ -50,8 +50,8 @@ namespace TalriTix.Droid
 
         public override void Populate()
         {
-            connetionON = UtilitiesHelper.CheckForNetwork(Activity);
-            if (connetionON)
+            connectionON = UtilitiesHelper.CheckForNetwork(Activity);
+            if (connectionON)
             {
                 if (projectAction == "keyProjectSearch" || projectAction == "KeyProjectActionSelectBidProject")
                 {
@@ -233,8 +233,8 @@ namespace TalriTix.Droid
             //lower
             textForSearch = textForSearch.ToLower();
             //Dialogs
-            connetionON = UtilitiesHelper.CheckForNetwork(myContext);
-            if (connetionON)
+            connectionON = UtilitiesHelper.CheckForNetwork(myContext);
+            if (connectionON)
             {
                 Android.App.ProgressDialog progressDialogSearch = CustomDialog.ShowProgressDialog(myContext, GeneralString.LabelPleaseWait);
                 progressDialogSearch.SetCanceledOnTouchOutside(false);

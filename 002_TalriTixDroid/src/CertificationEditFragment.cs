@@ -204,7 +204,7 @@ namespace TalriTix.Droid
                     certificationToAddResponse = CertificationDA.GetCertifications(locationId, Constants.defaultGetSetOption);
                     myContext.RunOnUiThread(new Action(() =>
                     {
-                        HanddleCertificationResponse();
+                        HandleCertificationResponse();
                         SwipeToRefresh.Refreshing = false;
                         progress.Hide();
                         progress.Dismiss();
@@ -216,7 +216,7 @@ namespace TalriTix.Droid
                 SwipeToRefresh.Refreshing = false;
             }
         }
-        static void HanddleCertificationResponse()
+        static void HandleCertificationResponse()
         {
             Dictionary<string, List<Certification>> map;
             switch (certificationToAddResponse.Status)

@@ -75,8 +75,8 @@ namespace TalriTix.Droid
         //------------------------------------------------------------------------------------//
         public override void Populate()
         {
-            connetionON = UtilitiesHelper.CheckForNetwork(myContext);
-            if (connetionON)
+            connectionON = UtilitiesHelper.CheckForNetwork(myContext);
+            if (connectionON)
             {
 
                 if (codeAction == "keyCodeByAlpha")

@@ -39,7 +39,7 @@ namespace TalriTix.Droid
         private CommunicationTemplateDetail lastCommunicationTemplateDetail;
 
         //State
-        private bool connetionON;
+        private bool connectionON;
 
         //Data Classes
         private Response<CommunicationTemplateDetail> communicationTemplateDetailResponse;                          
@@ -160,15 +160,15 @@ namespace TalriTix.Droid
             }
         }
 
-        //This Method get the details of the selected CommunicationTemplate and send it to HandleComunicationTemplateDetailResponse and set it on the webviewTemplate.
+        //This Method get the details of the selected CommunicationTemplate and send it to HandleCommunicationTemplateDetailResponse and set it on the webviewTemplate.
         private void GetAndSetCommunicationTemplateDetail()
         {
             //Get the CommunicationTemplate
             communicationTemplateSelected = communicationTemplateList[spinnerCommunicationTemplateHandler.GetSpinnerPosition()];
 
             //Check for Network connection.
-            connetionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
-            if (connetionON)
+            connectionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
+            if (connectionON)
             {
                 //Show Progress Dialog
                 ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
@@ -193,7 +193,7 @@ namespace TalriTix.Droid
 
 
                         //Handle the Response
-                        HandleComunicationTemplateDetailResponse();
+                        HandleCommunicationTemplateDetailResponse();
 
                         //Dismiss Progress Dialog
                         progressDialog.Dismiss();
@@ -205,7 +205,7 @@ namespace TalriTix.Droid
         }
 
         //This Method handles the response of the CommunicationTemplateDetail/ZALLENEX/rs/communicationTemplates/{code} of the ZALLENEX REST API.
-        private void HandleComunicationTemplateDetailResponse()
+        private void HandleCommunicationTemplateDetailResponse()
         {
             switch (communicationTemplateDetailResponse.Status)
             {

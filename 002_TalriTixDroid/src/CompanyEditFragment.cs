@@ -557,8 +557,8 @@ namespace TalriTix.Droid
 
                     myContext.RunOnUiThread(() =>
                     {
-                        HanddleQualificationResponse();
-                        HanddleOrganizationResponse();
+                        HandleQualificationResponse();
+                        HandleOrganizationResponse();
 
                         AddHandlersAfterTextChanged();
                         progressDialog.Hide();
@@ -568,7 +568,7 @@ namespace TalriTix.Droid
             }
 
         }
-        void HanddleQualificationResponse()
+        void HandleQualificationResponse()
         {
             switch (qualificationsResponse.Status)
             {
@@ -641,7 +641,7 @@ namespace TalriTix.Droid
             }
         }
 
-        void HanddleOrganizationResponse()
+        void HandleOrganizationResponse()
         {
             switch (organizationsResponse.Status)
             {

@@ -171,9 +171,9 @@ namespace TalriTix.Droid
 		{
 
 			
-			connetionON = UtilitiesHelper.CheckForNetwork(locationDetailActivity_self);
+			connectionON = UtilitiesHelper.CheckForNetwork(locationDetailActivity_self);
 
-			if (connetionON) 
+			if (connectionON) 
 			{
 				ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(locationDetailActivity_self, GeneralString.LabelPleaseWait);
 				progressDialog.SetCanceledOnTouchOutside(false);
@@ -245,8 +245,8 @@ namespace TalriTix.Droid
 		//Listview codes
 		void PopulateAndShowCodeSpinner(object sender, EventArgs e)
 		{
-			bool connetionON = UtilitiesHelper.CheckForNetwork(locationDetailActivity_self);
-			if (connetionON)
+			bool connectionON = UtilitiesHelper.CheckForNetwork(locationDetailActivity_self);
+			if (connectionON)
 			{
 
 				ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(locationDetailActivity_self, GeneralString.LabelPleaseWait);
@@ -257,7 +257,7 @@ namespace TalriTix.Droid
 
 					locationDetailActivity_self.RunOnUiThread(() =>
 					{
-						HanddleCodeResponse();
+						HandleCodeResponse();
 						ShowDialogWithCodesList();
 						progressDialog.Hide();
 					});
@@ -266,7 +266,7 @@ namespace TalriTix.Droid
 		}
 
 
-		private void HanddleCodeResponse()
+		private void HandleCodeResponse()
 		{	
 			switch (codesToAddResponse.Status) {
 			case StatusCode.Successful:
@@ -432,8 +432,8 @@ namespace TalriTix.Droid
 			}
 			else
 			{
-				bool connetionON = UtilitiesHelper.CheckForNetwork(locationDetailActivity_self);
-				if (connetionON)
+				bool connectionON = UtilitiesHelper.CheckForNetwork(locationDetailActivity_self);
+				if (connectionON)
 				{	
 					ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(locationDetailActivity_self, GeneralString.LabelPleaseWait);
 					
@@ -619,9 +619,9 @@ namespace TalriTix.Droid
 
 		private void ExecuteDeleteCodes()
 		{
-			connetionON = UtilitiesHelper.CheckForNetwork(locationDetailActivity_self);
+			connectionON = UtilitiesHelper.CheckForNetwork(locationDetailActivity_self);
 
-			if (connetionON)
+			if (connectionON)
 			{	
 				progressDialog = CustomDialog.ShowProgressDialog(locationDetailActivity_self, GeneralString.LabelPleaseWait);
 

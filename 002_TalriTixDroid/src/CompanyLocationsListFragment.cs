@@ -75,8 +75,8 @@ namespace TalriTix.Droid
 
 		public override void Populate()
 		{
-			connetionON = UtilitiesHelper.CheckForNetwork(myContext);
-			if (connetionON)
+			connectionON = UtilitiesHelper.CheckForNetwork(myContext);
+			if (connectionON)
 			{
 				switch (companiesAction)
 				{
@@ -569,8 +569,8 @@ namespace TalriTix.Droid
 		{
 			localTextForSearch = localTextForSearch.ToLower();
 
-			connetionON = UtilitiesHelper.CheckForNetwork(myContext);
-			if (connetionON)
+			connectionON = UtilitiesHelper.CheckForNetwork(myContext);
+			if (connectionON)
             {
                 progressDialog = CustomDialog.ShowProgressDialog(myContext, GeneralString.LabelPleaseWait);
 
@@ -767,8 +767,8 @@ namespace TalriTix.Droid
 
         private void HandleButtonDeleteLocationClick()
         {
-            connetionON = UtilitiesHelper.CheckForNetwork(myContext);
-            if (connetionON)
+            connectionON = UtilitiesHelper.CheckForNetwork(myContext);
+            if (connectionON)
             {
                 Android.App.AlertDialog.Builder alertDialog = CustomDialog.ShowAlertDialog(myContext, CompanyDetailString.LabelAlertDeleteLocation, locationSelected.locationName);
 

@@ -5,7 +5,7 @@ namespace TalriTix.Droid
 {
 	public class CompanyViewPagerTabsAdapter : FragmentPagerAdapter
 	{
-		public int TabsAmmount;
+		public int TabsAmount;
 		public static FragmentManager myFragmentManager;
 		private LocationDetailActivity locationDetailActivity;
 
@@ -20,11 +20,11 @@ namespace TalriTix.Droid
             get
             {
 				if (Core.User.Instance.CanViewCompanyLocation()) {
-					TabsAmmount = 4;
-					return TabsAmmount;
+					TabsAmount = 4;
+					return TabsAmount;
 				} else {
-					TabsAmmount = 3;
-					return TabsAmmount;
+					TabsAmount = 3;
+					return TabsAmount;
 				}
 			}
 		}

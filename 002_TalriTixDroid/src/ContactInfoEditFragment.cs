@@ -592,8 +592,8 @@ namespace TalriTix.Droid
                     
                     contactInfoEditContext.RunOnUiThread(() => {
 
-                        HanddleContactRolesResponse();
-                        HanddleTimeZoneResponse();
+                        HandleContactRolesResponse();
+                        HandleTimeZoneResponse();
 
                         if (contactEditAction == ContactEditActions.csAdd.ToString() && buttonChooseLocation.Text == Core.ContactInfoString.LabelChangeLocation)
                         {
@@ -611,7 +611,7 @@ namespace TalriTix.Droid
             }
         }
 
-        void HanddleContactRolesResponse()
+        void HandleContactRolesResponse()
         {
             switch (contactRolesResponse.Status)
             {
@@ -674,7 +674,7 @@ namespace TalriTix.Droid
             }
         }
 
-        void HanddleTimeZoneResponse()
+        void HandleTimeZoneResponse()
         {
             switch (timeZoneResponse.Status)
             {

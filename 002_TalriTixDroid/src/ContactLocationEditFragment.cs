@@ -33,9 +33,9 @@ namespace TalriTix.Droid
             searchView.SetQueryHint(GeneralString.LabelSearch);
             UtilitiesHelper.CustomizeSearch_ForWhiteBackground(linearLayoutSearch, Activity, searchView, true);
             textViewEmptyMessage.Text = GeneralString.LabelFeedbackEmptySearch;
-            connetionON = UtilitiesHelper.CheckForNetwork(contactInfoEditContext);
+            connectionON = UtilitiesHelper.CheckForNetwork(contactInfoEditContext);
 
-            if (connetionON)
+            if (connectionON)
             {
                 LoadContactLocationEditViews();
             }

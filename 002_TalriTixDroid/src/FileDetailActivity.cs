@@ -79,7 +79,7 @@ namespace TalriTix.Droid
                     BidProjectDetailString.LabelMoveToFolder
                 };
 
-                Java.IO.File localFile = new Java.IO.File(FileUtilities.GetCompleteFilePathToDowload(projectDetailName, fileName));
+                Java.IO.File localFile = new Java.IO.File(FileUtilities.GetCompleteFilePathToDownload(projectDetailName, fileName));
                 if (localFile.Exists() && planRoomFileInfoFragment.buttonOpenFile.Visibility == ViewStates.Visible)
                 {
                     lstActionItems.Add(BidProjectDetailString.LabelCleanDownload);
@@ -289,8 +289,8 @@ namespace TalriTix.Droid
                                 }
 
                                 //rename local file if file exists
-                                Java.IO.File originalFile = new Java.IO.File(FileUtilities.GetCompleteFilePathToDowload(projectName, projectFile.Name));
-                                Java.IO.File localFileRenamed = new Java.IO.File(FileUtilities.GetCompleteFilePathToDowload(projectName, newName));
+                                Java.IO.File originalFile = new Java.IO.File(FileUtilities.GetCompleteFilePathToDownload(projectName, projectFile.Name));
+                                Java.IO.File localFileRenamed = new Java.IO.File(FileUtilities.GetCompleteFilePathToDownload(projectName, newName));
                                 if (originalFile.Exists())
                                 {
                                     originalFile.RenameTo(localFileRenamed);
@@ -453,7 +453,7 @@ namespace TalriTix.Droid
         }
         private void DeleteLocalFile(object sender, EventArgs e)
         {
-            Java.IO.File localFile = new Java.IO.File(FileUtilities.GetCompleteFilePathToDowload(projectDetailName, fileName));
+            Java.IO.File localFile = new Java.IO.File(FileUtilities.GetCompleteFilePathToDownload(projectDetailName, fileName));
             if (localFile.Exists())
             {
                 localFile.Delete();

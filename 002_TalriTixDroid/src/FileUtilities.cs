@@ -66,7 +66,7 @@ namespace TalriTix.Droid
     public static class FileUtilities
     {
         #region ConfigPathDestination
-        private static string ConfigurePathDestinationForDowloads(string projectName)
+        private static string ConfigurePathDestinationForDownloads(string projectName)
         {
             string documentsPath = Path.Combine(Path.Combine(Path.Combine(Environment.ExternalStorageDirectory.Path, "SB Downloads"),User.Instance.username), projectName);
             return documentsPath;
@@ -95,10 +95,10 @@ namespace TalriTix.Droid
             return projectName;
         }
 
-        public static string GetCompleteFilePathToDowload(string projectName, string fileName)
+        public static string GetCompleteFilePathToDownload(string projectName, string fileName)
         {
 
-            string documentsPath = ConfigurePathDestinationForDowloads(ProjectNameToFolderName(projectName));
+            string documentsPath = ConfigurePathDestinationForDownloads(ProjectNameToFolderName(projectName));
             string localPath = Path.Combine(documentsPath, fileName);
             return localPath;
         }
@@ -146,9 +146,9 @@ namespace TalriTix.Droid
             string name = ProjectNameToFolderName(projectName);
 
 
-            string documentsPath = ConfigurePathDestinationForDowloads(name);
+            string documentsPath = ConfigurePathDestinationForDownloads(name);
 
-            string localPath = GetCompleteFilePathToDowload(projectName, fileName);
+            string localPath = GetCompleteFilePathToDownload(projectName, fileName);
 
             int notificationId = ZALLENEXAndroidConstants.planRoomDownloadFileNotificationKey++;
             var builder = new NotificationCompat.Builder(context)

@@ -92,7 +92,7 @@ namespace TalriTix.Droid
             projectId = this.Intent.GetStringExtra(ZALLENEXGlobal.ProjectId);
             invitationDetailId = this.Intent.GetStringExtra("KeyInvitationId");
 
-            HideFloatingBotton(invitationDetailActivity_self);
+            HideFloatingButton(invitationDetailActivity_self);
 
             String invitationAllStatusListString = this.Intent.GetStringExtra("keyInvitationAllStatusListJson");
             listStatus = JsonConvert.DeserializeObject<List<InvitationStatus>>(invitationAllStatusListString);

@@ -65,7 +65,7 @@ namespace TalriTix.Droid
             textForSearch = Arguments.GetString("keyCompanyTextForSearch");
 
             myLocationBar = new MiddleToolBar(myContext, rootView);
-            myLocationBar.SetNavegationBarTextTitleCenter(codeName);
+            myLocationBar.SetNavigationBarTextTitleCenter(codeName);
             myLocationBar.ShowLeftArrow();
             myLocationBar.SetClickAndIconForGoToCode();
 
@@ -75,8 +75,8 @@ namespace TalriTix.Droid
         public override void Populate()
         {
 
-            connetionON = UtilitiesHelper.CheckForNetwork(myContext);
-            if (connetionON)
+            connectionON = UtilitiesHelper.CheckForNetwork(myContext);
+            if (connectionON)
             {
                 ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(myContext, GeneralString.LabelPleaseWait);
                 new Thread(new ThreadStart(delegate ()
@@ -91,10 +91,10 @@ namespace TalriTix.Droid
 
                     myContext.RunOnUiThread(() =>
                     {
-                        HanddleInviteStatusResponse();
+                        HandleInviteStatusResponse();
 
 
-                        HanddleLocationWithInvitationForListResponse();
+                        HandleLocationWithInvitationForListResponse();
                         progressDialog.Hide();
                         progressDialog.Dismiss();
                         swipeToRefreshLayout.Refreshing = false;
@@ -126,7 +126,7 @@ namespace TalriTix.Droid
                 locationWithInvitationAdapter.SpinnerClick += OnSpinnerClicked;
             }
         }
-        public void HanddleLocationWithInvitationForListResponse()
+        public void HandleLocationWithInvitationForListResponse()
         {
             switch (projectInvitationResponse.Status)
             {
@@ -177,7 +177,7 @@ namespace TalriTix.Droid
             }
         }
 
-        private void HanddleInviteStatusResponse()
+        private void HandleInviteStatusResponse()
         {
             switch (invitationStatusResponse.Status)
             {

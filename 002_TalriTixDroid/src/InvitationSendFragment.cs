@@ -87,7 +87,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 
 	private List<Code> minusCodesForBidToFilter = new List<Code>();
 
-	private bool connetionON;
+	private bool connectionON;
 
 	private Response<List<Code>> postCodeResponse;
 
@@ -204,8 +204,8 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 
 	public void GetAndSetCodes()
 	{
-		connetionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
-		if (connetionON)
+		connectionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
+		if (connectionON)
 		{
 			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
@@ -313,8 +313,8 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		{
 			return;
 		}
-		connetionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
-		if (connetionON)
+		connectionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
+		if (connectionON)
 		{
 			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
@@ -643,8 +643,8 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			spinnerInvitationCommunicationTemplateHandler.SetSpinnerValueAndUpdatePosition(selectedPosition);
 			return;
 		}
-		connetionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
-		if (connetionON)
+		connectionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
+		if (connectionON)
 		{
 			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
@@ -652,14 +652,14 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 				communicationTemplateResponse = CommunicationTemplateDA.GetCommunicationTemplates();
 				((Activity)invitationCreation_self).RunOnUiThread(delegate
 				{
-					HandleComunicationTemplateResponse();
+					HandleCommunicationTemplateResponse();
 					pprogressDialog.Hide();
 				});
 			}).Start();
 		}
 	}
 
-	private void HandleComunicationTemplateResponse()
+	private void HandleCommunicationTemplateResponse()
 	{
 		switch (communicationTemplateResponse.Status)
 		{
@@ -721,8 +721,8 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		{
 			return;
 		}
-		connetionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
-		if (connetionON)
+		connectionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
+		if (connectionON)
 		{
 			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate

@@ -56,7 +56,7 @@ namespace TalriTix.Droid
 
             TitleIcon = "\uE062";
             LeftButtons.Add(new NavigationBarButton(NavigationBarButtonType.BACK, this));
-            HideFloatingBotton(this);
+            HideFloatingButton(this);
             LoadViews(null);
         }
 

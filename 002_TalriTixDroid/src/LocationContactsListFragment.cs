@@ -192,8 +192,8 @@ namespace TalriTix.Droid
             {
                 DeselectAllContacts();
             }
-            connetionON = UtilitiesHelper.CheckForNetwork(myMasterActivity);
-            if (connetionON)
+            connectionON = UtilitiesHelper.CheckForNetwork(myMasterActivity);
+            if (connectionON)
             {
                 var myProgressDialog = CustomDialog.ShowProgressDialog(myMasterActivity, TalriTix.Core.GeneralString.LabelPleaseWait);
                 new Thread(new ThreadStart(delegate
@@ -268,8 +268,8 @@ namespace TalriTix.Droid
 
         public void GetContactsByLocationId()
         {
-            connetionON = UtilitiesHelper.CheckForNetwork(myMasterActivity);
-            if (connetionON)
+            connectionON = UtilitiesHelper.CheckForNetwork(myMasterActivity);
+            if (connectionON)
             {
                 progressDialog = CustomDialog.ShowProgressDialog(myMasterActivity, TalriTix.Core.GeneralString.LabelPleaseWait);
                 new Thread(new ThreadStart(() =>
@@ -597,8 +597,8 @@ namespace TalriTix.Droid
 
             List<TalriTix.Core.Contact> auxLocationContactsList = this.locationContactsList;
 
-            connetionON = UtilitiesHelper.CheckForNetwork(myMasterActivity);
-            if (connetionON)
+            connectionON = UtilitiesHelper.CheckForNetwork(myMasterActivity);
+            if (connectionON)
             {
                 progressDialog = CustomDialog.ShowProgressDialog(myMasterActivity, TalriTix.Core.GeneralString.LabelPleaseWait);
                 new Thread(new ThreadStart(delegate

@@ -778,11 +778,11 @@ namespace TalriTix.Droid
 
                     myContext.RunOnUiThread(() =>
                     {
-                        HanddleManagedResponse();
-                        HanddleInternalOfficeResponse();
-                        HanddleSharedOfficeResponse();
-                        HanddleCountryResponse();
-                        HanddleStateResponse();
+                        HandleManagedResponse();
+                        HandleInternalOfficeResponse();
+                        HandleSharedOfficeResponse();
+                        HandleCountryResponse();
+                        HandleStateResponse();
 
                         AddHandlersAfterTextChanged();
 
@@ -803,7 +803,7 @@ namespace TalriTix.Droid
 
                     myContext.RunOnUiThread(() =>
                     {
-                        HanddleStateResponse();
+                        HandleStateResponse();
 
                         AddHandlersAfterTextChanged();
 
@@ -813,7 +813,7 @@ namespace TalriTix.Droid
             }
         }
 
-        static void HanddleManagedResponse()
+        static void HandleManagedResponse()
         {
             switch (managedResponse.Status)
             {
@@ -885,7 +885,7 @@ namespace TalriTix.Droid
             }
         }
 
-        static void HanddleInternalOfficeResponse()
+        static void HandleInternalOfficeResponse()
         {
             switch (internalOfficeResponse.Status)
             {
@@ -952,7 +952,7 @@ namespace TalriTix.Droid
             }
         }
 
-        static void HanddleCountryResponse()
+        static void HandleCountryResponse()
         {
             switch (countryResponse.Status)
             {
@@ -1069,7 +1069,7 @@ namespace TalriTix.Droid
             }
         }
 
-        static void HanddleStateResponse()
+        static void HandleStateResponse()
         {
             switch (stateResponse.Status)
             {
@@ -1150,7 +1150,7 @@ namespace TalriTix.Droid
             }
         }
 
-        static void HanddleSharedOfficeResponse()
+        static void HandleSharedOfficeResponse()
         {
             switch (sharedOfficeResponse.Status)
             {

@@ -204,7 +204,7 @@ namespace TalriTix.Droid
 
 
                     resultMessge = LoginString.LabelFeedbackAutoLoginSuccessfully;
-                    UserSharedPreferences.Instance.SetSharedPreferecesFromUserInstance();
+                    UserSharedPreferences.Instance.SetSharedPreferencesFromUserInstance();
                     SetLenguage();
                     RunOnUiThread(() =>
                     {
@@ -232,7 +232,7 @@ namespace TalriTix.Droid
             else
             {
                 userPassword.Text = string.Empty;
-                UserSharedPreferences.Instance.ClearUserSharedPrefereces();
+                UserSharedPreferences.Instance.ClearUserSharedPreferences();
 
                 myActivity.RunOnUiThread(() =>
                 {
@@ -283,7 +283,7 @@ namespace TalriTix.Droid
 
         public static void SetAndStartActivity_DoLogout(Activity context)
         {
-            UserSharedPreferences.Instance.ClearUserSharedPrefereces();
+            UserSharedPreferences.Instance.ClearUserSharedPreferences();
             ZALLENEXGlobal.textForGlobalSearch = null;
             var activity2 = new Intent(context, typeof(LoginActivity));
             activity2.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask | ActivityFlags.ClearTop | ActivityFlags.NoHistory);

@@ -49,7 +49,7 @@ namespace TalriTix.Droid
         public override void OnDrawerOpened(View drawerView)
         {
             InputMethodManager inputMethodManager = (InputMethodManager)owner.GetSystemService(Android.Content.Context.InputMethodService);
-            inputMethodManager.HideSoftInputFromWindow(owner.FindViewById(2131165648).WindowToken, HideSoftInputFlags.None);
+            inputMethodManager.HideSoftInputFromWindow(owner.FindViewById(Resource.Id.sceneView).WindowToken, HideSoftInputFlags.None);
             MainMenu.Instance.menuOpen = true;
         }
 

@@ -89,7 +89,7 @@ namespace TalriTix.Droid
             return fabInMaster;
         }
 
-        public void HideFloatingBotton(Activity activity)
+        public void HideFloatingButton(Activity activity)
         {
             UtilitiesHelper.HideFab((MasterActivity)activity);
         }

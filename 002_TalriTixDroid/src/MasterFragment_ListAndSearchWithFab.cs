@@ -35,7 +35,7 @@ namespace TalriTix.Droid
         public FloatingActionButton floatingButton;
         public Bitmap svgImgAdd;
         public ProgressDialog progressDialog;
-        public bool connetionON;
+        public bool connectionON;
         public long myLastClickTime;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

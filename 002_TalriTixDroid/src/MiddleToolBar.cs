@@ -78,7 +78,7 @@ namespace TalriTix.Droid
 
         }
 
-        public void SetNavegationBarTextTitleCenter(string textViewHeader)
+        public void SetNavigationBarTextTitleCenter(string textViewHeader)
         {
             toolbarMiddle.Visibility = ViewStates.Visible;
             linearLayoutNavegation.Visibility = ViewStates.Visible;
@@ -90,7 +90,7 @@ namespace TalriTix.Droid
             textViewSubHeader.MovementMethod = new Android.Text.Method.ScrollingMovementMethod();
         }
 
-        public void SetNavegationBarTextTitleLeft(string textViewHeader)
+        public void SetNavigationBarTextTitleLeft(string textViewHeader)
         {
             toolbarMiddle.Visibility = ViewStates.Visible;
             linearLayoutNavegation.Visibility = ViewStates.Visible;

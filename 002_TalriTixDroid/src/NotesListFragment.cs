@@ -71,8 +71,8 @@ namespace TalriTix.Droid
             {
 				projectInvitationNotesResponse = null;
             }
-			connetionON = UtilitiesHelper.CheckForNetwork(Activity);
-			if (connetionON)
+			connectionON = UtilitiesHelper.CheckForNetwork(Activity);
+			if (connectionON)
 			{
 				ProgressDialog progressDialogPopulate = CustomDialog.ShowProgressDialog(Activity, GeneralString.LabelPleaseWait);
 				new System.Threading.Thread(new ThreadStart(delegate
@@ -175,8 +175,8 @@ namespace TalriTix.Droid
 
 		public void DeleteInvitationNote(object sender, System.EventArgs e)
 		{
-			connetionON = UtilitiesHelper.CheckForNetwork(myInvitationNotesContext);
-			if (connetionON)
+			connectionON = UtilitiesHelper.CheckForNetwork(myInvitationNotesContext);
+			if (connectionON)
 			{
 				progressDialog = CustomDialog.ShowProgressDialog(myInvitationNotesContext, GeneralString.LabelPleaseWait);
 				new System.Threading.Thread(new ThreadStart(() =>

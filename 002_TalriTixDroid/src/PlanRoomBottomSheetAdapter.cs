@@ -74,7 +74,7 @@ namespace TalriTix.Droid
                 {
                     holder.itemName.Text = Core.BidProjectDetailString.LabelFiles;
                     holder.tvLeftIcon.Text = "x";
-                    StylesManager.Instance.SetAppIconWithCustomColor_Subheadline(holder.tvLeftIcon, 2130968656);
+                    StylesManager.Instance.SetAppIconWithCustomColor_Subheadline(holder.tvLeftIcon, Resource.Color.FabOptionsAddFile);
 
                 }
                 else if (holder.rowType == PlanRoomBottomSheetItem.rowTypeOptions.Add_Folder)
@@ -87,7 +87,7 @@ namespace TalriTix.Droid
                 {
                     holder.tvLeftIcon.Text = "\ue066";
                     holder.itemName.Text = Core.BidProjectDetailString.LabelPhoto;
-                    StylesManager.Instance.SetAppIconWithCustomColor_Subheadline(holder.tvLeftIcon, 2130968656);
+                    StylesManager.Instance.SetAppIconWithCustomColor_Subheadline(holder.tvLeftIcon, Resource.Color.FabOptionsAddFile);
 
                 }
             }

@@ -302,7 +302,7 @@ namespace TalriTix.Droid
 			}
 
 			//Build local download path from project name + filename
-			localPath = FileUtilities.GetCompleteFilePathToDowload(ZALLENEXGlobal.ProjectName, projectFile.Name);
+			localPath = FileUtilities.GetCompleteFilePathToDownload(ZALLENEXGlobal.ProjectName, projectFile.Name);
 			if (new Java.IO.File(localPath).Exists())
 			{
 				buttonOpenFile.Enabled = true;

@@ -34,7 +34,7 @@ namespace TalriTix.Droid
             return deviceKey;
         }
 
-        public void SetSharedPreferecesFromUserInstance()
+        public void SetSharedPreferencesFromUserInstance()
         {
             Preferences.Edit()
                 .PutString(KeyUsername, User.Instance.username)
@@ -44,7 +44,7 @@ namespace TalriTix.Droid
         }
 
         // Forgets the session; the device's key stays.
-        public void ClearUserSharedPrefereces()
+        public void ClearUserSharedPreferences()
         {
             Preferences.Edit().Remove(KeyUsername).Remove(KeyUserkey).Remove(KeyPassportkey).Commit();
         }

@@ -13,7 +13,7 @@ namespace TalriTix.Droid
 
         public static string[] permissionsStorage = { Manifest.Permission.ReadExternalStorage, Manifest.Permission.WriteExternalStorage };
 
-        public static ICollection<string> imageExtensionsPosibility = new HashSet<string> { ".JPG", ".JPEG", ".PNG", ".GIF", ".BMP" };
+        public static ICollection<string> imageExtensionsPossibility = new HashSet<string> { ".JPG", ".JPEG", ".PNG", ".GIF", ".BMP" };
 
         // Each upload and download shows its own notification.
         public static int planRoomUploadFileNotificationKey = 1000;
