@@ -145,7 +145,7 @@ namespace TalriTix.Droid
             switch (requestCode)
             {
                 //storage
-                case 1:
+                case (int)ZALLENEXAndroidConstants.PERMISSION_CODES.STORAGE_ADD_FROM_OUTSIDE:
                     if (grantResults[0] == Permission.Granted)
                     {
                         if (this.addPlanRoomItemFragment != null)

@@ -229,8 +229,8 @@ namespace TalriTix.Droid
                 editTextFileName.Visibility = ViewStates.Visible;
                 if (!string.IsNullOrEmpty(addPlanRoomItemActivity.fileNameStringList[0])) {
                     int extensionDotIndex = addPlanRoomItemActivity.fileNameStringList[0].LastIndexOf('.');
-                    string exitWithoutExtension = extensionDotIndex >= 0 ? addPlanRoomItemActivity.fileNameStringList[0].Substring(0, extensionDotIndex) : addPlanRoomItemActivity.fileNameStringList[0];
-                    editTextFileName.Text = exitWithoutExtension;
+                    string nameWithoutExtension = extensionDotIndex >= 0 ? addPlanRoomItemActivity.fileNameStringList[0].Substring(0, extensionDotIndex) : addPlanRoomItemActivity.fileNameStringList[0];
+                    editTextFileName.Text = nameWithoutExtension;
 
                     editTextFileName.RequestFocus();
                     editTextFileName.SelectAll();

@@ -295,7 +295,7 @@ namespace TalriTix.Droid
             searchItem?.CollapseActionView();
             myPlanRoomCurrentCase = level;
             V4.Fragment page = level == PlanRoomCases.Set ? new BidProjectPlanRoom_SubsetAndFileFragment(this)
-                : level == PlanRoomCases.Folder ? (V4.Fragment)new BidProjectPlanRoom_SubfolderAndFileFragment(this) : new BidProjectPlanRoom_SetsAndFoldersAndFilesFragment(this);
+                : level == PlanRoomCases.Folder ? new BidProjectPlanRoom_SubfolderAndFileFragment(this) : new BidProjectPlanRoom_SetsAndFoldersAndFilesFragment(this);
             myBidProject_PagerAdapter.onSwitchToNextFragmentInPlanroom(page, projectDetailId, name, key);
         }
 

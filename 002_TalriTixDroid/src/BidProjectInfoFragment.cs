@@ -248,11 +248,11 @@ namespace TalriTix.Droid
 			txtOwner.Text = tempProjectDetail.projectTeam.Owner;
 			txtArchitect.Text = tempProjectDetail.projectTeam.Architect;
 			txtOfficeName.Text = tempProjectDetail.projectTeam.InternalOffice.name;
-			string tempPojectDescription = tempProjectDetail.projectInformation.ProjectDescription;
-            if (tempPojectDescription == string.Empty ) { //Patch in the case the project description is empty, that will allow the user to scroll the page when there are not enoug content.
-				tempPojectDescription =  "<p><br></p>"; 
+			string tempProjectDescription = tempProjectDetail.projectInformation.ProjectDescription;
+            if (tempProjectDescription == string.Empty ) { //Patch in the case the project description is empty, that will allow the user to scroll the page when there are not enoug content.
+				tempProjectDescription =  "<p><br></p>"; 
 			}
-			wbProjectDescription.LoadDataWithBaseURL(" ", tempPojectDescription, "text/html", "UTF-8", string.Empty);
+			wbProjectDescription.LoadDataWithBaseURL(" ", tempProjectDescription, "text/html", "UTF-8", string.Empty);
 
 		}
 

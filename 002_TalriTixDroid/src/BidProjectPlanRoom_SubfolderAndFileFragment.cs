@@ -189,7 +189,7 @@ namespace TalriTix.Droid
                                         emptyViewScroll.Visibility = ViewStates.Gone;
 
                                         //Adapter
-                                        planRoom_SubFoldersAndFilesAdapter = new PlanRoom_SubFoldersAndFilesAdapter(Activity, folders, files); ;
+                                        planRoom_SubFoldersAndFilesAdapter = new PlanRoom_SubFoldersAndFilesAdapter(Activity, folders, files);
                                         myRecyclerView.SetAdapter(planRoom_SubFoldersAndFilesAdapter);
                                         SetOnClickEvent();
                                         SetOnLongClickEvent();

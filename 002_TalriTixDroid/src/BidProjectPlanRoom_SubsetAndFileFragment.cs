@@ -82,14 +82,14 @@ namespace TalriTix.Droid
             swipeToRefresh_Fragment = rootView.FindViewById<SwipeRefreshLayout>(Resource.Id.swipeRefresh_Fragment);
             swipeToRefresh_EmptyView = rootView.FindViewById<SwipeRefreshLayout>(Resource.Id.swipeRefresh_EmptyView);
 
-            System.Int32[] colors = new System.Int32[] {
+            int[] colors = new int[] {
                     this.Resources.GetColor(Resource.Color.appDarkBlue),
                     this.Resources.GetColor(Resource.Color.appDarkBlue)
                 };
             swipeToRefresh_Fragment.SetColorSchemeColors(colors);
-            swipeToRefresh_Fragment.Refresh += (SwipeToRefreshSubSetFragment_Refresh);
+            swipeToRefresh_Fragment.Refresh += SwipeToRefreshSubSetFragment_Refresh;
             swipeToRefresh_EmptyView.SetColorSchemeColors(colors);
-            swipeToRefresh_EmptyView.Refresh += (SwipeToRefreshSubSetFragment_Refresh);
+            swipeToRefresh_EmptyView.Refresh += SwipeToRefreshSubSetFragment_Refresh;
 
             //////////////////////////////////////////////////////////////////////////////
             //Populate

@@ -32,8 +32,8 @@ namespace TalriTix.Droid
 		public static FragmentManager myFragmentManager;
 		public Android.Support.V4.App.Fragment fragmentPlanroom;
 		public Android.Support.V4.App.Fragment fragmentCodes;
-		public static string fragmentCodesFirstArgumment;
-		public static string fragmentCodesSecondArgumment;
+		public static string fragmentCodesFirstArgument;
+		public static string fragmentCodesSecondArgument;
 		public static bool isInInvited;
 		private BidProjectDetailActivity bidProjectDetailContext;
 		public string projectDetailId;
@@ -118,7 +118,7 @@ namespace TalriTix.Droid
 							bidProjectDetailContext.searchView.QueryHint = CompaniesListString.LabelSearchHint;
 						}
 						isInInvited = false;
-						fragmentCodes = bidProjectDetailContext.ShowCompanyLocationsByCodeAndByProject(fragmentCodesFirstArgumment, fragmentCodesSecondArgumment);
+						fragmentCodes = bidProjectDetailContext.ShowCompanyLocationsByCodeAndByProject(fragmentCodesFirstArgument, fragmentCodesSecondArgument);
 					}
 					return fragmentCodes;
 
@@ -213,8 +213,8 @@ namespace TalriTix.Droid
 		{
 
 			myFragmentManager.BeginTransaction().Remove(fragmentCodes).Commit();
-			fragmentCodesFirstArgumment = codeName;
-			fragmentCodesSecondArgumment = codeId;
+			fragmentCodesFirstArgument = codeName;
+			fragmentCodesSecondArgument = codeId;
 
 			fragmentCodes = newForegroundCodesFragment;
 			NotifyDataSetChanged();

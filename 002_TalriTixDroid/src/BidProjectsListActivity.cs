@@ -103,9 +103,9 @@ namespace TalriTix.Droid
                 bundle.PutString("KeyProjectStatusId", statusId);
                 bundle.PutString("KeyProjectStatusName", statusName);
             }
-            Intent intent1 = new Intent(context, typeof(BidProjectsListActivity));
-            intent1.PutExtras(bundle);
-            context.StartActivity(intent1);
+            Intent intent = new Intent(context, typeof(BidProjectsListActivity));
+            intent.PutExtras(bundle);
+            context.StartActivity(intent);
             context.FinishAffinity();
         }
 

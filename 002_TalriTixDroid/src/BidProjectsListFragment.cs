@@ -63,10 +63,6 @@ namespace TalriTix.Droid
                     {
                         projectsByTextResponse = null;
                     }
-                    else
-                    {
-                        projectsByTextResponse = projectsByTextResponse != null ? projectsByTextResponse : null;
-                    }
 
                     UtilitiesHelper.CustomizeSearch_ForWhiteBackground(linearLayoutSearch, Activity, searchView, true);
                     searchView.Iconified = false;
@@ -169,8 +165,7 @@ namespace TalriTix.Droid
         private void OnSearchQueryTextSubmit(object sender, Android.Widget.SearchView.QueryTextSubmitEventArgs e)
         {
             //Action performed when user submits text
-            string textForList = e.Query;
-            SearchBidProjectsByName(textForList);
+            SearchBidProjectsByName(e.Query);
             e.Handled = false;
         }
 

@@ -116,7 +116,7 @@ namespace TalriTix.Droid
             if (!MainMenu.Instance.menuOpen)
             {
                 InputMethodManager imm = (InputMethodManager)GetSystemService(InputMethodService);
-                imm.HideSoftInputFromWindow(fabInMaster.WindowToken, 0);
+                imm.HideSoftInputFromWindow(fabInMaster.WindowToken, HideSoftInputFlags.None);
                 if (IsTaskRoot && mySupportFragmentManager.BackStackEntryCount == 1)
                 {
                     Snackbar snackbar = UtilitiesHelper.SetSnackBar(myActivity, fabInMaster, GeneralString.LabelFeedbackBackButton);

@@ -175,8 +175,7 @@ namespace TalriTix.Droid
         }
         static void OnClick(object sender, int position)
         {
-            var certificationToAdd = new Certification();
-            certificationToAdd = certificationsAdapter.GetCertification(position);
+            var certificationToAdd = certificationsAdapter.GetCertification(position);
             EnableCertificationDetail(certificationToAdd);
         }
         #endregion
@@ -437,10 +436,10 @@ namespace TalriTix.Droid
                 ProgressDialog progress = CustomDialog.ShowProgressDialog(myContext, GeneralString.LabelPleaseWait);
                 (new Thread(() =>
                 {
-					Response<LocationCertification> postContactResponse = LocationDA.PostCompanyLocationCertification(newLocationCertification, locationId);
+					Response<LocationCertification> postCertificationResponse = LocationDA.PostCompanyLocationCertification(newLocationCertification, locationId);
                     myContext.RunOnUiThread(new Action(() =>
                     {
-                        switch (postContactResponse.Status)
+                        switch (postCertificationResponse.Status)
                         {
                             case StatusCode.Successful:
                                 LocationCertificationsListFragment.RefreshCertifications = true;
@@ -454,7 +453,7 @@ namespace TalriTix.Droid
                                 Toast.MakeText(myContext, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
                                 break;
                             case StatusCode.ClientError:
-                                Toast.MakeText(myContext, postContactResponse.Status.ToString(), ToastLength.Long).Show();
+                                Toast.MakeText(myContext, postCertificationResponse.Status.ToString(), ToastLength.Long).Show();
                                 break;
                             case StatusCode.PassportKeyError:
                                 Toast.MakeText(myContext, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
@@ -464,13 +463,13 @@ namespace TalriTix.Droid
                                 Toast.MakeText(myContext, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
                                 break;
                             default:
-                                if (postContactResponse.ErrorResponseObject != null)
+                                if (postCertificationResponse.ErrorResponseObject != null)
                                 {
-                                    Toast.MakeText(myContext, postContactResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+                                    Toast.MakeText(myContext, postCertificationResponse.ErrorResponseObject.message, ToastLength.Long).Show();
                                 }
                                 else
                                 {
-                                    Toast.MakeText(myContext, postContactResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
+                                    Toast.MakeText(myContext, postCertificationResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
                                 }
                                 break;
                         }
@@ -499,7 +498,7 @@ namespace TalriTix.Droid
             textViewCertificationNameTitle.Text = CompanyDetailString.LabelCertificationName + ": ";
             if (certificationToAdd.abbreviation != null)
             {
-                textViewCertificationNameValue.Text = certificationToAdd.abbreviation?.ToString() + " (" + certificationToAdd.name + ")";
+                textViewCertificationNameValue.Text = certificationToAdd.abbreviation + " (" + certificationToAdd.name + ")";
             }
             else
             {
@@ -525,15 +524,15 @@ namespace TalriTix.Droid
         }
         private static SeparatedListAdapterCertifications CreateAdapter(Dictionary<string, List<Certification>> map, List<Certification> listCertification)
         {
-            SeparatedListAdapterCertifications adepter = new SeparatedListAdapterCertifications(myContext, listCertification);
+            SeparatedListAdapterCertifications sectionedAdapter = new SeparatedListAdapterCertifications(myContext, listCertification);
 
             foreach (var pair in map.OrderBy(de => de.Key))
             {
                 string typeKey = CompanyDetailString.LabelTitleCertificationType + ": " + pair.Key;
                 List<Certification> listCertificationSection = pair.Value;
-                adepter.AddSection(typeKey, new GetCertificationAdapter(myContext, listCertificationSection));
+                sectionedAdapter.AddSection(typeKey, new GetCertificationAdapter(myContext, listCertificationSection));
             }
-            return adepter;
+            return sectionedAdapter;
         }
 
         #endregion

@@ -55,7 +55,7 @@ namespace TalriTix.Droid
                 floatingButton.Visibility = ViewStates.Visible;
 
                 Bitmap plusIcon = SvgFactory.GetBitmap(Resources, Resource.Drawable.plus_icon,
-                                                     30, 30, null, global::XamSvg.Shared.Cross.SvgFillMode.SpecifiedColor);
+                                                     30, 30, null, XamSvg.Shared.Cross.SvgFillMode.SpecifiedColor);
                 floatingButton.SetImageBitmap(plusIcon);
 
 
@@ -86,7 +86,7 @@ namespace TalriTix.Droid
                     new Thread(() =>
                     {
                         //Get the list of all codes, without a project id
-                        codesByAlphaResponse = CodeDA.GetCodes(null, null, global::TalriTix.Core.Response.GetSetOptions.Nothing);
+                        codesByAlphaResponse = CodeDA.GetCodes(null, null, Response.GetSetOptions.Nothing);
 
                         myContext.RunOnUiThread(() =>
                         {
@@ -181,7 +181,7 @@ namespace TalriTix.Droid
                     //First we get the list of codes associated with a project
                     new Thread(() =>
                     {
-                        ((BidProjectDetailActivity)myContext).codesByProjectIdResponse = CodeDA.GetCodes(projectKey, null, global::TalriTix.Core.Response.GetSetOptions.Nothing);
+                        ((BidProjectDetailActivity)myContext).codesByProjectIdResponse = CodeDA.GetCodes(projectKey, null, Response.GetSetOptions.Nothing);
 
                         myContext.RunOnUiThread(() =>
                         {

@@ -235,7 +235,7 @@ namespace TalriTix.Droid
 
         void HandleCompanyFein(object sender, Android.Text.AfterTextChangedEventArgs e)
         {
-            string myString = ZALLENEXToolBox.MaskFein(e.Editable.ToString());;
+            string myString = ZALLENEXToolBox.MaskFein(e.Editable.ToString());
             editTextFEIN.AfterTextChanged -= HandleCompanyFein;
             editTextFEIN.Text = myString;
             editTextFEIN.SetSelection(myString.Length);

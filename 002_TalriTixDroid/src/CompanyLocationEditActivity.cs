@@ -29,7 +29,7 @@ namespace TalriTix.Droid
             arguments.PutString("keyCompanyLocationInfoObject", Intent.GetStringExtra("keyCompanyLocationInfoObject"));
             Android.Support.V4.App.Fragment editor = action == CompanyEditActions.ADD.ToString() || action == CompanyEditActions.EDIT.ToString()
                 ? new CompanyEditFragment()
-                : (Android.Support.V4.App.Fragment)new LocationEditFragment();
+                : new LocationEditFragment();
             editor.Arguments = arguments;
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.FrameLayoutMasterPage, editor).AddToBackStack(null).Commit();
         }

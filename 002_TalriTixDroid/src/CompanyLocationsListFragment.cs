@@ -114,8 +114,8 @@ namespace TalriTix.Droid
                             floatingButton.Visibility = ViewStates.Gone;
                         }
 					
-				        searchView.QueryTextSubmit -= new EventHandler<SearchView.QueryTextSubmitEventArgs>(onQueryTextSubit);
-				        searchView.QueryTextSubmit += new EventHandler<SearchView.QueryTextSubmitEventArgs>(onQueryTextSubit);
+				        searchView.QueryTextSubmit -= new EventHandler<SearchView.QueryTextSubmitEventArgs>(OnQueryTextSubmit);
+				        searchView.QueryTextSubmit += new EventHandler<SearchView.QueryTextSubmitEventArgs>(OnQueryTextSubmit);
 					
 				        swipeToRefreshLayout.Refreshing = false;
 						break;
@@ -177,8 +177,8 @@ namespace TalriTix.Droid
 								companyLocationsAdapter.ItemClick += HandleLocationRowClickFromInvited;
 							}
 							
-							searchView.QueryTextSubmit -= new EventHandler<SearchView.QueryTextSubmitEventArgs>(onQueryTextSubit);
-							searchView.QueryTextSubmit += new EventHandler<SearchView.QueryTextSubmitEventArgs>(onQueryTextSubit);
+							searchView.QueryTextSubmit -= new EventHandler<SearchView.QueryTextSubmitEventArgs>(OnQueryTextSubmit);
+							searchView.QueryTextSubmit += new EventHandler<SearchView.QueryTextSubmitEventArgs>(OnQueryTextSubmit);
 						}
 						
                         break;
@@ -187,7 +187,7 @@ namespace TalriTix.Droid
 		}
 
 
-        void onQueryTextSubit(object sender, SearchView.QueryTextSubmitEventArgs e)
+        void OnQueryTextSubmit(object sender, SearchView.QueryTextSubmitEventArgs e)
         {
             var text = e.Query;
             e.Handled = false;
@@ -456,7 +456,7 @@ namespace TalriTix.Droid
                 }
                 else
                 {
-                    LoadViewsOfCompanyLocationByProjectAndByCompany();
+                    LoadViewsOfCompanyLocationByProjectAndByCode();
                 }
 
                 return;
@@ -475,7 +475,7 @@ namespace TalriTix.Droid
                         switch (companyLocationByProjectAndByCode.Status)
                         {
                             case StatusCode.Successful:
-                                LoadViewsOfCompanyLocationByProjectAndByCompany();
+                                LoadViewsOfCompanyLocationByProjectAndByCode();
                                 break;
 
                             case StatusCode.EmptyResponseException:
@@ -519,7 +519,7 @@ namespace TalriTix.Droid
         }
 
 
-        private void LoadViewsOfCompanyLocationByProjectAndByCompany()
+        private void LoadViewsOfCompanyLocationByProjectAndByCode()
         {
             emptyView.Visibility = ViewStates.Gone;
             companyLocationList = companyLocationByProjectAndByCode.ResponseObject;
@@ -663,9 +663,9 @@ namespace TalriTix.Droid
 		{
 			newLocationSelected = companyLocationsAdapter.GetItem(position);
 			locationSelected = newLocationSelected;
-			string companyLocationTittle = locationSelected.companyName + " (" + locationSelected.locationName + ")";
+			string companyLocationTitle = locationSelected.companyName + " (" + locationSelected.locationName + ")";
 
-            LocationDetailActivity.SetAndStartActivity(myContext, locationSelected.locationKey, companyLocationTittle, false, null);
+            LocationDetailActivity.SetAndStartActivity(myContext, locationSelected.locationKey, companyLocationTitle, false, null);
             DeselectLocation();
 		}
 

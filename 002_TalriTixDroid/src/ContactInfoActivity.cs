@@ -25,7 +25,7 @@ namespace TalriTix.Droid
     [Activity(Label = "ContactInfoActivity", Icon = "@drawable/ic_launcher", Theme = "@style/CustomAppTheme", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class ContactInfoActivity : MasterActivity
     {
-        private readonly string[] PermissionsLocation = {Manifest.Permission.ReadContacts, Manifest.Permission.WriteContacts};
+        private readonly string[] PermissionsContacts = {Manifest.Permission.ReadContacts, Manifest.Permission.WriteContacts};
         private TextView textViewContactNameHeader;
         private TextView textViewCompanyLocationHeader;
         private TextView textViewArrowLeft;
@@ -183,7 +183,7 @@ namespace TalriTix.Droid
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            if ((requestCode == Convert.ToInt32(CompanyEditActions.ContactUpdated)) && ((int)resultCode == -1))
+            if ((requestCode == Convert.ToInt32(CompanyEditActions.ContactUpdated)) && (resultCode == Result.Ok))
             { 
                 LoadAndSetContactInfo();
                 Intent returnIntent = new Intent();
@@ -285,8 +285,8 @@ namespace TalriTix.Droid
                                 contactDetail = contactByKeyResponse.ResponseObject;
                                 
                                 Intent updateContactBroadCast = new Intent(updatedContact);
-                                var conatactDetailSerialized = JsonConvert.SerializeObject(contactDetail);
-                                updateContactBroadCast.PutExtra(updatedContact, conatactDetailSerialized);
+                                var contactDetailSerialized = JsonConvert.SerializeObject(contactDetail);
+                                updateContactBroadCast.PutExtra(updatedContact, contactDetailSerialized);
                                 SendBroadcast(updateContactBroadCast);
                                 
                                 companyLocation = contactLocationResponse.ResponseObject;
@@ -581,20 +581,20 @@ namespace TalriTix.Droid
         {
             if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
-                if ((int)self.CheckSelfPermission(Manifest.Permission.ReadContacts) == (int) Permission.Granted)
+                if (self.CheckSelfPermission(Manifest.Permission.ReadContacts) == Permission.Granted)
                 {
                     return true;
                 }
                 else if (self.ShouldShowRequestPermissionRationale(Manifest.Permission.ReadContacts))
                 {
                     var alert = UtilitiesHelper.SetSnackBar(myActivity, fabInMaster, ContactInfoString.LabelFeedbackContactPermission);
-                    alert.SetAction(GeneralString.LabelOk, v => self.RequestPermissions(PermissionsLocation, ContactInfoActivity.REQUEST_CONTACTS_PERMISSION));
+                    alert.SetAction(GeneralString.LabelOk, v => self.RequestPermissions(PermissionsContacts, ContactInfoActivity.REQUEST_CONTACTS_PERMISSION));
                     alert.Show();
                     return false;
                 }
                 else
                 {
-                    self.RequestPermissions(PermissionsLocation, ContactInfoActivity.REQUEST_CONTACTS_PERMISSION);
+                    self.RequestPermissions(PermissionsContacts, ContactInfoActivity.REQUEST_CONTACTS_PERMISSION);
                     return false;
                 }
             }

@@ -261,7 +261,7 @@ namespace TalriTix.Droid
         {
             LoadNewContact();
             string wrongValidations = Core.Contact.ValidAllData(newContactInfo);
-            if (wrongValidations is object)
+            if (wrongValidations != null)
             {
                 CustomDialog.ShowAlertDialog(contactInfoEditContext, wrongValidations, GeneralString.LabelError).Show();
             }
@@ -332,8 +332,8 @@ namespace TalriTix.Droid
                     buttonChooseLocation.Text = Core.ContactInfoString.LabelChangeLocation;
                     PopulateContactViews();
 
-                    contactInfoEditContext.ClearLeftAndRightButtons(false, true); ;
-                    contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmAddContact, (MasterActivity)contactInfoEditContext));                   
+                    contactInfoEditContext.ClearLeftAndRightButtons(false, true);
+                    contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmAddContact, contactInfoEditContext));                   
                 }                
             } else if (contactEditAction == ContactEditActions.csNewInLocationChild.ToString())
             {          
@@ -351,7 +351,7 @@ namespace TalriTix.Droid
         {
             LoadNewContact();
             string wrongValidations = Core.Contact.ValidAllData(newContactInfo);
-            if (wrongValidations is object || myLocationId == "")
+            if (wrongValidations != null || myLocationId == "")
             {
                 var alertDialog = (myLocationId == "") ? 
                     CustomDialog.ShowAlertDialog(contactInfoEditContext, Core.ContactInfoString.LabelChooseLocation, GeneralString.LabelValidationMessage) : 
@@ -457,12 +457,12 @@ namespace TalriTix.Droid
             newContactInfo.SetIsProjectRecipient(checkBoxProjectRecipient.Checked);
             newContactInfo.SetIsGeneralUpdateRecipient(checkBoxGeneralOrUpdateRecipient.Checked);
 
-            if (companyRoleList is object)
+            if (companyRoleList != null)
             {
                 newContactInfo.SetCompanyRole(companyRoleList[spinnerCompanyRoleHandler.GetSpinnerPosition()]);
             }                      
 
-            if (timeZoneList is object)
+            if (timeZoneList != null)
             {
                 newContactInfo.SetTimeZone(timeZoneList[spinnerTimeZoneHandler.GetSpinnerPosition()]);
             }
@@ -554,26 +554,26 @@ namespace TalriTix.Droid
 
                 if (contactEditAction == ContactEditActions.csAdd.ToString() || contactEditAction == ContactEditActions.csNewInLocationChild.ToString())
                 {
-                    contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmAddContact, (MasterActivity)contactInfoEditContext));
+                    contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmAddContact, contactInfoEditContext));
 
                 } else
                 {
-                    contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmEditContact, (MasterActivity)contactInfoEditContext));
+                    contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmEditContact, contactInfoEditContext));
                 }
             }         
         }                
         void PopulateRoleAndTimezoneSpinners()
         {
             //Cargar el spinner de CompanyRole  y el de timeZones
-            if (timeZoneNamesList is object && companyRoleList is object)
+            if (timeZoneNamesList != null && companyRoleList != null)
             {
                 SetTimeZoneSpinner();
                 SetRoleSpinner();
 
                 if (contactEditAction == ContactEditActions.csAdd.ToString() && buttonChooseLocation.Text == Core.ContactInfoString.LabelChangeLocation)
                 {
-                    contactInfoEditContext.ClearLeftAndRightButtons(false, true); ;
-                    contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmAddContact, (MasterActivity)contactInfoEditContext));
+                    contactInfoEditContext.ClearLeftAndRightButtons(false, true);
+                    contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmAddContact, contactInfoEditContext));
                 } else
                 {
                     AddHandlersAfterTextChanged();
@@ -597,8 +597,8 @@ namespace TalriTix.Droid
 
                         if (contactEditAction == ContactEditActions.csAdd.ToString() && buttonChooseLocation.Text == Core.ContactInfoString.LabelChangeLocation)
                         {
-                            contactInfoEditContext.ClearLeftAndRightButtons(false, true); ;
-                            contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmAddContact, (MasterActivity)contactInfoEditContext));
+                            contactInfoEditContext.ClearLeftAndRightButtons(false, true);
+                            contactInfoEditContext.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE044"), HandleConfirmAddContact, contactInfoEditContext));
                         } else
                         {
                             AddHandlersAfterTextChanged();
@@ -644,7 +644,7 @@ namespace TalriTix.Droid
                     LoginActivity.GoToLogin(contactInfoEditContext);
                     break;
                 default:
-                    if (contactRolesResponse.ErrorResponseObject is object) {
+                    if (contactRolesResponse.ErrorResponseObject != null) {
                         Toast.MakeText(contactInfoEditContext, contactRolesResponse.ErrorResponseObject.message, ToastLength.Short).Show();
                     }else{
                         Toast.MakeText(contactInfoEditContext, contactRolesResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Short).Show();

@@ -43,7 +43,7 @@ namespace TalriTix.Droid
         public static void ShowListViewDialog(Activity myContext, string title, List<string> listToShow, string buttonString)
         {
             View layout = myContext.LayoutInflater.Inflate(Resource.Layout.DialogWithListView, null, false);
-            AlertDialog.Builder builder = new AlertDialog.Builder(myContext as Context);
+            AlertDialog.Builder builder = new AlertDialog.Builder(myContext);
             TextView dialog_title = layout.FindViewById<TextView>(Resource.Id.myDialogTitle);
             ListView listView_dialog = layout.FindViewById<ListView>(Resource.Id.dialog_listview);
             ViewGroup parentLayout = (ViewGroup)layout.Parent;
@@ -51,7 +51,7 @@ namespace TalriTix.Droid
                 parentLayout.RemoveView(layout);
             builder.SetView(layout);
             dialog_title.Text = title;
-            listView_dialog.Adapter = new ArrayAdapter<string>((myContext as Context), Resource.Layout.item_SimpleText, listToShow);
+            listView_dialog.Adapter = new ArrayAdapter<string>(myContext, Resource.Layout.item_SimpleText, listToShow);
             AlertDialog dialog_WithListView = builder.Show();
 
             LinearLayout dialog_footer = layout.FindViewById<LinearLayout>(Resource.Id.dialog_footer);
@@ -84,7 +84,7 @@ namespace TalriTix.Droid
         public static void ShowListViewPlanRoomDialog(Activity myContext, string title, PlanRoom planRoomLists, string buttonString)
         {
             View layout = myContext.LayoutInflater.Inflate(Resource.Layout.DialogWithListViewRv, null, false);
-            AlertDialog.Builder builder = new AlertDialog.Builder(myContext as Context);
+            AlertDialog.Builder builder = new AlertDialog.Builder(myContext);
             TextView dialog_title = layout.FindViewById<TextView>(Resource.Id.myDialogTitle);
             RecyclerView listView_dialog = layout.FindViewById<RecyclerView>(Resource.Id.dialog_listview);
 
@@ -92,7 +92,7 @@ namespace TalriTix.Droid
             List<GeneralItem> listToShow = GeneralItem.ConvertList_PlanRoomLists_To_GeneralItem(planRoomLists);
 
             GeneralItemAdapter adapter = new GeneralItemAdapter(myContext, listToShow);
-            listView_dialog.SetLayoutManager(new LinearLayoutManager(myContext as Context));
+            listView_dialog.SetLayoutManager(new LinearLayoutManager(myContext));
             listView_dialog.SetAdapter(adapter);
 
             ViewGroup parentLayout = (ViewGroup)layout.Parent;
@@ -127,10 +127,10 @@ namespace TalriTix.Droid
             }
         }
 
-        public static AlertDialog ShowDialogForRenameOrCreate_FolderOrSet(Activity myContext, string title, string posibleOrOldName, out EditText editTextWithNewName, out Button dialog_button1_Save)
+        public static AlertDialog ShowDialogForRenameOrCreate_FolderOrSet(Activity myContext, string title, string possibleOrOldName, out EditText editTextWithNewName, out Button dialog_button1_Save)
         {
             View layout = myContext.LayoutInflater.Inflate(Resource.Layout.DialogWithText_ForModifyName, null, false);
-            AlertDialog.Builder builder = new AlertDialog.Builder(myContext as Context);
+            AlertDialog.Builder builder = new AlertDialog.Builder(myContext);
             TextView dialog_title = layout.FindViewById<TextView>(Resource.Id.myDialogTitle);
             editTextWithNewName = layout.FindViewById<EditText>(Resource.Id.dialog_edittext);
 
@@ -138,7 +138,7 @@ namespace TalriTix.Droid
             dialog_title.Text = title;
 
             editTextWithNewName.Visibility = ViewStates.Visible;
-            editTextWithNewName.Text = posibleOrOldName;
+            editTextWithNewName.Text = possibleOrOldName;
 
             dialog_button1_Save = layout.FindViewById<Button>(Resource.Id.dialog_button1);
             dialog_button1_Save.Visibility = ViewStates.Visible;
@@ -178,11 +178,11 @@ namespace TalriTix.Droid
             AlertDialog.Builder builder;
             if (UtilitiesHelper.IsTabletDevice(myContext))
             {
-                builder = new AlertDialog.Builder(myContext as Context);
+                builder = new AlertDialog.Builder(myContext);
             }
             else
             {
-                builder = new AlertDialog.Builder(myContext as Context);
+                builder = new AlertDialog.Builder(myContext);
             }
 
             TextView dialog_title = layout.FindViewById<TextView>(Resource.Id.myDialogTitle);
@@ -253,7 +253,7 @@ namespace TalriTix.Droid
         public static AlertDialog ShowLongClickDialog(Activity myContext, string title, string detail, out Button dialog_button1_Edit, out Button dialog_button2_Delete)
         {
             View layout = myContext.LayoutInflater.Inflate(Resource.Layout.DialogWithText_ForModifyName, null, false);
-            AlertDialog.Builder builder = new AlertDialog.Builder(myContext as Context);
+            AlertDialog.Builder builder = new AlertDialog.Builder(myContext);
             builder.SetCancelable(true);
 
             TextView dialog_title = layout.FindViewById<TextView>(Resource.Id.myDialogTitle);
@@ -295,7 +295,7 @@ namespace TalriTix.Droid
         public static AlertDialog ShowNewVersionDialog(Activity myContext, string title, string detail, out Button dialog_button1_ok)
         {
             View layout = myContext.LayoutInflater.Inflate(Resource.Layout.DialogWithText_ForModifyName, null, false);
-            AlertDialog.Builder builder = new AlertDialog.Builder(myContext as Context);
+            AlertDialog.Builder builder = new AlertDialog.Builder(myContext);
             builder.SetCancelable(false);
 
             TextView dialog_title = layout.FindViewById<TextView>(Resource.Id.myDialogTitle);
@@ -340,7 +340,7 @@ namespace TalriTix.Droid
         public static AlertDialog ShowDialogWith2ButtonsAndCancel(Activity myContext, string title, string detail, out Button dialog_button1, out Button dialog_button2)
         {
             View layout = myContext.LayoutInflater.Inflate(Resource.Layout.DialogNewVersion, null, false);
-            AlertDialog.Builder builder = new AlertDialog.Builder(myContext as Context);
+            AlertDialog.Builder builder = new AlertDialog.Builder(myContext);
             builder.SetCancelable(true);
 
             TextView dialog_title = layout.FindViewById<TextView>(Resource.Id.myDialogTitle);
@@ -386,7 +386,7 @@ namespace TalriTix.Droid
                 parsedDate = DateTime.ParseExact(editTextExpirationDate.Text, "MM-dd-yyyy", CultureInfo.InvariantCulture);
             else
                 parsedDate = DateTime.Now;
-            DatePickerDialog datePickerDialog = new DatePickerDialog(myContext as Context,
+            DatePickerDialog datePickerDialog = new DatePickerDialog(myContext,
                 (object picker, DatePickerDialog.DateSetEventArgs arg) =>
             {
                 if (checkDate)

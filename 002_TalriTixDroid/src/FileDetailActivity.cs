@@ -20,7 +20,7 @@ using System.Threading;
 
 namespace TalriTix.Droid
 {
-    [Activity(Label = "@string/app_name", Theme = "@style/CustomAppTheme", Icon = "@drawable/ic_launcher", ConfigurationChanges = (global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize))]
+    [Activity(Label = "@string/app_name", Theme = "@style/CustomAppTheme", Icon = "@drawable/ic_launcher", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class FileDetailActivity : MasterActivity
     {
         public PlanRoomFileInfoFragment planRoomFileInfoFragment;
@@ -103,23 +103,23 @@ namespace TalriTix.Droid
 
                 adapter.FirstActionClick += (object s, EventArgs ev) =>
                 {
-                    List<PlanRoomFiles> fileName = new List<PlanRoomFiles>();
+                    List<PlanRoomFiles> filesToMove = new List<PlanRoomFiles>();
                     PlanRoomFiles newFile = new PlanRoomFiles();
                     newFile.FileKey = planRoomFileInfoFragment.projectFile.FileKey;
                     newFile.Name = planRoomFileInfoFragment.projectFile.Name;
-                    fileName.Add(newFile);
-                    PlanRoomExplorerActivity.SetAndStartActivity_CaseMoveSubSetOrFile(this, projectDetailId, projectDetailName, fileName, new List<PlanRoomSetsOrSubset>());
+                    filesToMove.Add(newFile);
+                    PlanRoomExplorerActivity.SetAndStartActivity_CaseMoveSubSetOrFile(this, projectDetailId, projectDetailName, filesToMove, new List<PlanRoomSetsOrSubset>());
                     listPopupWindow.Dismiss();
                 };
 
                 adapter.SecondActionClick += (object s, EventArgs ev) =>
                 {
-                    List<PlanRoomFiles> fileName = new List<PlanRoomFiles>();
+                    List<PlanRoomFiles> filesToMove = new List<PlanRoomFiles>();
                     PlanRoomFiles newFile = new PlanRoomFiles();
                     newFile.FileKey = planRoomFileInfoFragment.projectFile.FileKey;
                     newFile.Name = planRoomFileInfoFragment.projectFile.Name;
-                    fileName.Add(newFile);
-                    PlanRoomExplorerActivity.SetAndStartActivity_CaseMoveFolderOrFile(this, projectDetailId, projectDetailName, fileName, new List<PlanRoomFoldersOrSubfolder>());
+                    filesToMove.Add(newFile);
+                    PlanRoomExplorerActivity.SetAndStartActivity_CaseMoveFolderOrFile(this, projectDetailId, projectDetailName, filesToMove, new List<PlanRoomFoldersOrSubfolder>());
                     listPopupWindow.Dismiss();
                 };
 
@@ -170,8 +170,7 @@ namespace TalriTix.Droid
             }
             else if (bidProjectDetailContext.listOfFoldersForNavigation.Count != 0)
             {
-                string folderKey = string.Empty;
-                folderKey = bidProjectDetailContext.listOfFoldersForNavigation[bidProjectDetailContext.listOfFoldersForNavigation.Count - 1].FolderKey.ToString();
+                string folderKey = bidProjectDetailContext.listOfFoldersForNavigation[bidProjectDetailContext.listOfFoldersForNavigation.Count - 1].FolderKey.ToString();
                 bidProjectBundle.PutString(FileDetailActivity.KEY_FOLDER_ID, folderKey);
             }
 
@@ -181,7 +180,7 @@ namespace TalriTix.Droid
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
-            if (requestCode == 1)
+            if (requestCode == PlanRoomFileInfoFragment.REQUEST_STORAGE_PERMISSION)
             {
                 // Check if the permission has been granted
                 if (grantResults[0] == Permission.Granted)
@@ -273,10 +272,10 @@ namespace TalriTix.Droid
                     {
                         newPublishedDate = null;
                     }
-                    Response<ProjectFiles> planRommResponse = ProjectDA.PatchProjectPlanRoomFile(projectKey, projectFile.FileKey.ToString(), newName, newPublishedDate, newDescription, null, null);
+                    Response<ProjectFiles> planRoomResponse = ProjectDA.PatchProjectPlanRoomFile(projectKey, projectFile.FileKey.ToString(), newName, newPublishedDate, newDescription, null, null);
                     myActivity.RunOnUiThread(() =>
                     {
-                        switch (planRommResponse.Status)
+                        switch (planRoomResponse.Status)
                         {
                             case StatusCode.Successful:
                                 if (myActivity.GetType() == typeof(FileDetailActivity))
@@ -315,7 +314,7 @@ namespace TalriTix.Droid
                                 break;
 
                             default:
-                                Toast.MakeText(myActivity, planRommResponse.Message, ToastLength.Short).Show();
+                                Toast.MakeText(myActivity, planRoomResponse.Message, ToastLength.Short).Show();
                                 break;
                         }
                         progressDialog.Hide();
@@ -343,10 +342,10 @@ namespace TalriTix.Droid
                 ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(this, GeneralString.LabelPleaseWait);
                 new System.Threading.Thread(new ThreadStart(delegate
                 {
-                    Response planRommDeleteResponse = ProjectDA.DeleteProjectPlanRoomFile(projectDetailId, fileKey.ToString());
+                    Response planRoomDeleteResponse = ProjectDA.DeleteProjectPlanRoomFile(projectDetailId, fileKey.ToString());
                     this.RunOnUiThread(() =>
                     {
-                        switch (planRommDeleteResponse.Status)
+                        switch (planRoomDeleteResponse.Status)
                         {
                             case StatusCode.Successful:
                                 Toast.MakeText(this, BidProjectDetailString.LabelFileDeleted, ToastLength.Short).Show();
@@ -371,7 +370,7 @@ namespace TalriTix.Droid
                                 break;
 
                             default:
-                                Toast.MakeText(this, planRommDeleteResponse.Message, ToastLength.Short).Show();
+                                Toast.MakeText(this, planRoomDeleteResponse.Message, ToastLength.Short).Show();
                                 break;
                         }
 
@@ -401,10 +400,10 @@ namespace TalriTix.Droid
                 ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(this, GeneralString.LabelPleaseWait);
                 new System.Threading.Thread(new ThreadStart(delegate
                 {
-                    Response planRommDeleteResponse = ProjectDA.DeleteProjectPlanRoomFileSet(projectDetailId, fileKey.ToString());
+                    Response planRoomDeleteResponse = ProjectDA.DeleteProjectPlanRoomFileSet(projectDetailId, fileKey.ToString());
                     this.RunOnUiThread(() =>
                     {
-                        switch (planRommDeleteResponse.Status)
+                        switch (planRoomDeleteResponse.Status)
                         {
                             case StatusCode.Successful:
                                 Toast.MakeText(this, BidProjectDetailString.LabelFileRemovedFromSet, ToastLength.Short).Show();
@@ -429,7 +428,7 @@ namespace TalriTix.Droid
                                 break;
 
                             default:
-                                Toast.MakeText(this, planRommDeleteResponse.Message, ToastLength.Short).Show();
+                                Toast.MakeText(this, planRoomDeleteResponse.Message, ToastLength.Short).Show();
                                 break;
                         }
 

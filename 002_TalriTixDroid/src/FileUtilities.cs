@@ -56,8 +56,7 @@ namespace TalriTix.Droid
     {
         public CxColor MapColor(CxColor pColor)
         {
-            CxColor _color = new CxColor(255, 255, 255, 255); //white
-            return _color;
+            return new CxColor(255, 255, 255, 255); //white
         }
     }
 
@@ -68,8 +67,7 @@ namespace TalriTix.Droid
         #region ConfigPathDestination
         private static string ConfigurePathDestinationForDownloads(string projectName)
         {
-            string documentsPath = Path.Combine(Path.Combine(Path.Combine(Environment.ExternalStorageDirectory.Path, "SB Downloads"),User.Instance.username), projectName);
-            return documentsPath;
+            return Path.Combine(Path.Combine(Path.Combine(Environment.ExternalStorageDirectory.Path, "SB Downloads"),User.Instance.username), projectName);
         }
         #endregion
 
@@ -99,8 +97,7 @@ namespace TalriTix.Droid
         {
 
             string documentsPath = ConfigurePathDestinationForDownloads(ProjectNameToFolderName(projectName));
-            string localPath = Path.Combine(documentsPath, fileName);
-            return localPath;
+            return Path.Combine(documentsPath, fileName);
         }
         #endregion
 
@@ -172,10 +169,10 @@ namespace TalriTix.Droid
 
 
                     File file = new File(localPath);
-                    var Uri = Android.Net.Uri.FromFile(file);
+                    var fileUri = Android.Net.Uri.FromFile(file);
                     string mimeType = GetFileMimeType(file.Name);
                     intent.SetAction(Intent.ActionView);
-                    intent.SetDataAndType(Uri, mimeType);
+                    intent.SetDataAndType(fileUri, mimeType);
 
                     builder.SetContentTitle(fileName)
                            .SetAutoCancel(false)
@@ -260,12 +257,12 @@ namespace TalriTix.Droid
                 if (readStream != null)
                     readStream.Close();
 
-                var x = new FileStream(destFile, FileMode.Open, FileAccess.Read);
-                byte[] b = new byte[x.Length];
-                x.Read(b, 0, b.Length);
-                x.Close();
+                var fileStream = new FileStream(destFile, FileMode.Open, FileAccess.Read);
+                byte[] fileData = new byte[fileStream.Length];
+                fileStream.Read(fileData, 0, fileData.Length);
+                fileStream.Close();
 
-                return new AndroidLocalFile(resultingFile, b);
+                return new AndroidLocalFile(resultingFile, fileData);
             }
             catch (System.Exception)
             {
@@ -276,8 +273,8 @@ namespace TalriTix.Droid
 
         public static void SetTextAndColorForFileIcon(Activity context, string completedName, TextView lstviewicon)
         {
-            string[] partesNombruh = completedName.Split(".".ToCharArray());
-            var extension = partesNombruh[partesNombruh.Length - 1];
+            string[] nameParts = completedName.Split(".".ToCharArray());
+            var extension = nameParts[nameParts.Length - 1];
             extension = extension.ToLower();
 
             if (extension == "jpg")
@@ -348,10 +345,10 @@ namespace TalriTix.Droid
 
             try
             {
-                var x = new FileStream(myFilePath, FileMode.Open, FileAccess.Read);
-                fileDataBytes = new byte[x.Length];
-                x.Read(fileDataBytes, 0, fileDataBytes.Length);
-                x.Close();
+                var fileStream = new FileStream(myFilePath, FileMode.Open, FileAccess.Read);
+                fileDataBytes = new byte[fileStream.Length];
+                fileStream.Read(fileDataBytes, 0, fileDataBytes.Length);
+                fileStream.Close();
 
             }
             catch (System.Exception) { }
@@ -428,12 +425,10 @@ namespace TalriTix.Droid
             // Now we will load the image and have BitmapFactory resize it for us.
             options.InSampleSize = inSampleSize;
             options.InJustDecodeBounds = false;
-            Bitmap resizedBitmap = BitmapFactory.DecodeFile(fileName, options);
-
-            return resizedBitmap;
+            return BitmapFactory.DecodeFile(fileName, options);
         }
 
-        public static float ConvertPixelsToDp(Activity context, int porcent)
+        public static float ConvertPixelsToDp(Activity context, int percent)
         {
             Android.Util.DisplayMetrics displayMetrics = context.Resources.DisplayMetrics;
             int measure;
@@ -448,7 +443,7 @@ namespace TalriTix.Droid
                 measure = (int)(displayMetrics.HeightPixels / context.Resources.DisplayMetrics.Density);
             }
 
-            return (porcent * measure) / 100;
+            return (percent * measure) / 100;
 
 
         }

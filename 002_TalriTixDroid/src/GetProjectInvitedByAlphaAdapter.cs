@@ -13,27 +13,27 @@ namespace TalriTix.Droid
     public class GetProjectInvitedByAlphaAdapter : BaseAdapter
     {
         Activity context;
-        List<ProjectForList> companyList = new List<ProjectForList>();
+        List<ProjectForList> projectList = new List<ProjectForList>();
 
-        public GetProjectInvitedByAlphaAdapter(Activity context, List<ProjectForList> companyList) : base()
+        public GetProjectInvitedByAlphaAdapter(Activity context, List<ProjectForList> projectList) : base()
         {
             this.context = context;
-            this.companyList = companyList;
+            this.projectList = projectList;
         }
 
         public override int Count
         {
-            get { return companyList.Count(); }
+            get { return projectList.Count(); }
         }
 
         public override Java.Lang.Object GetItem(int position)
         {
-            return companyList[position].title;
+            return projectList[position].title;
         }
 
         public override long GetItemId(int position)
         {
-            return Convert.ToInt32(companyList[position].projectKey);
+            return Convert.ToInt32(projectList[position].projectKey);
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -45,8 +45,8 @@ namespace TalriTix.Droid
             }
 
             TextView txtTitle = view.FindViewById<TextView>(Resource.Id.listTitle);
-            txtTitle.Text = companyList[position].title;
-            txtTitle.Tag = companyList[position].projectKey;
+            txtTitle.Text = projectList[position].title;
+            txtTitle.Tag = projectList[position].projectKey;
             StylesManager.Instance.Set01_Subheadline(txtTitle);
             if (convertView == null)
             {

@@ -97,7 +97,7 @@ namespace TalriTix.Droid
 				connectionON = UtilitiesHelper.CheckForNetwork(self);
 				if (connectionON)
 				{
-					string comment = editTextInvitationComment.Text.ToString();
+					string comment = editTextInvitationComment.Text;
 					progressDialog = CustomDialog.ShowProgressDialog(self, GeneralString.LabelPleaseWait);
 					new System.Threading.Thread(new ThreadStart(() =>
 					{
@@ -142,10 +142,10 @@ namespace TalriTix.Droid
 		{
 			MainMenu.Instance.menuOpen = false;
 			string invitationInfoObject = JsonConvert.SerializeObject(invitation);
-			Bundle loginData = new Bundle();
-			loginData.PutString("keyInvitatioInfoObject", invitationInfoObject);
+			Bundle invitationBundle = new Bundle();
+			invitationBundle.PutString("keyInvitatioInfoObject", invitationInfoObject);
 			Intent myIntent = new Intent(context, typeof(InvitationCommentActivity));
-			myIntent.PutExtras(loginData);
+			myIntent.PutExtras(invitationBundle);
 			context.StartActivity(myIntent);
 		}
 	}

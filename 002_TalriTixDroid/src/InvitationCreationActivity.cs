@@ -49,7 +49,7 @@ namespace TalriTix.Droid
 
 			this.TitleIcon = "\uE062";
 			this.ZALLENEXTitle = TalriTix.Core.BidProjectDetailString.LabelTitleSendInvitation;
-			this.LeftButtons.Add(new NavigationBarButton(NavigationBarButtonType.BACK, (MasterActivity)this));
+			this.LeftButtons.Add(new NavigationBarButton(NavigationBarButtonType.BACK, this));
 
 			this.projectKey = this.Intent.GetStringExtra(ZALLENEXGlobal.ProjectId);
 			this.userProjectManagersJSON = this.Intent.GetStringExtra("keyUserProjectManagers");

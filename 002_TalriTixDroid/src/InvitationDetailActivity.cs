@@ -105,7 +105,7 @@ namespace TalriTix.Droid
 
             LeftButtons.Add(new NavigationBarButton(NavigationBarButtonType.BACK, this));
 
-            textViewInvitedOnInfo = FindViewById<TextView>(Resource.Id. textViewInvitedOnInfo);
+            textViewInvitedOnInfo = FindViewById<TextView>(Resource.Id.textViewInvitedOnInfo);
             textViewInvitedOnValue = FindViewById<TextView>(Resource.Id.textViewInvitedOnValue);
 
             textViewUpdatedOnInfo = FindViewById<TextView>(Resource.Id.textViewUpdatedOnInfo);
@@ -241,7 +241,7 @@ namespace TalriTix.Droid
 
             if(invitationSelected.location !=null &&invitationSelected.location.companyInformation !=null)
             {
-                if(!(invitationSelected.location.companyInformation.smartInsight == false))
+                if(invitationSelected.location.companyInformation.smartInsight != false)
                 {
                     tvTitleInvitedContactsEditIcon.Visibility = ViewStates.Gone; 
                 }
@@ -249,10 +249,10 @@ namespace TalriTix.Droid
 
             spinnerButton.Text = invitationDetailObject.invitationStatus.name;
 
-            invitationSpinnerManager = new InvitationSpinnerManager((Android.Support.V7.App.AppCompatActivity)invitationDetailActivity_self, invitationDetailObject.invitationDetailKey, invitationDetailObject.invitationStatus.InvitationStatusEnable, listStatus, projectId, invitationDetailObject.code.codeKey);
+            invitationSpinnerManager = new InvitationSpinnerManager(invitationDetailActivity_self, invitationDetailObject.invitationDetailKey, invitationDetailObject.invitationStatus.InvitationStatusEnable, listStatus, projectId, invitationDetailObject.code.codeKey);
 
-            spinnerButton.Click -=  (ClickStatus);
-            spinnerButton.Click +=  (ClickStatus);
+            spinnerButton.Click -= ClickStatus;
+            spinnerButton.Click += ClickStatus;
 
             invitationSpinnerManager.SetBackgroundInvitationStatus(linearLayoutItemSecondLine, spinnerButton, invitationDetailObject.invitationStatus.invitationStatusKey);
 

@@ -48,12 +48,12 @@ namespace TalriTix.Droid
 		GeneralItemAdapter generalAdapterEditContact;
 
 		public static void SetAndStartActivity(
-			Activity myActivity, Invitation invitationObjet, string invitationDetailKey)
+			Activity myActivity, Invitation invitationObject, string invitationDetailKey)
 		{
 			Bundle extras = new Bundle();
 
 			string keyInvitatioInfoObject_json
-				= JsonConvert.SerializeObject(invitationObjet);
+				= JsonConvert.SerializeObject(invitationObject);
 
 			extras.PutString("keyInvitatioInfoObject", keyInvitatioInfoObject_json);
 			extras.PutString("KeyInvitationId", invitationDetailKey);
@@ -110,7 +110,7 @@ namespace TalriTix.Droid
 				30,
 				30);
 
-			((ImageView)GetFloatingActionButton()).SetImageBitmap(iconBitmap);
+			GetFloatingActionButton().SetImageBitmap(iconBitmap);
 			GetFloatingActionButton().Click -= onClickFab;
 			GetFloatingActionButton().Click += onClickFab;
 
@@ -244,26 +244,26 @@ namespace TalriTix.Droid
 				generalAdapterEditContact.NotifyDataSetChanged();
 		}
 
-		void HandleDeleteContacts_ShowDialog(object sender, EventArgs even)
+		void HandleDeleteContacts_ShowDialog(object sender, EventArgs eventArgs)
 		{
 			Button buttonDeleteAlternative1 = null;
 			Button buttonDeleteAlternative2 = null;
 			string title = null;
-			string mensaje = null;
+			string message = null;
 
 			if (selectedGeneralContacts.Count == 1)
 			{
 				title = InvitationString.LabelRemoveSelected_One;
-				mensaje = InvitationString.LabelRevokeSelectedContactInvitationsFrom_One;
+				message = InvitationString.LabelRevokeSelectedContactInvitationsFrom_One;
 			}
 			else if (selectedGeneralContacts.Count > 1)
 			{
 				title = InvitationString.LabelRemoveSelected_Many;
-				mensaje = InvitationString.LabelRevokeSelectedContactInvitationFrom_Many;
+				message = InvitationString.LabelRevokeSelectedContactInvitationFrom_Many;
 			}
 
 			AlertDialog alertDialog = CustomDialog.ShowDialogWith2ButtonsAndCancel(
-				myActivity, title, mensaje, out buttonDeleteAlternative1, out buttonDeleteAlternative2);
+				myActivity, title, message, out buttonDeleteAlternative1, out buttonDeleteAlternative2);
 
 			buttonDeleteAlternative1.Text = InvitationString.LabelThisCode;
 			buttonDeleteAlternative2.Text = InvitationString.LabelAllCodes;
@@ -292,13 +292,13 @@ namespace TalriTix.Droid
 				{
 					List<Contact> selectedContactList = GeneralItem.ConvertList_GeneralItem_To_Contact(generalAdapterEditContact.GetSelectedItems());
 
-					Tuple<Response<Invitation>, bool> SuccesResultInvitationObjectResult
+					Tuple<Response<Invitation>, bool> deleteResult
 						= allorThisCode == 0
 						? InvitationDA.DeleteInvitationDetailContactBatch(parentOrDetailKey, selectedContactList)
 						: InvitationDA.DeleteInvitationContactBatch(parentOrDetailKey, selectedContactList);
 
-					Response<Invitation> responseInvitationObjet = SuccesResultInvitationObjectResult.Item1;
-					bool thereIsAnError = SuccesResultInvitationObjectResult.Item2;
+					Response<Invitation> responseInvitationObject = deleteResult.Item1;
+					bool thereIsAnError = deleteResult.Item2;
 
 					myActivity.RunOnUiThread(() =>
 					{
@@ -306,15 +306,15 @@ namespace TalriTix.Droid
 						{
 							Toast.MakeText(myActivity, InvitationString.LabelFailedToDeleteAllContactsSelected, ToastLength.Long).Show();
 						}
-						if (responseInvitationObjet.Status == StatusCode.Successful)
+						if (responseInvitationObject.Status == StatusCode.Successful)
 						{
 							Toast.MakeText(myActivity, GeneralString.ResponseMessageSuccess, ToastLength.Long).Show();
-							invitationSelected = responseInvitationObjet.ResponseObject;
+							invitationSelected = responseInvitationObject.ResponseObject;
 							LoadViews();
 						}
 						else
 						{
-							Toast.MakeText(myActivity, responseInvitationObjet.Status.ToString() + responseInvitationObjet.Message, ToastLength.Long).Show();
+							Toast.MakeText(myActivity, responseInvitationObject.Status.ToString() + responseInvitationObject.Message, ToastLength.Long).Show();
 						}
 
 						SetGeneralToolbar();

@@ -51,11 +51,11 @@ namespace TalriTix.Droid
 
         #region "Methods"
 
-        public static void SetAndStartActivity(Activity myActivity, Invitation invitationObjet, string invitationDetailKey)
+        public static void SetAndStartActivity(Activity myActivity, Invitation invitationObject, string invitationDetailKey)
         {
             Bundle bundle = new Bundle();
 
-            string serializedInfoObject = JsonConvert.SerializeObject(invitationObjet);
+            string serializedInfoObject = JsonConvert.SerializeObject(invitationObject);
             bundle.PutString("keyInvitatioInfoObject", serializedInfoObject);
             bundle.PutString("KeyInvitationId", invitationDetailKey);
 
@@ -291,7 +291,7 @@ namespace TalriTix.Droid
             this.selectedGeneralContacts = new List<GeneralItem>();
         }
 
-        private void HandleConfirmAddContact_ShowDialog(object sender, EventArgs even)
+        private void HandleConfirmAddContact_ShowDialog(object sender, EventArgs eventArgs)
         {
             Button posButton;
             Button negButton;
@@ -336,16 +336,16 @@ namespace TalriTix.Droid
                 new Thread(new ThreadStart(delegate
                 {
                     List<Contact> contactList = GeneralItem.ConvertList_GeneralItem_To_Contact(this.selectedGeneralContacts);
-                    Tuple <Response<Invitation>, bool> aux;
+                    Tuple <Response<Invitation>, bool> addResult;
                     if (allorThisCode == 0) 
                     {
-                        aux = InvitationDA.PostInvitationDetailContactBatch(parentOrDetailKey, contactList);
+                        addResult = InvitationDA.PostInvitationDetailContactBatch(parentOrDetailKey, contactList);
                     } else
                     {
-                        aux = InvitationDA.PostInvitationContactBatch(parentOrDetailKey, contactList);
+                        addResult = InvitationDA.PostInvitationContactBatch(parentOrDetailKey, contactList);
                     }
-                    Response<Invitation> responseInvitationObjet = aux.Item1; ;
-                    bool thereIsAnError = aux.Item2;
+                    Response<Invitation> responseInvitationObject = addResult.Item1;
+                    bool thereIsAnError = addResult.Item2;
 
                     //Hide progress and draw the names
                     myActivity.RunOnUiThread(() =>
@@ -355,16 +355,16 @@ namespace TalriTix.Droid
                             Toast.MakeText(myActivity, InvitationString.LabelFailedToAddAllContactsSelected, ToastLength.Long).Show();
                         }
 
-                        if (responseInvitationObjet.Status == StatusCode.Successful)
+                        if (responseInvitationObject.Status == StatusCode.Successful)
                         {
                             Toast.MakeText(myActivity, GeneralString.ResponseMessageSuccess, ToastLength.Long).Show();
                             
-                            this.invitationSelected = responseInvitationObjet.ResponseObject;
+                            this.invitationSelected = responseInvitationObject.ResponseObject;
                             this.LoadViews();
                         }
                         else
                         {
-                            Toast.MakeText(myActivity, responseInvitationObjet.Status.ToString() + responseInvitationObjet.Message, ToastLength.Long).Show();
+                            Toast.MakeText(myActivity, responseInvitationObject.Status.ToString() + responseInvitationObject.Message, ToastLength.Long).Show();
                         }
                         progressDialog.Hide();
                         this.SetGeneralToolbar();

@@ -94,7 +94,7 @@ namespace TalriTix.Droid
 					if (noteInfoFragment != null)
 					{
 						noteInfoFragment.Dismiss();
-						inputMethodManager.HideSoftInputFromWindow(noteInfoFragment.rootView.WindowToken, 0);
+						inputMethodManager.HideSoftInputFromWindow(noteInfoFragment.rootView.WindowToken, HideSoftInputFlags.None);
 					}
 
 					ClearLeftAndRightButtons(true, true);
@@ -113,10 +113,10 @@ namespace TalriTix.Droid
 		{
 			MainMenu.Instance.menuOpen = false;
 			string invitationInfoObject = JsonConvert.SerializeObject(myInvitationSelected);
-			Bundle loginData = new Bundle();
-			loginData.PutString("keyInvitatioInfoObject", invitationInfoObject);
+			Bundle invitationBundle = new Bundle();
+			invitationBundle.PutString("keyInvitatioInfoObject", invitationInfoObject);
 			Intent myIntent = new Intent(context, typeof(InvitationNotesActivity));
-			myIntent.PutExtras(loginData);
+			myIntent.PutExtras(invitationBundle);
 			context.StartActivity(myIntent);
 		}
 	}

@@ -117,11 +117,11 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 	{
 		invitationCreation_self = (InvitationCreationActivity)base.Activity;
 		self = this;
-		projectKey = ((BaseBundle)base.Arguments).GetString("keyProjectDetailId");
-		companyLocationInfoObjectJson = ((BaseBundle)base.Arguments).GetString("keyCompanyLocationInfoObject");
+		projectKey = Arguments.GetString("keyProjectDetailId");
+		companyLocationInfoObjectJson = Arguments.GetString("keyCompanyLocationInfoObject");
 		companyLocationInfoObject = (LocationForList)JsonConvert.DeserializeObject(companyLocationInfoObjectJson, typeof(LocationForList));
 		locationKey = companyLocationInfoObject.locationKey;
-		userProjectManagersJSON = ((BaseBundle)base.Arguments).GetString("keyUserProjectManagers");
+		userProjectManagersJSON = Arguments.GetString("keyUserProjectManagers");
 		userProjectManager = JsonConvert.DeserializeObject<UserProjectManager_Extended>(userProjectManagersJSON);
 		invitationCreation_self.ZALLENEXTitle = companyLocationInfoObject.GetCompanyLocationName();
 		rootView = inflater.Inflate(Resource.Layout.CodeInvitationSend_Fragment_Main_Layout, container, false);
@@ -132,16 +132,16 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		editTextCommunicationSubject = rootView.FindViewById<EditText>(Resource.Id.editText_invitationSend_communicationSubject);
 		textViewCommunicationInfo.Text = BidProjectDetailString.LabelInvitationSendSpinnerCommunicationTitle;
 		textViewChangeTemplateSubjectTitle.Text = BidProjectDetailString.LabelChangeCommunicationSubject;
-		((TextView)editTextCommunicationSubject).Hint = BidProjectDetailString.LabelChangeSubject;
+		editTextCommunicationSubject.Hint = BidProjectDetailString.LabelChangeSubject;
 		//the subject is kept in communicationDetails and shown from it when the fragment comes back
-		((View)editTextCommunicationSubject).SaveEnabled = false;
+		editTextCommunicationSubject.SaveEnabled = false;
 		StylesManager.Instance.Set01_Body2Menu(textViewCommunicationInfo);
 		StylesManager.Instance.Set01_Body2Menu(textViewChangeTemplateSubjectTitle);
 		StylesManager.Instance.Set01_Body2Menu(editTextCommunicationSubject);
 		listViewCodesContainer = rootView.FindViewById<RecyclerView>(Resource.Id.recycler_view_invitation_codes);
-		linearLayoutManager = new LinearLayoutManager((Context)base.Activity);
+		linearLayoutManager = new LinearLayoutManager(Activity);
 		listViewCodesContainer.SetLayoutManager(linearLayoutManager);
-		RecyclerView.ItemDecoration itemDecoration = new DividerItemDecoration(ContextCompat.GetDrawable((Context)base.Activity, Resource.Drawable.background_recyclerview_divider_gray));
+		RecyclerView.ItemDecoration itemDecoration = new DividerItemDecoration(ContextCompat.GetDrawable(Activity, Resource.Drawable.background_recyclerview_divider_gray));
 		listViewCodesContainer.AddItemDecoration(itemDecoration);
 		emptyView = rootView.FindViewById<RelativeLayout>(Resource.Id.relativelayout_invitationCodes_emptyview);
 		textViewEmptyMessage = rootView.FindViewById<TextView>(Resource.Id.textview_invitationCodes_emptyview_message);
@@ -151,14 +151,14 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		StylesManager.Instance.Set02_Body1(textViewEmptyMessage);
 		textViewEmptyIcon.Text = "1";
 		StylesManager.Instance.SetAppGrayIcon_Headline(textViewEmptyIcon);
-		((InputMethodManager)((Context)invitationCreation_self).GetSystemService("input_method")).HideSoftInputFromWindow(rootView.WindowToken, HideSoftInputFlags.None);
-		((View)buttonChangeTemplate).Click -= HandleButtonChangeTemplateClick;
-		((View)buttonChangeTemplate).Click += HandleButtonChangeTemplateClick;
+		((InputMethodManager)invitationCreation_self.GetSystemService(Context.InputMethodService)).HideSoftInputFromWindow(rootView.WindowToken, HideSoftInputFlags.None);
+		buttonChangeTemplate.Click -= HandleButtonChangeTemplateClick;
+		buttonChangeTemplate.Click += HandleButtonChangeTemplateClick;
 		if (addCodesForBidResponse != null && minusCodesForBidResponse != null)
 		{
 			if (addCodesForBid.Count != 0 || minusCodesForBid.Count != 0)
 			{
-				((View)listViewCodesContainer).Visibility = ViewStates.Visible;
+				listViewCodesContainer.Visibility = ViewStates.Visible;
 				emptyView.Visibility = ViewStates.Gone;
 				codeInvitationSendAdapter = new CodeInvitationSendAdapter(invitationCreation_self, addCodesForBid, minusCodesForBid, showProjectCodes);
 				listViewCodesContainer.SetAdapter(codeInvitationSendAdapter);
@@ -167,7 +167,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 				if (codeSelectedKeys.Count > 0 || codesSelectedKeysToAdd.Count > 0)
 				{
 					invitationCreation_self.ClearLeftAndRightButtons(left: false, right: true);
-					invitationCreation_self.RightButtons.Add(new NavigationBarButton(Convert.ToChar(57410), HandleSendCommunicationClick, invitationCreation_self));
+					invitationCreation_self.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE042"), HandleSendCommunicationClick, invitationCreation_self));
 					SetCodesSelected();
 				}
 				else
@@ -178,11 +178,11 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			else
 			{
 				invitationCreation_self.searchItem.SetVisible(show: false);
-				((View)listViewCodesContainer).Visibility = ViewStates.Gone;
+				listViewCodesContainer.Visibility = ViewStates.Gone;
 				emptyView.Visibility = ViewStates.Visible;
 			}
 			SetAndGetCommunicationTemplateSpinner();
-			((TextView)editTextCommunicationSubject).Text = communicationDetails.subject;
+			editTextCommunicationSubject.Text = communicationDetails.subject;
 		}
 		else
 		{
@@ -207,12 +207,12 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		connectionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
 		if (connectionON)
 		{
-			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
+			ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
 				addCodesForBidResponse = CodeDA.GetCodes(projectKey, locationKey, Response.GetSetOptions.Intersection);
 				minusCodesForBidResponse = CodeDA.GetCodes(projectKey, locationKey, Response.GetSetOptions.MinusPL);
-				((Activity)invitationCreation_self).RunOnUiThread(delegate
+				invitationCreation_self.RunOnUiThread(delegate
 				{
 					codeSelectedKeys = new List<Code>();
 					codesSelectedKeysToAdd = new List<Code>();
@@ -221,7 +221,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 					HandleCodeList_Minus();
 					if (addCodesForBidResponse.Status == StatusCode.Successful || minusCodesForBidResponse.Status == StatusCode.Successful)
 					{
-						((View)listViewCodesContainer).Visibility = ViewStates.Visible;
+						listViewCodesContainer.Visibility = ViewStates.Visible;
 						emptyView.Visibility = ViewStates.Gone;
 						codeInvitationSendAdapter = new CodeInvitationSendAdapter(invitationCreation_self, addCodesForBid, minusCodesForBid, showProjectCodes);
 						listViewCodesContainer.SetAdapter(codeInvitationSendAdapter);
@@ -230,12 +230,12 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 					else if (addCodesForBidResponse.Status == StatusCode.EmptyResponseException && minusCodesForBidResponse.Status == StatusCode.EmptyResponseException)
 					{
 						invitationCreation_self.searchItem.SetVisible(show: false);
-						((View)listViewCodesContainer).Visibility = ViewStates.Gone;
+						listViewCodesContainer.Visibility = ViewStates.Gone;
 						emptyView.Visibility = ViewStates.Visible;
 						textViewEmptyMessage.Text = CompanyDetailString.LabelThereAreNoCodesToShow;
 					}
 					GetLastProjectCommunicationDetails();
-					pprogressDialog.Hide();
+					progressDialog.Hide();
 				});
 			}).Start();
 		}
@@ -250,25 +250,25 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			addCodesForBid = addCodesForBidResponse.ResponseObject;
 			break;
 		case StatusCode.PassportKeyError:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 			LoginActivity.GoToLogin(invitationCreation_self);
 			break;
 		case StatusCode.AuthorizationError:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 			break;
 		case StatusCode.ClientError:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 			break;
 		case StatusCode.EmptyResponseException:
 			break;
 		default:
 			if (addCodesForBidResponse.ErrorResponseObject != null)
 			{
-				Toast.MakeText((Context)invitationCreation_self, addCodesForBidResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+				Toast.MakeText(invitationCreation_self, addCodesForBidResponse.ErrorResponseObject.message, ToastLength.Long).Show();
 			}
 			else
 			{
-				Toast.MakeText((Context)invitationCreation_self, addCodesForBidResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
+				Toast.MakeText(invitationCreation_self, addCodesForBidResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
 			}
 			break;
 		}
@@ -283,25 +283,25 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			minusCodesForBid = minusCodesForBidResponse.ResponseObject;
 			break;
 		case StatusCode.PassportKeyError:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 			LoginActivity.GoToLogin(invitationCreation_self);
 			break;
 		case StatusCode.AuthorizationError:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 			break;
 		case StatusCode.ClientError:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 			break;
 		case StatusCode.EmptyResponseException:
 			break;
 		default:
 			if (minusCodesForBidResponse.ErrorResponseObject != null)
 			{
-				Toast.MakeText((Context)invitationCreation_self, minusCodesForBidResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+				Toast.MakeText(invitationCreation_self, minusCodesForBidResponse.ErrorResponseObject.message, ToastLength.Long).Show();
 			}
 			else
 			{
-				Toast.MakeText((Context)invitationCreation_self, minusCodesForBidResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
+				Toast.MakeText(invitationCreation_self, minusCodesForBidResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
 			}
 			break;
 		}
@@ -316,11 +316,11 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		connectionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
 		if (connectionON)
 		{
-			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
+			ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
 				communicationDetailsResponse = CommunicationDA.GetLastProjectCommunicationDetails(projectKey, "json");
-				((Activity)invitationCreation_self).RunOnUiThread(delegate
+				invitationCreation_self.RunOnUiThread(delegate
 				{
 					switch (communicationDetailsResponse.Status)
 					{
@@ -334,7 +334,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 						lastCommunicationTemplateDetail.body = communicationDetails.body;
 						if (communicationDetails.subject != string.Empty)
 						{
-							((TextView)editTextCommunicationSubject).Text = communicationDetails.subject;
+							editTextCommunicationSubject.Text = communicationDetails.subject;
 						}
 						List<TemplateFile> templateFiles = new List<TemplateFile>();
 						foreach (string fileKey in communicationDetails.fileKeys)
@@ -353,26 +353,26 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 						SetAndGetCommunicationTemplateSpinner();
 						break;
 					case StatusCode.PassportKeyError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 						LoginActivity.GoToLogin(invitationCreation_self);
 						break;
 					case StatusCode.AuthorizationError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 						break;
 					case StatusCode.EmptyResponseException:
 						break;
 					default:
 						if (communicationDetailsResponse.ErrorResponseObject != null)
 						{
-							Toast.MakeText((Context)invitationCreation_self, communicationDetailsResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+							Toast.MakeText(invitationCreation_self, communicationDetailsResponse.ErrorResponseObject.message, ToastLength.Long).Show();
 						}
 						else
 						{
-							Toast.MakeText((Context)invitationCreation_self, communicationDetailsResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
+							Toast.MakeText(invitationCreation_self, communicationDetailsResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
 						}
 						break;
 					}
-					pprogressDialog.Hide();
+					progressDialog.Hide();
 				});
 			}).Start();
 		}
@@ -384,12 +384,12 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		minusCodesForBidToFilter = minusCodesForBid.FindAll((Code locationCode) => locationCode.GetCodeName().ToLower().Contains(filter.ToLower()));
 		if (addCodesForBidsToFilter.Count == 0 && minusCodesForBidToFilter.Count == 0)
 		{
-			((View)listViewCodesContainer).Visibility = ViewStates.Gone;
+			listViewCodesContainer.Visibility = ViewStates.Gone;
 			emptyView.Visibility = ViewStates.Visible;
 			return;
 		}
 		emptyView.Visibility = ViewStates.Gone;
-		((View)listViewCodesContainer).Visibility = ViewStates.Visible;
+		listViewCodesContainer.Visibility = ViewStates.Visible;
 		codeInvitationSendAdapter = new CodeInvitationSendAdapter(invitationCreation_self, addCodesForBidsToFilter, minusCodesForBidToFilter, self.showProjectCodes);
 		listViewCodesContainer.SetAdapter(codeInvitationSendAdapter);
 		codeInvitationSendAdapter.ItemClick += HandleCodeClick;
@@ -404,7 +404,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		self.showProjectCodes = true;
 		codeInvitationSendAdapter = new CodeInvitationSendAdapter(invitationCreation_self, addCodesForBid, minusCodesForBid, self.showProjectCodes);
 		listViewCodesContainer = rootView.FindViewById<RecyclerView>(Resource.Id.recycler_view_invitation_codes);
-		linearLayoutManager = new LinearLayoutManager((Context)base.Activity);
+		linearLayoutManager = new LinearLayoutManager(Activity);
 		listViewCodesContainer.SetLayoutManager(linearLayoutManager);
 		listViewCodesContainer.SetAdapter(codeInvitationSendAdapter);
 		codeInvitationSendAdapter.NotifyDataSetChanged();
@@ -424,49 +424,47 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 	{
 		if (invitationCreation_self.searchItem.IsActionViewExpanded && (minusCodesForBidToFilter.Count > 0 || addCodesForBidsToFilter.Count > 0))
 		{
-			for (int position5 = 0; position5 < codeInvitationSendAdapter.ItemCount; position5++)
+			for (int position = 0; position < codeInvitationSendAdapter.ItemCount; position++)
 			{
-				if (position5 != 0 && position5 != addCodesForBidsToFilter.Count + 1)
+				if (position != 0 && position != addCodesForBidsToFilter.Count + 1)
 				{
-					CodeInvitationSendAdapter.CodeInvitationSendViewHolder viewHolder2 = (CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position5);
-					if (viewHolder2 == null)
+					CodeInvitationSendAdapter.CodeInvitationSendViewHolder viewHolder = (CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position);
+					if (viewHolder == null)
 					{
-						codeInvitationSendAdapter.NotifyItemChanged(position5);
+						codeInvitationSendAdapter.NotifyItemChanged(position);
 						continue;
 					}
-					((CompoundButton)viewHolder2.checkbox).Checked = false;
+					viewHolder.checkbox.Checked = false;
 					if (codeSelectedKeys.Count > 0 || codesSelectedKeysToAdd.Count > 0)
 					{
-						Code code2 = codeInvitationSendAdapter.GetCode(position5);
-						if (codeSelectedKeys.Contains(code2) || codesSelectedKeysToAdd.Contains(code2))
+						Code code = codeInvitationSendAdapter.GetCode(position);
+						if (codeSelectedKeys.Contains(code) || codesSelectedKeysToAdd.Contains(code))
 						{
-							_ = (CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position5);
-							((CompoundButton)viewHolder2.checkbox).Checked = true;
+							viewHolder.checkbox.Checked = true;
 						}
 					}
 				}
 			}
 			return;
 		}
-		for (int position4 = 0; position4 < codeInvitationSendAdapter.ItemCount; position4++)
+		for (int position = 0; position < codeInvitationSendAdapter.ItemCount; position++)
 		{
-			if (position4 != 0 && position4 != addCodesForBid.Count + 1)
+			if (position != 0 && position != addCodesForBid.Count + 1)
 			{
-				_ = codeInvitationSendAdapter.ItemCount;
-				CodeInvitationSendAdapter.CodeInvitationSendViewHolder viewHolder = (CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position4);
+				CodeInvitationSendAdapter.CodeInvitationSendViewHolder viewHolder = (CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position);
 				if (viewHolder == null)
 				{
-					codeInvitationSendAdapter.NotifyItemChanged(position4);
+					codeInvitationSendAdapter.NotifyItemChanged(position);
 					continue;
 				}
-				((CompoundButton)viewHolder.checkbox).Checked = false;
+				viewHolder.checkbox.Checked = false;
 				if (codeSelectedKeys.Count > 0 || codesSelectedKeysToAdd.Count > 0)
 				{
-					Code code = codeInvitationSendAdapter.GetCode(position4);
+					Code code = codeInvitationSendAdapter.GetCode(position);
 					if (codeSelectedKeys.Contains(code) || codesSelectedKeysToAdd.Contains(code))
 					{
-						viewHolder = (CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position4);
-						((CompoundButton)viewHolder.checkbox).Checked = true;
+						viewHolder = (CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position);
+						viewHolder.checkbox.Checked = true;
 					}
 				}
 			}
@@ -479,67 +477,67 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		{
 			if (position != 0 && position != addCodesForBidsToFilter.Count + 1)
 			{
-				Code code3 = ((position >= addCodesForBidsToFilter.Count + 1) ? minusCodesForBidToFilter[position - addCodesForBidsToFilter.Count - 2] : addCodesForBidsToFilter[position - 1]);
+				Code code = ((position >= addCodesForBidsToFilter.Count + 1) ? minusCodesForBidToFilter[position - addCodesForBidsToFilter.Count - 2] : addCodesForBidsToFilter[position - 1]);
 				if (position < addCodesForBidsToFilter.Count + 1)
 				{
-					if (codeSelectedKeys.Contains(code3))
+					if (codeSelectedKeys.Contains(code))
 					{
-						codeSelectedKeys.Remove(code3);
+						codeSelectedKeys.Remove(code);
 						codeInvitationSendAdapter.SetItemChecked(position, isChecked: false);
-						((CompoundButton)((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox).Checked = false;
+						((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox.Checked = false;
 					}
 					else
 					{
-						codeSelectedKeys.Add(code3);
+						codeSelectedKeys.Add(code);
 						codeInvitationSendAdapter.SetItemChecked(position, isChecked: true);
-						((CompoundButton)((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox).Checked = true;
+						((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox.Checked = true;
 					}
 				}
-				else if (codesSelectedKeysToAdd.Contains(code3))
+				else if (codesSelectedKeysToAdd.Contains(code))
 				{
-					codesSelectedKeysToAdd.Remove(code3);
-					((CompoundButton)((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox).Checked = false;
+					codesSelectedKeysToAdd.Remove(code);
+					((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox.Checked = false;
 				}
 				else
 				{
-					codesSelectedKeysToAdd.Add(code3);
-					((CompoundButton)((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox).Checked = true;
+					codesSelectedKeysToAdd.Add(code);
+					((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox.Checked = true;
 				}
 			}
 		}
 		else if (position != 0 && position != addCodesForBid.Count + 1)
 		{
-			Code code2 = ((position >= addCodesForBid.Count + 1) ? minusCodesForBid[position - addCodesForBid.Count - 2] : addCodesForBid[position - 1]);
+			Code code = ((position >= addCodesForBid.Count + 1) ? minusCodesForBid[position - addCodesForBid.Count - 2] : addCodesForBid[position - 1]);
 			if (position < addCodesForBid.Count + 1)
 			{
-				if (codeSelectedKeys.Contains(code2))
+				if (codeSelectedKeys.Contains(code))
 				{
-					codeSelectedKeys.Remove(code2);
+					codeSelectedKeys.Remove(code);
 					codeInvitationSendAdapter.SetItemChecked(position, isChecked: false);
-					((CompoundButton)((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox).Checked = false;
+					((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox.Checked = false;
 				}
 				else
 				{
-					codeSelectedKeys.Add(code2);
+					codeSelectedKeys.Add(code);
 					codeInvitationSendAdapter.SetItemChecked(position, isChecked: true);
-					((CompoundButton)((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox).Checked = true;
+					((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox.Checked = true;
 				}
 			}
-			else if (codesSelectedKeysToAdd.Contains(code2))
+			else if (codesSelectedKeysToAdd.Contains(code))
 			{
-				codesSelectedKeysToAdd.Remove(code2);
-				((CompoundButton)((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox).Checked = false;
+				codesSelectedKeysToAdd.Remove(code);
+				((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox.Checked = false;
 			}
 			else
 			{
-				codesSelectedKeysToAdd.Add(code2);
-				((CompoundButton)((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox).Checked = true;
+				codesSelectedKeysToAdd.Add(code);
+				((CodeInvitationSendAdapter.CodeInvitationSendViewHolder)listViewCodesContainer.FindViewHolderForAdapterPosition(position)).checkbox.Checked = true;
 			}
 		}
 		if (codeSelectedKeys.Count > 0 || codesSelectedKeysToAdd.Count > 0)
 		{
 			invitationCreation_self.ClearLeftAndRightButtons(left: false, right: true);
-			invitationCreation_self.RightButtons.Add(new NavigationBarButton(Convert.ToChar(57410), HandleSendCommunicationClick, invitationCreation_self));
+			invitationCreation_self.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE042"), HandleSendCommunicationClick, invitationCreation_self));
 		}
 		else
 		{
@@ -553,56 +551,56 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		{
 			if (e.Position != 0 && e.Position != addCodesForBidsToFilter.Count + 1)
 			{
-				Code code3 = ((e.Position >= addCodesForBidsToFilter.Count + 1) ? minusCodesForBidToFilter[e.Position - addCodesForBidsToFilter.Count - 2] : addCodesForBidsToFilter[e.Position - 1]);
+				Code code = ((e.Position >= addCodesForBidsToFilter.Count + 1) ? minusCodesForBidToFilter[e.Position - addCodesForBidsToFilter.Count - 2] : addCodesForBidsToFilter[e.Position - 1]);
 				if (e.Position < addCodesForBidsToFilter.Count + 1)
 				{
-					if (codeSelectedKeys.Contains(code3))
+					if (codeSelectedKeys.Contains(code))
 					{
-						codeSelectedKeys.Remove(code3);
+						codeSelectedKeys.Remove(code);
 						codeInvitationSendAdapter.SetItemChecked(e.Position, isChecked: false);
 					}
 					else
 					{
-						codeSelectedKeys.Add(code3);
+						codeSelectedKeys.Add(code);
 					}
 				}
-				else if (codesSelectedKeysToAdd.Contains(code3))
+				else if (codesSelectedKeysToAdd.Contains(code))
 				{
-					codesSelectedKeysToAdd.Remove(code3);
+					codesSelectedKeysToAdd.Remove(code);
 				}
 				else
 				{
-					codesSelectedKeysToAdd.Add(code3);
+					codesSelectedKeysToAdd.Add(code);
 				}
 			}
 		}
 		else if (e.Position != 0 && e.Position != addCodesForBid.Count + 1)
 		{
-			Code code2 = ((e.Position >= addCodesForBid.Count + 1) ? minusCodesForBid[e.Position - addCodesForBid.Count - 2] : addCodesForBid[e.Position - 1]);
+			Code code = ((e.Position >= addCodesForBid.Count + 1) ? minusCodesForBid[e.Position - addCodesForBid.Count - 2] : addCodesForBid[e.Position - 1]);
 			if (e.Position < addCodesForBid.Count + 1)
 			{
-				if (codeSelectedKeys.Contains(code2))
+				if (codeSelectedKeys.Contains(code))
 				{
-					codeSelectedKeys.Remove(code2);
+					codeSelectedKeys.Remove(code);
 				}
 				else
 				{
-					codeSelectedKeys.Add(code2);
+					codeSelectedKeys.Add(code);
 				}
 			}
-			else if (codesSelectedKeysToAdd.Contains(code2))
+			else if (codesSelectedKeysToAdd.Contains(code))
 			{
-				codesSelectedKeysToAdd.Remove(code2);
+				codesSelectedKeysToAdd.Remove(code);
 			}
 			else
 			{
-				codesSelectedKeysToAdd.Add(code2);
+				codesSelectedKeysToAdd.Add(code);
 			}
 		}
 		if (codeSelectedKeys.Count > 0 || codesSelectedKeysToAdd.Count > 0)
 		{
 			invitationCreation_self.ClearLeftAndRightButtons(left: false, right: true);
-			invitationCreation_self.RightButtons.Add(new NavigationBarButton(Convert.ToChar(57410), HandleSendCommunicationClick, invitationCreation_self));
+			invitationCreation_self.RightButtons.Add(new NavigationBarButton(Convert.ToChar("\uE042"), HandleSendCommunicationClick, invitationCreation_self));
 		}
 		else
 		{
@@ -615,14 +613,14 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		invitationCreation_self.searchItem.CollapseActionView();
 		invitationCreation_self.searchItem.SetVisible(show: false);
 		invitationCreation_self.ClearLeftAndRightButtons(left: false, right: true);
-		communicationDetails.subject = ((TextView)editTextCommunicationSubject).Text;
+		communicationDetails.subject = editTextCommunicationSubject.Text;
 		string communicationTemplateValues = JsonConvert.SerializeObject(communicationTemplateList);
 		string arrayNamesToSpinner = JsonConvert.SerializeObject(communicationTemplateNames);
 		string jsonlastCommunicationTemplateDetail = JsonConvert.SerializeObject(lastCommunicationTemplateDetail);
 		Bundle bundle = new Bundle();
-		((BaseBundle)bundle).PutString("keyCommunicationTemplates", communicationTemplateValues);
-		((BaseBundle)bundle).PutString("keyCommunicationTemplatesNames", arrayNamesToSpinner);
-		((BaseBundle)bundle).PutString("keyLastCommunicationTemplateDetail", jsonlastCommunicationTemplateDetail);
+		bundle.PutString("keyCommunicationTemplates", communicationTemplateValues);
+		bundle.PutString("keyCommunicationTemplatesNames", arrayNamesToSpinner);
+		bundle.PutString("keyLastCommunicationTemplateDetail", jsonlastCommunicationTemplateDetail);
 		communicationTemplateFragment = new CommunicationTemplateFragment();
 		communicationTemplateFragment.Arguments = bundle;
 		invitationCreation_self.mySupportFragmentManager.BeginTransaction().Replace(Resource.Id.fragmentPicker, communicationTemplateFragment).AddToBackStack(null)
@@ -646,14 +644,14 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		connectionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
 		if (connectionON)
 		{
-			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
+			ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
 				communicationTemplateResponse = CommunicationTemplateDA.GetCommunicationTemplates();
-				((Activity)invitationCreation_self).RunOnUiThread(delegate
+				invitationCreation_self.RunOnUiThread(delegate
 				{
 					HandleCommunicationTemplateResponse();
-					pprogressDialog.Hide();
+					progressDialog.Hide();
 				});
 			}).Start();
 		}
@@ -688,26 +686,26 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			break;
 		}
 		case StatusCode.EmptyResponseException:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.ResponseMessageResponseIsEmpty, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.ResponseMessageResponseIsEmpty, ToastLength.Long).Show();
 			break;
 		case StatusCode.PassportKeyError:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 			LoginActivity.GoToLogin(invitationCreation_self);
 			break;
 		case StatusCode.AuthorizationError:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 			break;
 		case StatusCode.ClientError:
-			Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 			break;
 		default:
 			if (communicationTemplateResponse.ErrorResponseObject != null)
 			{
-				Toast.MakeText((Context)invitationCreation_self, communicationTemplateResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+				Toast.MakeText(invitationCreation_self, communicationTemplateResponse.ErrorResponseObject.message, ToastLength.Long).Show();
 			}
 			else
 			{
-				Toast.MakeText((Context)invitationCreation_self, communicationTemplateResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
+				Toast.MakeText(invitationCreation_self, communicationTemplateResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
 			}
 			break;
 		}
@@ -724,7 +722,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 		connectionON = UtilitiesHelper.CheckForNetwork(invitationCreation_self);
 		if (connectionON)
 		{
-			ProgressDialog pprogressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
+			ProgressDialog progressDialog = CustomDialog.ShowProgressDialog(invitationCreation_self, GeneralString.LabelPleaseWait);
 			new Thread((ThreadStart)delegate
 			{
 				if (spinnerInvitationCommunicationTemplateHandler.GetSpinnerPosition() != 0)
@@ -737,7 +735,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 					communicationTemplateDetailResponse.ResponseObject = lastCommunicationTemplateDetail;
 					communicationTemplateDetailResponse.Status = StatusCode.Successful;
 				}
-				((Activity)invitationCreation_self).RunOnUiThread(delegate
+				invitationCreation_self.RunOnUiThread(delegate
 				{
 					switch (communicationTemplateDetailResponse.Status)
 					{
@@ -746,33 +744,33 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 						communicationDetails.body = communicationTemplateDetailResponse.ResponseObject.body;
 						communicationDetails.subject = communicationTemplateDetailResponse.ResponseObject.subject;
 						communicationDetails.fileKeys = communicationTemplateDetailResponse.ResponseObject.fileKeys;
-						((TextView)editTextCommunicationSubject).Text = communicationDetails.subject;
+						editTextCommunicationSubject.Text = communicationDetails.subject;
 						break;
 					case StatusCode.EmptyResponseException:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.ResponseMessageResponseIsEmpty, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.ResponseMessageResponseIsEmpty, ToastLength.Long).Show();
 						break;
 					case StatusCode.PassportKeyError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 						LoginActivity.GoToLogin(invitationCreation_self);
 						break;
 					case StatusCode.AuthorizationError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 						break;
 					case StatusCode.ClientError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 						break;
 					default:
 						if (communicationTemplateDetailResponse.ErrorResponseObject != null)
 						{
-							Toast.MakeText((Context)invitationCreation_self, communicationTemplateDetailResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+							Toast.MakeText(invitationCreation_self, communicationTemplateDetailResponse.ErrorResponseObject.message, ToastLength.Long).Show();
 						}
 						else
 						{
-							Toast.MakeText((Context)invitationCreation_self, communicationTemplateDetailResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
+							Toast.MakeText(invitationCreation_self, communicationTemplateDetailResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
 						}
 						break;
 					}
-					pprogressDialog.Dismiss();
+					progressDialog.Dismiss();
 				});
 			}).Start();
 		}
@@ -782,7 +780,7 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 	{
 		if (spinnerInvitationCommunicationTemplateHandler.GetSpinnerPosition() == 0 && communicationTemplateList[0].communicationTemplateKey == "-1")
 		{
-			Toast.MakeText((Context)invitationCreation_self, BidProjectDetailString.LabelMustSelectTemplate, ToastLength.Long).Show();
+			Toast.MakeText(invitationCreation_self, BidProjectDetailString.LabelMustSelectTemplate, ToastLength.Long).Show();
 			return;
 		}
 		Thread addCodes = null;
@@ -792,36 +790,36 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			(addCodes = new Thread((ThreadStart)delegate
 			{
 				postCodeResponse = LocationDA.PostCompanyLocationCodeBatch_New(locationKey, codesSelectedKeysToAdd);
-				((Activity)invitationCreation_self).RunOnUiThread(delegate
+				invitationCreation_self.RunOnUiThread(delegate
 				{
 					switch (postCodeResponse.Status)
 					{
 					case StatusCode.Successful:
 						break;
 					case StatusCode.PassportKeyError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 						LoginActivity.GoToLogin(invitationCreation_self);
 						break;
 					case StatusCode.AuthorizationError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelForbiddenError, ToastLength.Long).Show();
 						break;
 					case StatusCode.SerializationError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
 						break;
 					case StatusCode.NetworkError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
 						break;
 					case StatusCode.ClientError:
-						Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 						break;
 					default:
 						if (postCodeResponse.ErrorResponseObject != null)
 						{
-							Toast.MakeText((Context)invitationCreation_self, postCodeResponse.ErrorResponseObject.message, ToastLength.Long).Show();
+							Toast.MakeText(invitationCreation_self, postCodeResponse.ErrorResponseObject.message, ToastLength.Long).Show();
 						}
 						else
 						{
-							Toast.MakeText((Context)invitationCreation_self, postCodeResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
+							Toast.MakeText(invitationCreation_self, postCodeResponse.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
 						}
 						break;
 					}
@@ -835,44 +833,44 @@ public class InvitationSendFragment : Android.Support.V4.App.Fragment
 			addCodes?.Join();
 			if (addCodes != null && postCodeResponse.Status != StatusCode.Successful)
 			{
-				((Activity)invitationCreation_self).RunOnUiThread(progressDialogSendCommunication.Dismiss);
+				invitationCreation_self.RunOnUiThread(progressDialogSendCommunication.Dismiss);
 				return;
 			}
 			myCommunicationRecipient.LocationKey = locationKey;
 			myCommunicationRecipient.ContactKeys = null;
-			myCommunicationRecipient.Codes = Enumerable.Concat(codeSelectedKeys, codesSelectedKeysToAdd).ToList();
-			communicationDetails.subject = ((TextView)editTextCommunicationSubject).Text;
+			myCommunicationRecipient.Codes = codeSelectedKeys.Concat(codesSelectedKeysToAdd).ToList();
+			communicationDetails.subject = editTextCommunicationSubject.Text;
 			communicationDetails.fromManagerKey = userProjectManager.UserKey;
 			postProjectCommunication = CommunicationDA.PostProjectCommunication(projectKey, communicationDetails, new List<CommunicationRecipients> { myCommunicationRecipient });
-			((Activity)invitationCreation_self).RunOnUiThread(delegate
+			invitationCreation_self.RunOnUiThread(delegate
 			{
 				switch (postProjectCommunication.Status)
 				{
 				case StatusCode.Successful:
-					Toast.MakeText((Context)invitationCreation_self, BidProjectDetailString.LabelCommunicationHasBeenSent, ToastLength.Long).Show();
-					((Activity)invitationCreation_self).Finish();
+					Toast.MakeText(invitationCreation_self, BidProjectDetailString.LabelCommunicationHasBeenSent, ToastLength.Long).Show();
+					invitationCreation_self.Finish();
 					break;
 				case StatusCode.SerializationError:
-					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
+					Toast.MakeText(invitationCreation_self, GeneralString.LabelFeedbackSerializationError, ToastLength.Long).Show();
 					break;
 				case StatusCode.NetworkError:
-					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
+					Toast.MakeText(invitationCreation_self, GeneralString.LabelFeedbackNetworkError, ToastLength.Long).Show();
 					break;
 				case StatusCode.ClientError:
-					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
+					Toast.MakeText(invitationCreation_self, GeneralString.LabelClientError, ToastLength.Long).Show();
 					break;
 				case StatusCode.PassportKeyError:
-					Toast.MakeText((Context)invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
+					Toast.MakeText(invitationCreation_self, GeneralString.LabelPassportkeyError, ToastLength.Long).Show();
 					LoginActivity.GoToLogin(invitationCreation_self);
 					break;
 				default:
 					if (postProjectCommunication.ErrorResponseObject != null)
 					{
-						Toast.MakeText((Context)invitationCreation_self, postProjectCommunication.ErrorResponseObject.message, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, postProjectCommunication.ErrorResponseObject.message, ToastLength.Long).Show();
 					}
 					else
 					{
-						Toast.MakeText((Context)invitationCreation_self, postProjectCommunication.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
+						Toast.MakeText(invitationCreation_self, postProjectCommunication.Status.ToString() + GeneralString.LabelError, ToastLength.Long).Show();
 					}
 					break;
 				}

@@ -253,7 +253,7 @@ namespace TalriTix.Droid
 				myContext.LeftButtons.Add(new NavigationBarButton(NavigationBarButtonType.BACK, myContext));
 				myContext.RemoveTitle();
 				myContext.ZALLENEXTitle = ((LocationDetailActivity)myContext).companyLocationName;
-				myContext.TitleIcon = "\u0070";
+				myContext.TitleIcon = "p";
 			} else {
                 myContext.ClearLeftAndRightButtons();
                 myContext.RemoveTitle();
@@ -286,7 +286,7 @@ namespace TalriTix.Droid
             myContext.ClearLeftAndRightButtons();
 			myContext.LeftButtons.Add(new NavigationBarButton(NavigationBarButtonType.BACK, myContext));
 			myContext.ZALLENEXTitle = ((LocationDetailActivity)myContext).companyLocationName;
-			myContext.TitleIcon = "\u0070";
+			myContext.TitleIcon = "p";
         }
 
 		void HandleButtonAddCertificationsClick(object s, EventArgs e)

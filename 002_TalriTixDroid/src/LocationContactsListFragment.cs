@@ -27,7 +27,7 @@ namespace TalriTix.Droid
         TalriTix.Core.Response<List<TalriTix.Core.Contact>, TalriTix.Core.Contact> contactsByTextResponse;
         TalriTix.Core.Response<List<TalriTix.Core.Contact>, TalriTix.Core.Contact> contactsByLocationIdResponse;
         TalriTix.Core.Response deleteContactResponse;
-        Dictionary<string, List<TalriTix.Core.Contact>> contactDicitionary;
+        Dictionary<string, List<TalriTix.Core.Contact>> contactDictionary;
         public LocationContactsListFragment myLocationContactsListFragment;
 
         public string locationContactsAction;
@@ -76,8 +76,8 @@ namespace TalriTix.Droid
                         {
                             contact.GetFullName();
                         }
-                        contactDicitionary = TalriTix.Core.ContactDA.GetContactsIndexedTable(((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).myCompanyAndLocationDetail.Contacts, string.Empty);
-                        contactsAdapter = new ContactsAdapter((myMasterActivity), contactDicitionary);
+                        contactDictionary = TalriTix.Core.ContactDA.GetContactsIndexedTable(((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).myCompanyAndLocationDetail.Contacts, string.Empty);
+                        contactsAdapter = new ContactsAdapter((myMasterActivity), contactDictionary);
 
                         recyclerView.SetAdapter(contactsAdapter);
                         fastScroller.SetRecyclerView(recyclerView);
@@ -136,7 +136,7 @@ namespace TalriTix.Droid
             
         }
 
-        void onClickFabCreateWhitLocation(object sender, System.EventArgs e)
+        void onClickFabCreateWithLocation(object sender, System.EventArgs e)
         {
             this.DeselectAllContacts();
             TalriTix.Core.CompanyLocationDetails myCompanyLocationDetails = ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).myCompanyAndLocationDetail;
@@ -174,9 +174,9 @@ namespace TalriTix.Droid
             {
                 this.emptyView.Visibility = ViewStates.Gone;
 
-                contactDicitionary = TalriTix.Core.ContactDA.GetContactsIndexedTable(this.companyContactsFilterList, filter);
+                contactDictionary = TalriTix.Core.ContactDA.GetContactsIndexedTable(this.companyContactsFilterList, filter);
 
-                contactsAdapter = new ContactsAdapter((myMasterActivity), (Dictionary<string, List<TalriTix.Core.Contact>>)contactDicitionary);
+                contactsAdapter = new ContactsAdapter((myMasterActivity), contactDictionary);
 
                 recyclerView.SetAdapter(contactsAdapter);
                 fastScroller.SetRecyclerView(recyclerView);
@@ -209,9 +209,9 @@ namespace TalriTix.Droid
                             locationContactsList = contactsByTextResponse.ResponseObject;
                             locationContactsList = locationContactsList.OrderBy(contact => contact.GetFullName()).ToList();
 
-                            contactDicitionary = contactsByTextResponse.Dictionary;
+                            contactDictionary = contactsByTextResponse.Dictionary;
 
-                            contactsAdapter = new ContactsAdapter((myMasterActivity), contactDicitionary);
+                            contactsAdapter = new ContactsAdapter((myMasterActivity), contactDictionary);
 
                             recyclerView.SetAdapter(contactsAdapter);
                             fastScroller.SetRecyclerView(recyclerView);
@@ -288,12 +288,12 @@ namespace TalriTix.Droid
                                 contact.GetFullName();
                             }
 
-                            contactDicitionary = contactsByLocationIdResponse.Dictionary;
+                            contactDictionary = contactsByLocationIdResponse.Dictionary;
                             locationContactsList = contactsByLocationIdResponse.ResponseObject;
 
                             ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).myCompanyAndLocationDetail.Contacts = contactsByLocationIdResponse.ResponseObject;
 
-                            contactsAdapter = new ContactsAdapter((myMasterActivity), contactDicitionary);
+                            contactsAdapter = new ContactsAdapter((myMasterActivity), contactDictionary);
 
                             recyclerView.SetAdapter(contactsAdapter);
                             fastScroller.SetRecyclerView(recyclerView);
@@ -509,8 +509,8 @@ namespace TalriTix.Droid
             if (this.locationContactsList.Count > 0)
             {
                 this.emptyView.Visibility = ViewStates.Gone;
-                contactDicitionary = TalriTix.Core.ContactDA.GetContactsIndexedTable(locationContactsList, "");
-                contactsAdapter = new ContactsAdapter((myMasterActivity), contactDicitionary);
+                contactDictionary = TalriTix.Core.ContactDA.GetContactsIndexedTable(locationContactsList, "");
+                contactsAdapter = new ContactsAdapter((myMasterActivity), contactDictionary);
 
                 recyclerView.SetAdapter(contactsAdapter);
                 fastScroller.SetRecyclerView(recyclerView);
@@ -660,8 +660,8 @@ namespace TalriTix.Droid
                     {
                         ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Visibility = Android.Views.ViewStates.Visible;
                         ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Show();
-                        ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click -= new EventHandler(onClickFabCreateWhitLocation);
-                        ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click += new EventHandler(onClickFabCreateWhitLocation);
+                        ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click -= new EventHandler(onClickFabCreateWithLocation);
+                        ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click += new EventHandler(onClickFabCreateWithLocation);
                     }
                     if (locationContactsAction == "keyCompanyContactsActionFromList")
                     {
@@ -669,8 +669,8 @@ namespace TalriTix.Droid
                         {
                             ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Visibility = Android.Views.ViewStates.Visible;
                             ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Show();
-                            ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click -= new EventHandler(onClickFabCreateWhitLocation);
-                            ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click += new EventHandler(onClickFabCreateWhitLocation);
+                            ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click -= new EventHandler(onClickFabCreateWithLocation);
+                            ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click += new EventHandler(onClickFabCreateWithLocation);
                         }
                         if (contactsAdapter != null)
                         {
@@ -694,7 +694,7 @@ namespace TalriTix.Droid
             }
             else
             {
-                ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click -= new EventHandler(onClickFabCreateWhitLocation);
+                ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click -= new EventHandler(onClickFabCreateWithLocation);
                 ((TalriTix.Droid.LocationDetailActivity)this.myMasterActivity).fabInMaster.Click -= new EventHandler(onClickFab);
             }
         }

@@ -38,7 +38,7 @@ namespace TalriTix.Droid
             textViewZipCodeTitle,
             textViewPlusFourTitle,
             textViewCityTitle,
-            textViewtCountyTitle,
+            textViewCountyTitle,
             textViewManagedByTitle,
             textViewAddDUNIcon,
             textViewInternalOfficeTitle,
@@ -274,10 +274,10 @@ namespace TalriTix.Droid
             StylesManager.Instance.Set01_Subheadline(editTextCityValue);
 
 
-            textViewtCountyTitle = rootView.FindViewById<TextView>(Resource.Id.textView_HRLocation_AddressTitleHeader_6);
-            textViewtCountyTitle.Text = GeneralString.LabelCounty;
+            textViewCountyTitle = rootView.FindViewById<TextView>(Resource.Id.textView_HRLocation_AddressTitleHeader_6);
+            textViewCountyTitle.Text = GeneralString.LabelCounty;
             editTextCountyValue = rootView.FindViewById<EditText>(Resource.Id.textView_HRLocation_AddressTitleHeaderValue_6);
-            StylesManager.Instance.Set02_Body1(textViewtCountyTitle);
+            StylesManager.Instance.Set02_Body1(textViewCountyTitle);
             StylesManager.Instance.Set01_Subheadline(editTextCountyValue);
             #endregion
 
@@ -356,7 +356,6 @@ namespace TalriTix.Droid
                     var progressDialog = CustomDialog.ShowProgressDialog(myContext, GeneralString.LabelPleaseWait);
                     new Thread(new ThreadStart(delegate
                     {
-                        newCompanyLocationDetails = new CompanyLocationDetails();
                         newCompanyLocationDetails = companyLocationDetails;
                         newCompanyLocationDetails.locationInformation = newLocationInfo;
 
@@ -474,7 +473,6 @@ namespace TalriTix.Droid
                     var progressDialog = CustomDialog.ShowProgressDialog(myContext, GeneralString.LabelPleaseWait);
                     new Thread(new ThreadStart(delegate
                     {
-                        newCompanyLocationDetails = new CompanyLocationDetails();
                         newCompanyLocationDetails = companyLocationDetails;
                         newCompanyLocationDetails.locationInformation = newLocationInfo;
 
@@ -959,13 +957,11 @@ namespace TalriTix.Droid
                 case StatusCode.Successful:
                     countryResponseList = countryResponse.ResponseObject;
 
-                    Country emptyCountryUSA = new Country();
-                    emptyCountryUSA = CountryDA.FindCountryByKey(countryResponseList, "181");
-                    countryResponseList.Insert(0, emptyCountryUSA);
+                    Country countryUSA = CountryDA.FindCountryByKey(countryResponseList, "181");
+                    countryResponseList.Insert(0, countryUSA);
                     
-                    Country emptyCountryColombia = new Country();
-                    emptyCountryColombia = CountryDA.FindCountryByKey(countryResponseList, "32");
-                    countryResponseList.Insert(1, emptyCountryColombia);
+                    Country countryColombia = CountryDA.FindCountryByKey(countryResponseList, "32");
+                    countryResponseList.Insert(1, countryColombia);
                     
                     Country emptyCountry = new Country();
                     emptyCountry.countryKey = "0";
@@ -1374,7 +1370,7 @@ namespace TalriTix.Droid
         {
             public void Run()
             {
-                int heightItems = Convert.ToInt32(listViewDUN.Height * myLocationInfo.duns.Count);
+                int heightItems = listViewDUN.Height * myLocationInfo.duns.Count;
 
                 LinearLayout.LayoutParams param = new LinearLayout.LayoutParams(
                     LinearLayout.LayoutParams.MatchParent,

@@ -27,7 +27,7 @@ namespace TalriTix.Droid
         TableLayout myTLHeader;
         LinearLayout mainlayout;
         ImageView imageViewZALLENEXLogo;
-        string resultMessge;
+        string resultMessage;
 
         Android.App.Activity myActivity;
         public CoordinatorLayout snackbarSpot;
@@ -66,7 +66,7 @@ namespace TalriTix.Droid
             btnLogin = FindViewById<Button>(TalriTix.Droid.Resource.Id.btnLogin);
             StylesManager.Instance.SetOrangeButton(btnLogin);
             btnLogin.Text = LoginString.ButtonLogin;
-            btnLogin.Click += HandleButonLoginClick;
+            btnLogin.Click += HandleButtonLoginClick;
 
             imageViewZALLENEXLogo = FindViewById<ImageView>(Resource.Id.imageViewZALLENEXLogo);
             FileUtilities.SetSVGWithCorrectSize(myActivity, imageViewZALLENEXLogo, Resource.Raw.ZALLENEXLogo);
@@ -100,7 +100,7 @@ namespace TalriTix.Droid
 
         public void CheckPassportKey()
         {
-            resultMessge = string.Empty;
+            resultMessage = string.Empty;
 
             if ((UtilitiesHelper.CheckForNetwork(this)) && ((UserSharedPreferences.Instance.GetPassportkey() != string.Empty)))
             {
@@ -163,7 +163,7 @@ namespace TalriTix.Droid
             }
         }
 
-        private void SetLenguage()
+        private void SetLanguage()
         {
             try
             {
@@ -203,9 +203,9 @@ namespace TalriTix.Droid
                     Xamarin.Insights.Track("Logged In", extraInfoDictionaryBtnClick);
 
 
-                    resultMessge = LoginString.LabelFeedbackAutoLoginSuccessfully;
+                    resultMessage = LoginString.LabelFeedbackAutoLoginSuccessfully;
                     UserSharedPreferences.Instance.SetSharedPreferencesFromUserInstance();
-                    SetLenguage();
+                    SetLanguage();
                     RunOnUiThread(() =>
                     {
                         if (progressDialog != null)
@@ -217,8 +217,8 @@ namespace TalriTix.Droid
                 }
                 else
                 {//error from RUle Catalog
-                    resultMessge = userRuleResponse.Message;
-                    UtilitiesHelper.SetSnackBar(myActivity, snackbarSpot, resultMessge).Show();
+                    resultMessage = userRuleResponse.Message;
+                    UtilitiesHelper.SetSnackBar(myActivity, snackbarSpot, resultMessage).Show();
 
                     RunOnUiThread(() =>
                     {
@@ -236,8 +236,8 @@ namespace TalriTix.Droid
 
                 myActivity.RunOnUiThread(() =>
                 {
-                    resultMessge = loginResponse.Message;
-                    UtilitiesHelper.SetSnackBar(myActivity, snackbarSpot, resultMessge).Show();
+                    resultMessage = loginResponse.Message;
+                    UtilitiesHelper.SetSnackBar(myActivity, snackbarSpot, resultMessage).Show();
 
                     if (progressDialog != null)
                     {
@@ -247,9 +247,9 @@ namespace TalriTix.Droid
             }
         }
 
-        void HandleButonLoginClick(object sender, EventArgs e)
+        void HandleButtonLoginClick(object sender, EventArgs e)
         {
-            resultMessge = string.Empty;
+            resultMessage = string.Empty;
 
             if (String.IsNullOrWhiteSpace(userEmail.Text) && String.IsNullOrEmpty(userPassword.Text))
             {
@@ -285,9 +285,9 @@ namespace TalriTix.Droid
         {
             UserSharedPreferences.Instance.ClearUserSharedPreferences();
             ZALLENEXGlobal.textForGlobalSearch = null;
-            var activity2 = new Intent(context, typeof(LoginActivity));
-            activity2.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask | ActivityFlags.ClearTop | ActivityFlags.NoHistory);
-            context.StartActivity(activity2);
+            var intent = new Intent(context, typeof(LoginActivity));
+            intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask | ActivityFlags.ClearTop | ActivityFlags.NoHistory);
+            context.StartActivity(intent);
             context.Finish();
         }
 

@@ -29,11 +29,11 @@ namespace TalriTix.Droid
         static ListView lstView;
         static RelativeLayout lstViewContainer;
 
-        public MainMenuDrawer(AppCompatActivity activity, DrawerLayout _pdrawer, Android.Support.V7.Widget.Toolbar toolbar, int openRes, int closeRes) :
-            base(activity, _pdrawer, toolbar, openRes, closeRes)
+        public MainMenuDrawer(AppCompatActivity activity, DrawerLayout drawerLayout, Android.Support.V7.Widget.Toolbar toolbar, int openRes, int closeRes) :
+            base(activity, drawerLayout, toolbar, openRes, closeRes)
         {
             owner = activity;
-            sceneView = _pdrawer;
+            sceneView = drawerLayout;
             coordinatorLayout = owner.FindViewById<CoordinatorLayout>(Resource.Id.coordinatorLayout);
             viewContainer = owner.FindViewById<LinearLayout>(Resource.Id.viewContainer);
             lstView = owner.FindViewById<ListView>(Resource.Id.lstMenu);

@@ -78,24 +78,24 @@ namespace TalriTix.Droid
 
         }
 
-        public void SetNavigationBarTextTitleCenter(string textViewHeader)
+        public void SetNavigationBarTextTitleCenter(string headerText)
         {
             toolbarMiddle.Visibility = ViewStates.Visible;
             linearLayoutNavegation.Visibility = ViewStates.Visible;
 
-            textViewSubHeader.Text = textViewHeader;
+            textViewSubHeader.Text = headerText;
             textViewSubHeader.TextAlignment = TextAlignment.Center;
 
             // Allows the title text to scroll
             textViewSubHeader.MovementMethod = new Android.Text.Method.ScrollingMovementMethod();
         }
 
-        public void SetNavigationBarTextTitleLeft(string textViewHeader)
+        public void SetNavigationBarTextTitleLeft(string headerText)
         {
             toolbarMiddle.Visibility = ViewStates.Visible;
             linearLayoutNavegation.Visibility = ViewStates.Visible;
 
-            textViewSubHeader.Text = textViewHeader;
+            textViewSubHeader.Text = headerText;
             textViewSubHeader.TextAlignment = TextAlignment.ViewStart;
 
             // Allows the title text to scroll

@@ -78,9 +78,9 @@ namespace TalriTix.Droid
 
         private void SetParameters(EventHandler action)
         {
-            LinearLayout.LayoutParams Navigationvar = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.MatchParent);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.MatchParent);
             SetPadding(5, 5, 5, 5);
-            LayoutParameters = Navigationvar;
+            LayoutParameters = layoutParams;
             Gravity = GravityFlags.Center;
 
             Click -= action;

@@ -182,7 +182,7 @@ namespace TalriTix.Droid
             }
 
             //Users
-            IniitalizeUserSpinner();
+            InitializeUserSpinner();
 
             //Follow Up Date
             invitationNote.FollowUpDate = invitationNote.FollowUpDate is { } ? invitationNote.FollowUpDate.Value : DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
@@ -400,7 +400,7 @@ namespace TalriTix.Droid
             }
         }
 
-        void IniitalizeUserSpinner()
+        void InitializeUserSpinner()
         {
             connectionON = UtilitiesHelper.CheckForNetwork(Activity);
             if (connectionON)

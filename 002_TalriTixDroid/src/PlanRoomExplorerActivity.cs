@@ -126,7 +126,7 @@ namespace TalriTix.Droid
             }
             LeftButtons.Add(new NavigationBarButton(System.Convert.ToChar("m"), (sender, args) =>
             {
-                ((Activity)myMasterActivityContext).OnBackPressed();
+                myMasterActivityContext.OnBackPressed();
             }, myMasterActivityContext));
         }
 

@@ -21,7 +21,7 @@ namespace TalriTix.Droid
 		LinearLayout linearLayoutSecondaryInfo;
 		TextView textViewFileTitle;
 		TextView textViewFileIcon;
-		TextView textViewUplodadedOnTitle;
+		TextView textViewUploadedOnTitle;
 		TextView textViewSizeTitle;
 		TextView textViewVersionTitle;
 		TextView textViewUploadedOnValue;
@@ -74,7 +74,7 @@ namespace TalriTix.Droid
 			textViewFileIcon = rootView.FindViewById<TextView>(Resource.Id.textViewFileIcon);
 			textViewFileTitle = rootView.FindViewById<TextView>(Resource.Id.textViewFileTitle);
 
-			textViewUplodadedOnTitle = rootView.FindViewById<TextView>(Resource.Id.textViewUploadedOnTitle);
+			textViewUploadedOnTitle = rootView.FindViewById<TextView>(Resource.Id.textViewUploadedOnTitle);
 			textViewUploadedOnValue = rootView.FindViewById<TextView>(Resource.Id.textViewUploadedOnValue);
 			textViewSizeTitle = rootView.FindViewById<TextView>(Resource.Id.textViewSizeTitle);
 			textViewSizeValue = rootView.FindViewById<TextView>(Resource.Id.textViewSizeValue);
@@ -111,7 +111,7 @@ namespace TalriTix.Droid
 			#region Styles
 			StylesManager.Instance.Set01_Headline(textViewFileTitle);
 
-			StylesManager.Instance.Set02_Body1(textViewUplodadedOnTitle);
+			StylesManager.Instance.Set02_Body1(textViewUploadedOnTitle);
 			StylesManager.Instance.Set01_Subheadline(textViewUploadedOnValue);
 
 			StylesManager.Instance.Set02_Body1(textViewPublishedOnTitle);
@@ -138,7 +138,7 @@ namespace TalriTix.Droid
 			#endregion
 
 			#region Texts from Resources
-			textViewUplodadedOnTitle.Text = BidProjectDetailString.LabelPlanRoomUpLoadedOn;
+			textViewUploadedOnTitle.Text = BidProjectDetailString.LabelPlanRoomUpLoadedOn;
 			textViewPublishedOnTitle.Text = BidProjectDetailString.LabelPublishedOn;
 			textViewSizeTitle.Text = BidProjectDetailString.LabelFileInfoSize;
 			textViewVersionTitle.Text = BidProjectDetailString.LabelFileInfoVersion;
@@ -386,7 +386,7 @@ namespace TalriTix.Droid
 			textViewFileIcon.Text = string.Empty;
 			textViewFileTitle.Text = string.Empty;
 
-			textViewUplodadedOnTitle.Text = string.Empty;
+			textViewUploadedOnTitle.Text = string.Empty;
 			textViewUploadedOnValue.Text = string.Empty;
 			textViewSizeTitle.Text = string.Empty;
 			textViewSizeValue.Text = string.Empty;

@@ -30,9 +30,9 @@ namespace TalriTix.Droid
     public static class UtilitiesHelper
     {
         #region SnackBar
-        public static Snackbar SetSnackBar(Activity myContext, View parent, string msje)
+        public static Snackbar SetSnackBar(Activity myContext, View parent, string message)
         {
-            Snackbar snack = Snackbar.Make(parent, msje, Snackbar.LengthLong);
+            Snackbar snack = Snackbar.Make(parent, message, Snackbar.LengthLong);
             snack.SetActionTextColor((int)myContext.Resources.GetColor(Resource.Color.white));
             snack.View.SetBackgroundColor(myContext.Resources.GetColor(Resource.Color.zallenexAccent));
             return snack;
@@ -407,8 +407,8 @@ namespace TalriTix.Droid
 
         internal static void DismissKeyboard_RelatedWithEditText(Context myContext, EditText myEditTextHere)
         {
-            InputMethodManager imm = (InputMethodManager)myContext.GetSystemService("input_method");
-            imm.HideSoftInputFromWindow(((View)myEditTextHere).WindowToken, HideSoftInputFlags.None);
+            InputMethodManager imm = (InputMethodManager)myContext.GetSystemService(Context.InputMethodService);
+            imm.HideSoftInputFromWindow(myEditTextHere.WindowToken, HideSoftInputFlags.None);
         }
 
         #region android 7.0 SearViewFilter

@@ -10,16 +10,16 @@ namespace TalriTix.Droid
     public class ZALLENEXBottomSheetFragment : BottomSheetDialogFragment
     {
         BidProjectDetailActivity myContext;
-        List<PlanRoomBottomSheetItem> myBotomSheetOptionsList;
+        List<PlanRoomBottomSheetItem> myBottomSheetOptionsList;
 
         public ZALLENEXBottomSheetFragment() : base()
         {
         }
 
-        public ZALLENEXBottomSheetFragment(BidProjectDetailActivity context, List<PlanRoomBottomSheetItem> botomSheetOptionsList) : base()
+        public ZALLENEXBottomSheetFragment(BidProjectDetailActivity context, List<PlanRoomBottomSheetItem> bottomSheetOptionsList) : base()
         {
             myContext = context;
-            myBotomSheetOptionsList = botomSheetOptionsList;
+            myBottomSheetOptionsList = bottomSheetOptionsList;
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
@@ -33,9 +33,9 @@ namespace TalriTix.Droid
             
             ListView listView = v.FindViewById<ListView>(Resource.Id.listView);
 
-            if (myBotomSheetOptionsList != null)
+            if (myBottomSheetOptionsList != null)
             {
-                PlanRoomBottomSheetAdapter adapter = new PlanRoomBottomSheetAdapter(myContext, myBotomSheetOptionsList);
+                PlanRoomBottomSheetAdapter adapter = new PlanRoomBottomSheetAdapter(myContext, myBottomSheetOptionsList);
                 listView.Adapter = adapter;
             }
             return v;

@@ -114,14 +114,14 @@ namespace TalriTix.Droid.Adapters.BidProject.Invitation
 					}
 					break;
 				case 2:
-					CodeInvitationSendViewHolder vh_con = holder as CodeInvitationSendViewHolder;
-					StylesManager.Instance.Set01_Subheadline(vh_con.codeName);
-					vh_con.ItemView.SetBackgroundResource(Resource.Color.cell_selection_static);
-					vh_con.ItemView.SetPadding(10, 18, 0, 18);
+					CodeInvitationSendViewHolder projectCodeHolder = holder as CodeInvitationSendViewHolder;
+					StylesManager.Instance.Set01_Subheadline(projectCodeHolder.codeName);
+					projectCodeHolder.ItemView.SetBackgroundResource(Resource.Color.cell_selection_static);
+					projectCodeHolder.ItemView.SetPadding(10, 18, 0, 18);
 					if (position < addCodesForBids.Count + codesForBid.Count + 2)
 					{
-						vh_con.codeName.Text = addCodesForBids[position - codesForBid.Count - 2].GetCodeName();
-						vh_con.checkbox.Checked = invitationCreationContext.invitationSendFragment.IsCodeSelected(addCodesForBids[position - codesForBid.Count - 2]);
+						projectCodeHolder.codeName.Text = addCodesForBids[position - codesForBid.Count - 2].GetCodeName();
+						projectCodeHolder.checkbox.Checked = invitationCreationContext.invitationSendFragment.IsCodeSelected(addCodesForBids[position - codesForBid.Count - 2]);
 					}
 					break;
 				case 1:
@@ -133,20 +133,20 @@ namespace TalriTix.Droid.Adapters.BidProject.Invitation
 						vh1.name.Text = BidProjectDetailString.LabelNoCodesToInvite;
 					break;
 				case 3:
-					CodeInvitationSectionViewHolder vh_con1 = holder as CodeInvitationSectionViewHolder;
-					vh_con1.row.SetBackgroundColor(invitationCreationContext.Resources.GetColor(Resource.Color.main));
-					vh_con1.name.Text = BidProjectDetailString.LabelProjectCodes;
-					StylesManager.Instance.Set01_Body2Menu(vh_con1.name);
+					CodeInvitationSectionViewHolder projectCodesSectionHolder = holder as CodeInvitationSectionViewHolder;
+					projectCodesSectionHolder.row.SetBackgroundColor(invitationCreationContext.Resources.GetColor(Resource.Color.main));
+					projectCodesSectionHolder.name.Text = BidProjectDetailString.LabelProjectCodes;
+					StylesManager.Instance.Set01_Body2Menu(projectCodesSectionHolder.name);
 					if (addCodesForBids.Count == 0)
-						vh_con1.name.Text = BidProjectDetailString.LabelNoProjectCodes;
+						projectCodesSectionHolder.name.Text = BidProjectDetailString.LabelNoProjectCodes;
 					break;
 				case 4:
-					CodeInvitationSectionViewHolder vh_con11 = holder as CodeInvitationSectionViewHolder;
-					vh_con11.row.SetBackgroundColor(invitationCreationContext.Resources.GetColor(Resource.Color.main));
-					vh_con11.name.Text = BidProjectDetailString.LabelTitleShowProjectCodes;
-					StylesManager.Instance.Set01_Body2Menu(vh_con11.name);
-					vh_con11.ItemView.Click -= invitationCreationContext.invitationSendFragment.ShowProjectCodes;
-					vh_con11.ItemView.Click += invitationCreationContext.invitationSendFragment.ShowProjectCodes;
+					CodeInvitationSectionViewHolder showProjectCodesHolder = holder as CodeInvitationSectionViewHolder;
+					showProjectCodesHolder.row.SetBackgroundColor(invitationCreationContext.Resources.GetColor(Resource.Color.main));
+					showProjectCodesHolder.name.Text = BidProjectDetailString.LabelTitleShowProjectCodes;
+					StylesManager.Instance.Set01_Body2Menu(showProjectCodesHolder.name);
+					showProjectCodesHolder.ItemView.Click -= invitationCreationContext.invitationSendFragment.ShowProjectCodes;
+					showProjectCodesHolder.ItemView.Click += invitationCreationContext.invitationSendFragment.ShowProjectCodes;
 					break;
 			}
 		}
